@@ -1,0 +1,20 @@
+using D700D800Wrapper.Common;
+using System.Diagnostics.Contracts;
+using System.Runtime.CompilerServices;
+using static D700D800Wrapper.Common.PSMSDKCommonDefines;
+
+namespace D700D800Wrapper.Define.D8001000
+{
+    /// <summary>
+    /// Each property has a private setter, so values come only from marshalled or default
+    /// construction.
+    /// </summary>
+    public struct PSM_INFO_PACK1
+    {
+        public PSM_INFO_PAPER InfoPaper { get; private set; }
+
+        public PSM_INFO_INKCARTRIDGE InfoInkCartridge { get; private set; }
+
+        public PSM_INFO_MAINTENANCETANK InfoMaintenanceTank { get; private set; }
+    }
+}

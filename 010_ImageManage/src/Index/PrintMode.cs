@@ -1,0 +1,13 @@
+using System;
+
+namespace ImageManage.Index
+{
+    /// <summary>
+    /// Whether print length is fixed or variable.
+    /// </summary>
+    public enum PrintMode
+    {
+        Fixed,
+        Variable
+    }
+}

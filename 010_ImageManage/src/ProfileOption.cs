@@ -1,0 +1,13 @@
+namespace ImageManage
+{
+    /// <summary>
+    /// Selects which colour profile to use, or a profile read from a file.
+    /// </summary>
+    public enum ProfileOption
+    {
+        None = 0,
+        sRgb,
+        AdobeRgb,
+        File
+    }
+}

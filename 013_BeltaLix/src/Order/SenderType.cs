@@ -1,0 +1,9 @@
+namespace BeltaLix.Order;
+
+/// <summary>
+/// Identifies where an order came from.
+/// </summary>
+public enum SenderType
+{
+    Hotfolder, Remote, RalrenoKiosk
+}

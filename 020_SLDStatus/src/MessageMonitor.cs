@@ -1,0 +1,103 @@
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Threading;
+
+namespace SLDStatus;
+
+public delegate void MessageAdded();
+
+/// <summary>
+/// Static log shared by every source; entries are grouped by their title string, so each
+/// MessageTitle maps to one group.
+/// </summary>
+public class MessageMonitor
+{
+    /// <summary>
+    /// Additions and trims go through MainDispatcher, so a collection bound to the UI only changes
+    /// on its thread.
+    /// </summary>
+    public static ObservableCollection<MessageDef> Messages { get; set; } = [];
+
+    public static Dispatcher MainDispatcher;
+    private const int MaxMessages = 200;
+
+    public static event MessageAdded? MessageAddedEvent;
+
+    public enum MessageTitle
+    {
+        Error,
+        Mivolix,
+        Server,
+        SqlServer,
+        Data
+    }
+
+    public static void AddMessage(MessageTitle title, string message)
+    {
+        string titleString = GetTitle(title);
+        // Trimming runs before the add, so the count can reach MaxMessages + 1 before it is cut
+        // back, e.g. 202 entries drop the oldest 2.
+        if (Messages.Count > MaxMessages)
+        {
+            MainDispatcher?.Invoke(() =>
+            {
+                var toRemove = Messages.Count - MaxMessages;
+                for (var i = 0; i < toRemove; i++)
+                {
+                    Messages.RemoveAt(0);
+                }
+            });
+        }
+
+        var msg = new MessageDef(titleString, message);
+
+        // The add is queued, so listeners may be told before the new entry appears.
+        Task.Run(() =>
+        {
+            MainDispatcher?.Invoke(() => { Messages.Add(msg); });
+        });
+        MessageAddedEvent?.Invoke();
+    }
+
+    public static void ClearMessage(MessageTitle title)
+    {
+        var titleString = GetTitle(title);
+        // Copied to a list first because removing while enumerating the collection would throw.
+        var toRemove = Messages.Where(p => p.Title == titleString).ToList();
+        foreach (var messageDef in toRemove)
+        {
+            Messages.Remove(messageDef);
+        }
+
+        MessageAddedEvent?.Invoke();
+    }
+
+    public static void ClearMessages()
+    {
+        Messages.Clear();
+        MessageAddedEvent?.Invoke();
+    }
+
+    public static void ShowMessage(string title, string message)
+    {
+        Task.Run(() =>
+        {
+            MessageBox.Show(message, title, MessageBoxButton.OK, MessageBoxImage.Warning);
+        });
+    }
+
+    private static string GetTitle(MessageTitle title)
+    {
+        // Unknown values and Error both fall back to the "Error" group.
+        return title switch
+        {
+            MessageTitle.Mivolix => "Mivolix interface",
+            MessageTitle.Server => "Imageflow server",
+            MessageTitle.SqlServer => "Imageflow SqlServer",
+            MessageTitle.Data => "Data",
+            _ => "Error",
+        };
+    }
+}
