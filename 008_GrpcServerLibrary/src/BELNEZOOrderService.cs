@@ -8,7 +8,8 @@ using Grpc.Core;
 
 using ProtoLibrary.ImageflowServices;
 
-using static BeltaLix.Enums;
+using BeltaLix.Enums;
+using SuccessStatus = BeltaLix.Enums.SuccessStatus;
 using GPcType = ProtoLibrary.ImageflowServices.GPcType;
 using GPrinterId = ProtoLibrary.ImageflowServices.GPrinterId;
 using GPrinterSetting = ProtoLibrary.ImageflowServices.GPrinterSetting;
@@ -17,7 +18,7 @@ using GResponse = ProtoLibrary.ImageflowServices.GResponse;
 
 namespace GrpcServerLibrary;
 
-public class BelnezoOrderService : ImageflowStatusService.ImageflowStatusServiceBase
+public class SldOrderService : ImageflowStatusService.ImageflowStatusServiceBase
 {
     /// <summary>
     /// These dictionaries are static, so every service instance and call shares them. Each is
@@ -30,11 +31,11 @@ public class BelnezoOrderService : ImageflowStatusService.ImageflowStatusService
     /// All events are static and raised with a null sender. Handlers run on the gRPC request thread
     /// before the reply is written.
     /// </summary>
-    public static event EventHandler<GPrintOrder>? belnezoPrintOrderRecieved;
-    public static event EventHandler<GPageOrder>? belnezoPageOrderReceived;
-    public static event EventHandler<string>? belnezoOrderCancelled;
-    public static event EventHandler<BelnezoResponse>? belnezoResponseUrl;
-    public static event EventHandler? belnezoRequestSettingsEvent;
+    public static event EventHandler<GPrintOrder>? sldPrintOrderRecieved;
+    public static event EventHandler<GPageOrder>? sldPageOrderReceived;
+    public static event EventHandler<string>? sldOrderCancelled;
+    public static event EventHandler<SldResponse>? sldResponseUrl;
+    public static event EventHandler? sldRequestSettingsEvent;
 
     public override Task<GPrinterList> GetPrinterChannelSpec(GCancel request, ServerCallContext context)
     {
@@ -141,8 +142,8 @@ public class BelnezoOrderService : ImageflowStatusService.ImageflowStatusService
         });
 
         // Polls the shared status once a second and streams every snapshot it finds, including
-        // unchanged ones. Only Completed, FinishedPartly or Error end the stream. Cancelled and
-        // Cancelling do not.
+        // unchanged ones. Only PrintFinish, Completed, FinishedPartly or Error end the stream.
+        // Cancelled and Cancelling do not.
         while (true)
         {
             // Client cancellation is passed on through the cancelled event. The loop keeps polling
@@ -261,13 +262,14 @@ public class BelnezoOrderService : ImageflowStatusService.ImageflowStatusService
     }
 
     /// <summary>
-    /// These are the end states that close an order's status stream. Any other status keeps the
-    /// stream polling.
+    /// These are the end states that close an order's status stream. PrintFinish is the finished
+    /// stage that OrderStatusManage gives a finished order. Any other status keeps the stream polling.
     /// </summary>
     private static bool IsEnded(GPrintingStatus gPrintingStatus)
     {
         var b = gPrintingStatus switch
         {
+            GPrintingStatus.PrintFinish => true,
             GPrintingStatus.Completed => true,
             GPrintingStatus.FinishedPartly => true,
             GPrintingStatus.Error => true,
@@ -291,9 +293,9 @@ public class BelnezoOrderService : ImageflowStatusService.ImageflowStatusService
 
                 var serverIps = ServerIps;
 
-                // When a current status exists, its fields are copied into the request object and
-                // IsUpdated is cleared to mark it as consumed. The call returns success after the
-                // first wait whether or not a status was found.
+                // When a current status exists, its fields are copied into the request object, which
+                // is returned in the response, and IsUpdated is cleared to mark it as consumed. The
+                // call returns success after the first wait whether or not a status was found.
                 var commonPrinterStatusCurrent = CommonPrinterStatus.GetPrinterStatusesCurrent();
                 if(commonPrinterStatusCurrent!=null)
                 {
@@ -311,7 +313,7 @@ public class BelnezoOrderService : ImageflowStatusService.ImageflowStatusService
                     commonPrinterStatusCurrent.IsUpdated = false;
                 }
 
-                return new GResponse { Success = true };
+                return new GResponse { Success = true, PrinterStatus = commonPrinterStatusCurrent != null ? request : null };
             }
         }
         catch (RpcException e) when (e.StatusCode == StatusCode.Cancelled)
@@ -335,9 +337,9 @@ public class BelnezoOrderService : ImageflowStatusService.ImageflowStatusService
 
         // This only marks the shared status as Cancelling. The order's stream keeps running until
         // handlers set an end state.
-        tuple.Value.order.GOrderStatus.PrintingStatus = GPrintingStatus.Cancelling;
-        tuple.Value.order.GOrderStatus.Isfinished = false;
-        tuple.Value.order.GOrderStatus.Progress = "Cancelling";
+        tuple.Value.Item2.GOrderStatus.PrintingStatus = GPrintingStatus.Cancelling;
+        tuple.Value.Item2.GOrderStatus.Isfinished = false;
+        tuple.Value.Item2.GOrderStatus.Progress = "Cancelling";
 
         OnBelnezoOrderCancelled(request.Id);
         return new GResponse
@@ -446,7 +448,7 @@ public class BelnezoOrderService : ImageflowStatusService.ImageflowStatusService
             PageNumber = pageNumber,
             HeightIn = pageHeightIn,
             WidthIn = pageWidthIn,
-            PaperSurfaceType = surfaceTypeEnum
+            PaperSurfaceType = (GPaperSurfaceType)surfaceTypeEnum
         };
         // Channels are keyed by Guid, so a repeat id replaces its spec and a new id adds a
         // channel.
@@ -458,7 +460,7 @@ public class BelnezoOrderService : ImageflowStatusService.ImageflowStatusService
     /// OutOfMedia becomes SelectPrinter, and OK becomes Idle. Any unlisted code is treated as
     /// Error.
     /// </summary>
-    private static GPrintingStatus GetGPrintingStatus(SuccessStatus finishCode)
+    internal static GPrintingStatus GetGPrintingStatus(SuccessStatus finishCode)
     {
         return finishCode switch
         {
@@ -573,23 +575,23 @@ public class BelnezoOrderService : ImageflowStatusService.ImageflowStatusService
 
     private static void OnBelnezoPrintOrderReceived(GPrintOrder e)
     {
-        belnezoPrintOrderRecieved?.Invoke(null, e);
+        sldPrintOrderRecieved?.Invoke(null, e);
     }
 
     private static void OnBelnezoPageOrderReceived(GPageOrder pageOrder)
     {
-        belnezoPageOrderReceived?.Invoke(null, pageOrder);
+        sldPageOrderReceived?.Invoke(null, pageOrder);
     }
 
     private static void OnBelnezoOrderCancelled(string orderid)
     {
-        belnezoOrderCancelled?.Invoke(null, orderid);
+        sldOrderCancelled?.Invoke(null, orderid);
     }
 
 
     private static void OnBelnezoResponseUrl(string url, int port, bool isActive)
     {
-        belnezoResponseUrl?.Invoke(null, new BelnezoResponse
+        sldResponseUrl?.Invoke(null, new SldResponse
         {
             isActive = isActive,
             port = port,
@@ -599,6 +601,6 @@ public class BelnezoOrderService : ImageflowStatusService.ImageflowStatusService
 
     private static void OnBelnezoRequestSettingsEvent()
     {
-        belnezoRequestSettingsEvent?.Invoke(null, EventArgs.Empty);
+        sldRequestSettingsEvent?.Invoke(null, EventArgs.Empty);
     }
 }

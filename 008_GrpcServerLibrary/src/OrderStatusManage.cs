@@ -13,12 +13,12 @@ namespace GrpcServerLibrary;
 /// </summary>
 public static class OrderStatusManage
 {
-    private static readonly ConcurrentDictionary<string, BelnezoOrderService.OrderStatus> OrderStatusDict =
-        new ConcurrentDictionary<string, BelnezoOrderService.OrderStatus>();
+    private static readonly ConcurrentDictionary<string, SldOrderService.OrderStatus> OrderStatusDict =
+        new ConcurrentDictionary<string, SldOrderService.OrderStatus>();
     /// <summary>
     /// An existing entry under the key is replaced outright, not merged.
     /// </summary>
-    internal static void AddOrderStatus(string key, BelnezoOrderService.OrderStatus status)
+    internal static void AddOrderStatus(string key, SldOrderService.OrderStatus status)
     {
         OrderStatusDict.AddOrUpdate(key, status, (k, v) => status);
     }
@@ -33,7 +33,7 @@ public static class OrderStatusManage
         {
             IsUpdated = false
         };
-        BelnezoOrderService.OrderStatus status = new BelnezoOrderService.OrderStatus(gOrderStatus)
+        SldOrderService.OrderStatus status = new SldOrderService.OrderStatus(gOrderStatus)
         {
             IsPrinted = false
         };
@@ -48,7 +48,7 @@ public static class OrderStatusManage
     /// <summary>
     /// Returns null when the id is absent; otherwise the entry whose key equals the id.
     /// </summary>
-    internal static KeyValuePair<string, BelnezoOrderService.OrderStatus>? GetOrder(string id)
+    internal static KeyValuePair<string, SldOrderService.OrderStatus>? GetOrder(string id)
     {
         if (!OrderStatusDict.ContainsKey(id))
         {
@@ -64,7 +64,7 @@ public static class OrderStatusManage
     /// <summary>
     /// Same lookup as GetOrder, returned as a tuple instead of a KeyValuePair.
     /// </summary>
-    internal static (string, BelnezoOrderService.OrderStatus)? GetOrder1(string id)
+    internal static (string, SldOrderService.OrderStatus)? GetOrder1(string id)
     {
         if (!OrderStatusDict.ContainsKey(id))
         {
@@ -143,7 +143,7 @@ public static class OrderStatusManage
 
     private static GPrintingStatus GetGPrintingStatus(SuccessStatus finishCode)
     {
-        // Codes not listed here map to Reprinting, the same as ReprintMaking.
+        // Codes not listed here take SldOrderService's mapping (Completed, FinishedPartly, Error...).
         return finishCode switch
         {
             SuccessStatus.None => GPrintingStatus.NotStart,
@@ -154,7 +154,7 @@ public static class OrderStatusManage
             SuccessStatus.ReprintMaking => GPrintingStatus.Reprinting,
             SuccessStatus.NodeEncoding => GPrintingStatus.Encoding,
             SuccessStatus.CameraReady => GPrintingStatus.Ready,
-            _ => GPrintingStatus.Reprinting
+            _ => SldOrderService.GetGPrintingStatus(finishCode)
         };
     }
 

@@ -15,7 +15,7 @@ public class Startup
     /// Assigned from outside; the scoped registration below hands out this single instance on every
     /// call.
     /// </summary>
-    public static BelnezoOrderService MyOrderService { get; set; }
+    public static SldOrderService MyOrderService { get; set; }
 
     public void ConfigureServices(IServiceCollection services)
     {
@@ -25,7 +25,7 @@ public class Startup
             // are not rejected first.
             Options.Limits.MaxRequestBodySize = int.MaxValue;
         });
-        services.AddGrpc().AddServiceOptions<BelnezoOrderService>(options =>
+        services.AddGrpc().AddServiceOptions<SldOrderService>(options =>
         { 
             // 1000 MiB inbound and 200 MiB outbound per message for this service only.
             options.MaxReceiveMessageSize = 1000*1024*1024;
@@ -48,7 +48,7 @@ public class Startup
 
         app.UseEndpoints(endpoints =>
         {
-            endpoints.MapGrpcService<BelnezoOrderService>().EnableGrpcWeb();
+            endpoints.MapGrpcService<SldOrderService>().EnableGrpcWeb();
             endpoints.MapGet("/", async context =>
             {
                 await context.Response.WriteAsync("Communication with gRPC endpoints must be made through a gRPC client. To learn how to create a client, visit: https://go.microsoft.com/fwlink/?linkid=2086909");

@@ -20,6 +20,12 @@ namespace ProtoLibrary.ImageflowServices {
     [pbr::OriginalName("Reserved")] Reserved = 4,
     [pbr::OriginalName("LightCyan")] LightCyan = 5,
     [pbr::OriginalName("LightMagenta")] LightMagenta = 6,
+    [pbr::OriginalName("IK_C", PreferredAlias = false)] IkC = 0,
+    [pbr::OriginalName("IK_M", PreferredAlias = false)] IkM = 1,
+    [pbr::OriginalName("IK_Y", PreferredAlias = false)] IkY = 2,
+    [pbr::OriginalName("IK_BK", PreferredAlias = false)] IkBk = 3,
+    [pbr::OriginalName("IK_L_C", PreferredAlias = false)] IkLC = 5,
+    [pbr::OriginalName("IK_L_M", PreferredAlias = false)] IkLM = 6,
   }
 
   /// <summary>
@@ -63,6 +69,18 @@ namespace ProtoLibrary.ImageflowServices {
     [pbr::OriginalName("Printed")] Printed = 6,
     [pbr::OriginalName("Error")] Error = 7,
     [pbr::OriginalName("Cancelled")] Cancelled = 8,
+    [pbr::OriginalName("PRINTING", PreferredAlias = false)] Printing = 2,
+    [pbr::OriginalName("NotStart")] NotStart = 9,
+    [pbr::OriginalName("Ready")] Ready = 10,
+    [pbr::OriginalName("IDLE")] Idle = 11,
+    [pbr::OriginalName("SelectPrinter")] SelectPrinter = 12,
+    [pbr::OriginalName("Encoding")] Encoding = 13,
+    [pbr::OriginalName("Cutting")] Cutting = 14,
+    [pbr::OriginalName("CameraBusy")] CameraBusy = 15,
+    [pbr::OriginalName("Reprinting")] Reprinting = 16,
+    [pbr::OriginalName("PrintFinish")] PrintFinish = 17,
+    [pbr::OriginalName("Completed")] Completed = 18,
+    [pbr::OriginalName("FinishedPartly")] FinishedPartly = 19,
   }
 
   /// <summary>
@@ -78,6 +96,10 @@ namespace ProtoLibrary.ImageflowServices {
   public enum GPcType {
     [pbr::OriginalName("OrderController")] OrderController = 0,
     [pbr::OriginalName("SldController")] SldController = 1,
+    [pbr::OriginalName("Cpu", PreferredAlias = false)] Cpu = 0,
+    [pbr::OriginalName("General")] General = 2,
+    [pbr::OriginalName("Pc")] Pc = 3,
+    [pbr::OriginalName("WindowsWorkstation")] WindowsWorkstation = 4,
   }
 
   #endregion

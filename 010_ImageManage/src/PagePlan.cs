@@ -1,5 +1,4 @@
 using BeltaLix;
-using BeltaLix.Attribute;
 using BeltaLix.Enums;
 using BeltaLix.Order;
 using System;

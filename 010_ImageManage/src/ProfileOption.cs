@@ -6,8 +6,13 @@ namespace ImageManage
     public enum ProfileOption
     {
         None = 0,
+        Nothing = None,
+        NoProfile = None,
+        NoColorManagement = None,
         sRgb,
         AdobeRgb,
-        File
+        File,
+        UseIccFile = File,
+        UseCustomIccProfile = File
     }
 }

@@ -5,6 +5,7 @@ namespace ImageManage
     /// </summary>
     public enum ProfileSource
     {
-        sRgb, AdobeRgb
+        sRgb, AdobeRgb,
+        sRGB = sRgb
     }
 }

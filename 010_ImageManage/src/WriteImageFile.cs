@@ -89,9 +89,7 @@ namespace ImageManage
         internal static void WriteJpgFile(BitmapFrame destinationFrame, string outputFile,
             int retry = 6)
         {
-            // OpenOrCreate does not truncate, so a longer existing file keeps its old trailing
-            // bytes after the new data.
-            using (Stream jpegStreamOut = File.Open(JpgFilename(outputFile), FileMode.OpenOrCreate, FileAccess.ReadWrite))
+            using (Stream jpegStreamOut = File.Open(JpgFilename(outputFile), FileMode.Create, FileAccess.ReadWrite))
             {
                 try
                 {
@@ -118,8 +116,8 @@ namespace ImageManage
                     if (retry > 0)
                     {
                         Thread.Sleep(500);
-                        // The retry reopens the file while this stream is still open, since the
-                        // using block has not ended yet.
+                        // The stream is closed first so the retry can reopen the file.
+                        jpegStreamOut.Close();
                         WriteJpgFile(destinationFrame, outputFile, retry = retry - 1);
                         return;
                     }
@@ -155,7 +153,7 @@ namespace ImageManage
         internal static void WriteBmpFile(BitmapFrame destinationFrame, string outputFile,
             int retry = 6)
         {
-            using (Stream jpegStreamOut = File.Open(BmpFilename(outputFile), FileMode.OpenOrCreate, FileAccess.ReadWrite))
+            using (Stream jpegStreamOut = File.Open(BmpFilename(outputFile), FileMode.Create, FileAccess.ReadWrite))
             {
                 try
                 {
@@ -182,6 +180,7 @@ namespace ImageManage
                     if (retry > 0)
                     {
                         Thread.Sleep(500);
+                        jpegStreamOut.Close();
                         WriteBmpFile(destinationFrame, outputFile, retry = retry - 1);
                         return;
                     }

@@ -1,9 +1,11 @@
 using D700D800Wrapper;
 using D700D800Wrapper.Common;
-using D700D800Wrapper.D600;
 using D700D800Wrapper.D700;
 using D700D800Wrapper.D800D1000D500;
 using D700D800Wrapper.Define;
+using D700 = D700D800Wrapper.D700;
+using D800D1000D500 = D700D800Wrapper.D800D1000D500;
+using D8001000 = D700D800Wrapper.Define.D8001000;
 using GarveVex;
 using BeltaLix.Data;
 using System.Runtime.InteropServices;
@@ -52,12 +54,11 @@ namespace PrinterController
         /// </summary>
         ~PrinterInstance()
         {
-            if (PSMSDKloaded_SLD1000) PSMSDKLib.PSM_ExitInstance();
-            if (PSMSDKloaded_SLD500) PSMSDKLib.PSM_ExitInstance();
+            // One PSM_InitInstanceEx serves D800, D1000 and D500, so it is exited once.
+            if (PSMSDKloaded_SLD1000 || PSMSDKloaded_SLD500 || PSMSDKloaded_SLD800) PSMSDKLib.PSM_ExitInstance();
             if (PSMSDKloaded_SLD700) D700.PSM_SDKD700.PSM_ExitInstance();
-            if (PSMSDKloaded_SLD800) PSMSDKLib.PSM_ExitInstance();
 
-            if (PSMSDKloaded_SLD700 || PSMSDKloaded_SLD800 || PSMSDKloaded_SLD1000)
+            if (PSMSDKloaded_SLD700 || PSMSDKloaded_SLD800 || PSMSDKloaded_SLD1000 || PSMSDKloaded_SLD500)
             {
                 FreeHandle();
             }
@@ -109,10 +110,13 @@ namespace PrinterController
 
             // All four folders are probed before any SDK call, so any dependent library shared
             // between folders is already reachable.
-            var inst700 = SetD700DLLPath(Is64Bit, sProgramFilesDirX86);
-            var inst800 = SetD800DLLPath(Is64Bit, sProgramFilesDirX86);
-            var inst1000 = SetD1000DLLPath(Is64Bit, sProgramFilesDirX86);
-            var inst500 = SetD500DLLPath(Is64Bit, sProgramFilesDirX86);
+            // Off Windows there are no SDK folders; the SDK libraries (<name>.so) sit beside the
+            // application, where the native loader finds them.
+            bool besideApp = !OperatingSystem.IsWindows();
+            var inst700 = SetD700DLLPath(Is64Bit, sProgramFilesDirX86) || besideApp;
+            var inst800 = SetD800DLLPath(Is64Bit, sProgramFilesDirX86) || besideApp;
+            var inst1000 = SetD1000DLLPath(Is64Bit, sProgramFilesDirX86) || besideApp;
+            var inst500 = SetD500DLLPath(Is64Bit, sProgramFilesDirX86) || besideApp;
 
             // D700 Initialize SDK (PRE-Initialization)
             if (inst700)
@@ -512,24 +516,24 @@ namespace PrinterController
         public static (IntPtr printerHandle, string errorMessage) OpenPrinter(string printerName, PrinterModelEnum modelEnum)
         {
             IntPtr hPrinter = IntPtr.Zero;
-            if (modelEnum == PrinterModelEnum.SLD700)
+            if (modelEnum == PrinterModelEnum.D700)
             {
-                var rc = D700.PSM_SDKD700.PSM_OpenPrinter(printerName, out hPrinter, NotifyEventD700, NotifyPrintCompleteD700, NotifyMaintenanceCompleteD700, NotifyInitializeCompleteD700);
+                var rc = D700.PSM_SDKD700.PSM_OpenPrinter(printerName, ref hPrinter, NotifyEventD700, NotifyPrintCompleteD700, NotifyMaintenanceCompleteD700, NotifyInitializeCompleteD700);
                 return (hPrinter, StatusHelper.GetError(rc));
             }
-            else if (modelEnum == PrinterModelEnum.SLD800)
+            else if (modelEnum == PrinterModelEnum.D800)
             {
-                var rc = PSMSDKLib.PSM_OpenPrinter(printerName, out hPrinter, NotifyEventD800, NotifyPrintCompleteD800, NotifyMaintenanceCompleteD800, NotifyInitializeCompleteD800);
+                var rc = PSMSDKLib.PSM_OpenPrinter(printerName, ref hPrinter, NotifyEventD800, NotifyPrintCompleteD800, NotifyMaintenanceCompleteD800, NotifyInitializeCompleteD800);
                 return (hPrinter, StatusHelper.GetError(rc));
             }
-            else if (modelEnum == PrinterModelEnum.SLD500)
+            else if (modelEnum == PrinterModelEnum.D500)
             {
-                var rc = PSMSDKLib.PSM_OpenPrinter(printerName, out hPrinter, NotifyEventD500, NotifyPrintCompleteD500, NotifyMaintenanceCompleteD500, NotifyInitializeCompleteD500);
+                var rc = PSMSDKLib.PSM_OpenPrinter(printerName, ref hPrinter, NotifyEventD500, NotifyPrintCompleteD500, NotifyMaintenanceCompleteD500, NotifyInitializeCompleteD500);
                 return (hPrinter, StatusHelper.GetError(rc));
             }
             else
             {
-                var rc = PSMSDKLib.PSM_OpenPrinter(printerName, out hPrinter, NotifyEventD1000, NotifyPrintCompleteD1000, NotifyMaintenanceCompleteD1000, NotifyInitializeCompleteD1000);
+                var rc = PSMSDKLib.PSM_OpenPrinter(printerName, ref hPrinter, NotifyEventD1000, NotifyPrintCompleteD1000, NotifyMaintenanceCompleteD1000, NotifyInitializeCompleteD1000);
                 return (hPrinter, StatusHelper.GetError(rc));
             }
         }
@@ -540,12 +544,12 @@ namespace PrinterController
         /// </summary>
         public static string ClosePrinter(IntPtr printerHandle, PrinterModelEnum modelEnum)
         {
-            if (modelEnum == PrinterModelEnum.SLD700)
+            if (modelEnum == PrinterModelEnum.D700)
             {
                 var rc = D700.PSM_SDKD700.PSM_ClosePrinter(printerHandle);
                 return StatusHelper.GetError(rc);
             }
-            else if (modelEnum == PrinterModelEnum.SLD800)
+            else if (modelEnum == PrinterModelEnum.D800)
             {
                 var rc = PSMSDKLib.PSM_ClosePrinter(printerHandle);
                 return StatusHelper.GetError(rc);
@@ -595,7 +599,7 @@ namespace PrinterController
             if (PSMSDKloaded_SLD700)
             {
                 // Get the size of the printer list
-                if (D700.PSM_SDKD700.PSM_EnumRegisteredPrinters(null, cbSize, out cbLocalBuffer) ==
+                if (D700.PSM_SDKD700.PSM_EnumRegisteredPrinters(null, cbSize, ref cbLocalBuffer) ==
                     PSMSDKCommonDefines.PSMERROR.PSMERROR_NONE)
                 {
                     // After the sizing call, the out value carries a byte count, not a pointer.
@@ -610,7 +614,7 @@ namespace PrinterController
                     D700D800Wrapper.Common.PSMSDKCommonDefines.PSM_REGISTEREDPRINTER[] registeredPrinters =
                         new D700D800Wrapper.Common.PSMSDKCommonDefines.PSM_REGISTEREDPRINTER[count];
 
-                    if (D700.PSM_SDKD700.PSM_EnumRegisteredPrinters(registeredPrinters, cbSize, out cbLocalBuffer) ==
+                    if (D700.PSM_SDKD700.PSM_EnumRegisteredPrinters(registeredPrinters, cbSize, ref cbLocalBuffer) ==
                         D700D800Wrapper.Common.PSMSDKCommonDefines.PSMERROR.PSMERROR_NONE)
                     {
                         foreach (var registeredprinter in registeredPrinters)
@@ -634,7 +638,7 @@ namespace PrinterController
                 cbSize = 0;
                 // If this family fails at either step, whatever was already gathered from the D700
                 // SDK is still returned.
-                if (D800D1000D500.PSMSDKLib.PSM_EnumRegisteredPrinters(null, cbSize, out cbLocalBuffer) !=
+                if (D800D1000D500.PSMSDKLib.PSM_EnumRegisteredPrinters(null, cbSize, ref cbLocalBuffer) !=
                     D700D800Wrapper.Common.PSMSDKCommonDefines.PSMERROR.PSMERROR_NONE)
                 {
                     return printerList;
@@ -649,7 +653,7 @@ namespace PrinterController
                     new D700D800Wrapper.Common.PSMSDKCommonDefines.PSM_REGISTEREDPRINTER[count];
 
                 // Get the printer list
-                if (D800D1000D500.PSMSDKLib.PSM_EnumRegisteredPrinters(registeredPrinters, cbSize, out cbLocalBuffer) !=
+                if (D800D1000D500.PSMSDKLib.PSM_EnumRegisteredPrinters(registeredPrinters, cbSize, ref cbLocalBuffer) !=
                     D700D800Wrapper.Common.PSMSDKCommonDefines.PSMERROR.PSMERROR_NONE)
                 {
                     return printerList;

@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using BeltaLix.Enums;
+using SldData2;
 
 namespace ObveDex;
 

@@ -82,7 +82,8 @@ public static class ManageBusyOrders
     private static bool RemoveOrderItem(string key)
     {
         var keyValuePair = BusyOrders.FirstOrDefault(p => p.Key == key);
-        if (keyValuePair.Value.Any())
+        // An unknown key gives a default pair with no list: there is nothing to remove.
+        if (keyValuePair.Value is null || keyValuePair.Value.Any())
         {
             return false;
         }

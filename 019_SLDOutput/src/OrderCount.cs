@@ -23,6 +23,7 @@ public static class OrderCount
 
     public static void DecrementCount(string name)
     {
-        PrinterOrderCount.AddOrUpdate(name, 1, (k, v) => v - 1);
+        // A name that was never counted stays at 0.
+        PrinterOrderCount.AddOrUpdate(name, 0, (k, v) => v - 1);
     }
 }

@@ -165,7 +165,7 @@ public class PrepareForPrint
 
     /// <summary>
     /// The status is polled while it stays null. A definite false ends the polling at once. Each
-    /// pass sleeps 2 s but counts 1000 ms, so 30 s allows up to 30 checks, about 60 s in real time.
+    /// pass sleeps and counts 2 s, so 30 s allows up to 15 checks.
     /// </summary>
     private static (bool status, string message) RetryUntilPrinterStatusOrTimeout(Func<CancellationToken, (bool? status, string message)> task,
         TimeSpan timeSpan, CancellationToken token)
@@ -183,7 +183,7 @@ public class PrepareForPrint
             }
 
             Thread.Sleep(2000);
-            t += 1000;
+            t += 2000;
         } while (status == null && t < timeSpan.TotalMilliseconds);
 
         return (false, message);
@@ -198,7 +198,7 @@ public class PrepareForPrint
         PSM_STATUS psmStatus = default;
         token.ThrowIfCancellationRequested();
         
-        switch (SldPrintController.GetPrinterStatus(_printerDetail.Handle, _printerDetail.PrinterModelEnum, ref psmStatus))
+        switch (SldPrintController.GetPrinterStatus(_printerDetail.Handle, _printerDetail.PrinterModelEnum, out psmStatus))
         {
             case PSMERROR.PSM_OPT_ILLEGAL_HANDLE:
                 return (default, "cannot get status");
@@ -242,7 +242,7 @@ public class PrepareForPrint
     {
         PSM_STATUS psmStatus = default;
         token.ThrowIfCancellationRequested();
-        switch (SldPrintController.GetPrinterStatus(_printerDetail.Handle, _printerDetail.PrinterModelEnum, ref psmStatus))
+        switch (SldPrintController.GetPrinterStatus(_printerDetail.Handle, _printerDetail.PrinterModelEnum, out psmStatus))
         {
             case PSMERROR.PSM_OPT_ILLEGAL_HANDLE:
                 return (default, "cannot get status");

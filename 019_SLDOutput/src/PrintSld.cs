@@ -16,7 +16,7 @@ using BeltaLix.Enums;
 using BeltaLix.Order;
 using BeltaLix.Status;
 using SLDOutput.DevMode;
-using static BeltaLix.OrderStatus;
+using BeltaLix.OrderStatus;
 using static ImageManage.Extensions;
 using PSM_PRINTCOMPLETIONINFO_EX = D700D800Wrapper.Common.PSMSDKEvents.PSM_PRINTCOMPLETIONINFO_EX;
 using PSM_PRINT_COMPLETE_RESULT = D700D800Wrapper.Common.PSMSDKEvents.PSM_PRINT_COMPLETE_RESULT;
@@ -151,12 +151,24 @@ public sealed partial class PrintSld : IPrintSld, IDisposable
         ProcessPrint(printProgress);
     }
 
+    /// <summary>
+    /// The basic completion notice names only the printer and the document. Job and page progress
+    /// come through the EX events, so this notice changes nothing here.
+    /// </summary>
+    private void SldInteropPrintProgressNotifyEvent(PSMSDKEvents.PSM_PRINTCOMPLETIONINFO printNotifyEventArgs)
+    {
+    }
+
+    private void SldInteropPrintProgressNotifyEventD700(PSMSDKEvents.PSM_PRINTCOMPLETIONINFO printNotifyEventArgs)
+    {
+    }
+
     private static PrintProgress GetPrintProgress(PSM_PRINTCOMPLETIONINFO_EX printNotifyEventArgs)
     {
         return new PrintProgress
         {
-            CompleteObject = printNotifyEventArgs.eCompleteObject,
-            CompleteResult = printNotifyEventArgs.eCompleteResult,
+            CompleteObject = (PrintType)printNotifyEventArgs.eCompleteObject,
+            CompleteResult = (PrintResult)printNotifyEventArgs.eCompleteResult,
             JobID = printNotifyEventArgs.nJobID,
             PageID = printNotifyEventArgs.nPageID
         };
@@ -187,7 +199,7 @@ public sealed partial class PrintSld : IPrintSld, IDisposable
     /// </summary>
     private void ProcessPrint(PrintProgress printProgress)
     {
-        if (printProgress.CompleteObject == CompleteObject.Job)
+        if (printProgress.CompleteObject == PrintType.Job)
         {
             switch (printProgress.CompleteResult)
             {
@@ -579,6 +591,8 @@ public sealed partial class PrintSld : IPrintSld, IDisposable
         //Send prints
         foreach (SldPrint sldPrint in printOrder.SldPrints)
         {
+            // Prints already fully done are skipped, as their images were not prepared again above.
+            if (sldPrint.Quantity == sldPrint.IsPrinted) continue;
             // The first send error stops the loop. Prints already requested stay in the open job,
             // and EndJob still closes it.
             errorMessages = Send(sldPrint,_printParameters.PageWidthMmx10, printOrder.DevModeSetting?.DevMode);
@@ -625,7 +639,7 @@ public sealed partial class PrintSld : IPrintSld, IDisposable
             byte[] devMode = sldDevMode;
             nint printId = 0;
             PSMERROR err = _printParameters.SldPrintController.PrintRequest(sldPrint.PrintImageFilename, ref devMode, 0, 0,
-                (int)copies, jobId, ref printId);
+                (int)copies, jobId, out printId);
             if (err != PSMERROR.PSMERROR_NO_ERROR)
                 return "Error on one or more images;";
             // The returned id links later page events to this print through PrintId.
@@ -666,7 +680,7 @@ public sealed partial class PrintSld : IPrintSld, IDisposable
         do
         {
             var devMode = _printParameters.DevMode;
-            PSMERROR err = _printParameters.SldPrintController.BeginJob(ref devMode, ref jobId);
+            PSMERROR err = _printParameters.SldPrintController.BeginJob(ref devMode, out jobId);
             
             switch (err)
             {
@@ -717,7 +731,7 @@ public sealed partial class PrintSld : IPrintSld, IDisposable
             if (success == SuccessStatus.NotSet)
             {
                 PSM_STATUS status = default;
-                PSMERROR error = _printParameters.SldPrintController.GetPrinterStatus(ref status);
+                PSMERROR error = _printParameters.SldPrintController.GetPrinterStatus(out status);
                 if (error != PSMERROR.PSMERROR_NO_ERROR)
                     return (SuccessStatus.Failed, "Invalid response");
                 // A printer that reports printing or warming up, but has sent no page event yet,
@@ -764,6 +778,8 @@ public sealed partial class PrintSld : IPrintSld, IDisposable
                 return SuccessStatus.Printed;
             case SuccessStatus.Cancelled:
                 return SuccessStatus.Cancelled;
+            case SuccessStatus.Failed:
+                return SuccessStatus.Failed;
         }
         // Pending printer events are forwarded on every poll while the job is waiting.
         CheckEvent();
@@ -830,9 +846,8 @@ public sealed partial class PrintSld : IPrintSld, IDisposable
     private bool RetryUntilTrueOrTimeout(Func<bool> task, TimeSpan timeSpan)
     {
         bool exitIf = task();
-        // The counter steps by 1000 ms while each step sleeps 2000 ms. A 240-second limit
-        // therefore takes up to about 480 seconds in real time.
-        for (int counter = 0; !exitIf && counter < timeSpan.TotalMilliseconds; counter += 1000, exitIf = task())
+        // The counter steps by the 2000 ms that each step sleeps.
+        for (int counter = 0; !exitIf && counter < timeSpan.TotalMilliseconds; counter += 2000, exitIf = task())
         {
             Thread.Sleep(2000);
         }
@@ -938,4 +953,56 @@ public sealed partial class PrintSld : IPrintSld, IDisposable
     private static string PrintMessage(string printStatus, SldPrint sldPrint) =>
         $"{printStatus} '{sldPrint.DisplayImageName}' {sldPrint.WidthMm:F0}x{sldPrint.LengthMm:F0} mm ({sldPrint.WidthIn:F1}x{sldPrint.LengthIn:F1} inch)";
 
+}
+
+/// <summary>
+/// Outcome of a print run.
+/// </summary>
+public enum PrintResult
+{
+    Success,
+    Cancelled,
+    Failed
+}
+
+public enum PrintType
+{
+    Job,
+    Print
+}
+
+/// <summary>
+/// Also declares Dispose with new, so calls made through this interface bind to its own member
+/// rather than IDisposable's.
+/// </summary>
+public interface IPrintSld : IDisposable
+{
+    #region Events
+
+    event Progress? MivolixProgress;
+
+    #endregion
+
+    #region Public Methods
+
+    SuccessStatus CancelJob();
+
+    (bool success, string response) PrepareJob(SldOrder printOrder, int pageWidthMm, string printerName);
+
+    PrintingResult WritePrintOrder(SldOrder sldOrder, string tempFolder);
+
+    new void Dispose();
+
+    #endregion
+
+    #region Properties
+
+    /// <summary>
+    /// Set by the caller to make a running print stop.
+    /// </summary>
+    CancellationToken Token { get; set; }
+
+    bool IsCancelling { get; set; }
+
+    #endregion
 }

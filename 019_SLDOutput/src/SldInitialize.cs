@@ -145,9 +145,8 @@ namespace SLDOutput
     private bool RetryUntilTrueOrTimeout(Func<CancellationToken, bool> task, TimeSpan timeSpan, CancellationToken token)
     {
       var result = task(token);
-      // Each pass advances the counter by 1000 but sleeps 2000 ms, so a 180 second span actually
-      // waits about 360 seconds.
-      for (var i = 0; !result && i < timeSpan.TotalMilliseconds; i += 1000, result = task(token))
+      // Each pass advances the counter by the 2000 ms it sleeps.
+      for (var i = 0; !result && i < timeSpan.TotalMilliseconds; i += 2000, result = task(token))
       {
         Thread.Sleep(2000);
       }
@@ -176,12 +175,12 @@ namespace SLDOutput
       PSMSDKCommonDefines.PSM_STATUS status = default;
       token.ThrowIfCancellationRequested();
       // A printer with jobs still in its spooler is not initialized.
-      if (!(D700Info.GetSpoolerCount(_sldPrintController.PrinterDetail.Handle,
+      if (!(SLDStatus.Info.D700Info.GetSpoolerCount(_sldPrintController.PrinterDetail.Handle,
         _sldPrintController.PrinterDetail.PrinterModelEnum) <= 0))
       {
         return false;
       }
-      var result = _sldPrintController.GetPrinterStatus(ref status);
+      var result = _sldPrintController.GetPrinterStatus(out status);
       switch (result)
       {
         case PSMSDKCommonDefines.PSMERROR.PSM_ERROR_COMMUNICATION_INITIALIZATION:
@@ -255,6 +254,28 @@ namespace SLDOutput
     }
     
     /// <summary>
+    /// The printer's init-complete callback: Initialized is set from its result, which ends
+    /// WaitForInitialize, and the result is reported as this printer's status.
+    /// </summary>
+    private void SldInteropInitNotifyEvent(PSMSDKEvents.PSM_INITIALIZECOMPLETEINFO initEventArgs)
+    {
+      if (initEventArgs.PrinterHandle != _printerHandle)
+      {
+        return;
+      }
+      _sldPrintController.InitNotifyEvent -= SldInteropInitNotifyEvent;
+      _sldPrintController.InitNotifyEventD700 -= SldInteropInitNotifyEventD700;
+      bool initialized = initEventArgs.Result == PSMSDKEvents.PSM_COMPLETION.PSM_COMPLETION_OK;
+      _sldPrintController.Initialized = initialized;
+      InitEventMessage = initialized ? "Initialized" : "Init failure";
+    }
+
+    private void SldInteropInitNotifyEventD700(PSMSDKEvents.PSM_INITIALIZECOMPLETEINFO initEventArgs)
+    {
+      SldInteropInitNotifyEvent(initEventArgs);
+    }
+
+    /// <summary>
     /// Set the status to show in the popup window
     /// </summary>
     private string InitEventMessage
@@ -314,7 +335,7 @@ namespace SLDOutput
     private bool CanMaintenance()
     {
       PSMSDKCommonDefines.PSM_STATUS status = default;
-      var result = _sldPrintController.GetPrinterStatus(ref status);
+      var result = _sldPrintController.GetPrinterStatus(out status);
       if (result != PSMSDKCommonDefines.PSMERROR.PSM_ERROR_SUCCESS)
       {
         return false;

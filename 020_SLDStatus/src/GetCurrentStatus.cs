@@ -12,6 +12,7 @@ using SLDStatus.BarChart;
 using SLDStatus.Info;
 using SureLabInterfaces;
 using static D700D800Wrapper.Common.PSMSDKCommonDefines;
+using D800Info = GarveVex.D800Info;
 using Timer = System.Timers.Timer;
 
 namespace SLDStatus;
@@ -376,9 +377,9 @@ public class GetCurrentStatus
         try
         {
             var recentUpdateTime = await ServiceManager.ServiceManagerInstance.ManageData(barViewData);
-            if (!recentUpdateTime.isSuccess)
+            if (!recentUpdateTime.isActive)
             {
-                MessageMonitor.AddMessage(MessageMonitor.MessageTitle.Data, $"Failed to store data {recentUpdateTime.recentUpdateTime}");
+                MessageMonitor.AddMessage(MessageMonitor.MessageTitle.Data, $"Failed to store data {recentUpdateTime.dateTime}");
             }
         }
         catch (Exception e)
@@ -664,7 +665,8 @@ public class GetCurrentStatus
         }
         else
         {
-            status = D800Info.GetPrinterInformation_Pack1(printerModel, handle, out psmPack);
+            status = D800Info.GetPrinterInformation_Pack1(printerModel, handle, out var pack1);
+            psmPack = InfoPack1.FromD800(pack1);
             // Models other than D700 and D800 overwrite the Pack1 status with the paper-source
             // status. For those models the check below only reflects the paper-source call.
             if (printerModel != PrinterModelEnum.D800)

@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
@@ -20,7 +21,17 @@ public class MessageMonitor
     /// </summary>
     public static ObservableCollection<MessageDef> Messages { get; set; } = [];
 
-    public static Dispatcher MainDispatcher;
+    /// <summary>
+    /// Set by the program at start. Kept as object so that the log also works, without loading
+    /// WPF, when no dispatcher is set.
+    /// </summary>
+    private static object? _mainDispatcher;
+
+    public static Dispatcher? MainDispatcher
+    {
+        get => (Dispatcher?)_mainDispatcher;
+        set => _mainDispatcher = value;
+    }
     private const int MaxMessages = 200;
 
     public static event MessageAdded? MessageAddedEvent;
@@ -37,28 +48,56 @@ public class MessageMonitor
     public static void AddMessage(MessageTitle title, string message)
     {
         string titleString = GetTitle(title);
-        // Trimming runs before the add, so the count can reach MaxMessages + 1 before it is cut
-        // back, e.g. 202 entries drop the oldest 2.
-        if (Messages.Count > MaxMessages)
+        var msg = new MessageDef(titleString, message);
+        if (_mainDispatcher == null)
         {
-            MainDispatcher?.Invoke(() =>
+            // Without a dispatcher (no UI) the entry is added at once.
+            lock (Messages)
             {
-                var toRemove = Messages.Count - MaxMessages;
-                for (var i = 0; i < toRemove; i++)
-                {
-                    Messages.RemoveAt(0);
-                }
-            });
+                TrimMessages();
+                Messages.Add(msg);
+            }
+        }
+        else
+        {
+            AddThroughDispatcher(msg);
         }
 
-        var msg = new MessageDef(titleString, message);
+        MessageAddedEvent?.Invoke();
+    }
+
+    /// <summary>
+    /// Trimming runs before the add, so the count can reach MaxMessages + 1 before it is cut
+    /// back, e.g. 202 entries drop the oldest 2.
+    /// </summary>
+    private static void TrimMessages()
+    {
+        if (Messages.Count > MaxMessages)
+        {
+            var toRemove = Messages.Count - MaxMessages;
+            for (var i = 0; i < toRemove; i++)
+            {
+                Messages.RemoveAt(0);
+            }
+        }
+    }
+
+    /// <summary>
+    /// A separate method, so that WPF is loaded only when a dispatcher is set.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static void AddThroughDispatcher(MessageDef msg)
+    {
+        if (Messages.Count > MaxMessages)
+        {
+            MainDispatcher?.Invoke(TrimMessages);
+        }
 
         // The add is queued, so listeners may be told before the new entry appears.
         Task.Run(() =>
         {
             MainDispatcher?.Invoke(() => { Messages.Add(msg); });
         });
-        MessageAddedEvent?.Invoke();
     }
 
     public static void ClearMessage(MessageTitle title)

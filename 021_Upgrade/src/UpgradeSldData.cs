@@ -13,8 +13,8 @@ namespace Upgrade
     {
         public async Task<Dictionary<string,bool>> CheckData(string dataFolder)
         {
-            // The current database counts as in use only when it holds at least one printer model.
-            // A file with no printer models is upgraded again.
+            // The current database counts as in use when it holds a printer model, a hot-folder
+            // rule or a setting. An empty file is upgraded again.
             var  sldData3 = Path.Combine(dataFolder, "SldControllerData3.db");
             if (!File.Exists(sldData3))
             {
@@ -24,7 +24,7 @@ namespace Upgrade
             {
                 return await Upgrade(dataFolder, sldData3);
             }
-            // This result is returned when the current database already holds printer models.
+            // This result is returned when the current database already holds data.
             // Callers can tell it apart from an upgrade by its single "OK" entry.
             return new Dictionary<string, bool>() { {"OK",true} };
         }
@@ -50,7 +50,7 @@ namespace Upgrade
         private async Task<bool> IsInUse(string data2)
         {
             await using var context = new SldData2.SldDataEntities(data2);
-            return await context.PrinterModels.AnyAsync();
+            return await context.PrinterModels.AnyAsync() || await context.HotfolderSettings.AnyAsync() || await context.Settings.AnyAsync();
         }
 
     /// <summary>

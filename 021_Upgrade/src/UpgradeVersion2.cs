@@ -93,14 +93,14 @@ namespace Upgrade
         {
             
             // This reads printers, media and sources from the target, so the printer, media and
-            // source steps must already have been saved. Every target printer receives every old
-            // media/source pairing for each media number.
+            // source steps must already have been saved. Every target printer receives the old
+            // media/source pairings of its own model's media, each with its own source.
             foreach (var printer in _sldDataEntities.Printers)
             {
-                foreach (var media in _sldDataEntities.Medias)
+                foreach (var media in _sldDataEntities.Medias.Where(p => p.PrinterModelId == printer.PrinterModelId))
                 {
                     // Old lookups are matched to target media by media number, not by Id.
-                    var myLookupOld = _sldDataEntitiesV2.MediaSourceLookups.Where(p => p.Media.MediaNumber == media.MediaNumber);
+                    var myLookupOld = _sldDataEntitiesV2.MediaSourceLookups.Where(p => p.Media.MediaNumber == media.MediaNumber && p.Media.PrinterModelId == printer.PrinterModelId);
                     foreach (var source in myLookupOld)
                     {
                         var myLookupNew = _sldDataEntities.PrinterSourceMediaLookups.Where(p =>
@@ -109,7 +109,7 @@ namespace Upgrade
                         // name and media number. This keeps reruns from creating duplicates.
                         if (!await myLookupNew.AnyAsync())
                         {
-                            var sldSource = await _sldDataEntities.Sources.FirstOrDefaultAsync(p => p.SourceName == source.Source.SourceName);
+                            var sldSource = await _sldDataEntities.Sources.FirstOrDefaultAsync(p => p.PrinterId == printer.Id && p.SourceName == source.Source.SourceName);
                             // sldSource is assumed to be found because sources were upgraded
                             // earlier by name.
                             var newLookup = new PrinterSourceMediaLookup() { Id = Guid.NewGuid(), PrinterId = printer.Id,SourceId = sldSource!.Id, MediaId = media.Id };

@@ -21,7 +21,8 @@ namespace XmlLibrary;
      Undefined,
      Notice,
      Warning,
-     Error
+     Error,
+     success
  }
 
  /// <summary>
@@ -41,7 +42,10 @@ namespace XmlLibrary;
  {
      NeedsReset,
      NoReset,
-     HasReset
+     HasReset,
+     DeviceSync,
+     // Other names for the same states: True/Waiting = reset required, False = none, Reset = done.
+     True = NeedsReset, Waiting = NeedsReset, False = NoReset, Reset = HasReset
  }
 
  /// <summary>

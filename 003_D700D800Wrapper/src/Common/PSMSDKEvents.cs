@@ -190,6 +190,7 @@ namespace D700D800Wrapper.Common
             PSM_PRINT_COMPLETE_RESULT_SUCCESS = 0,
             PSM_PRINT_COMPLETE_RESULT_CANCEL = 1,
             PSM_PRINT_COMPLETE_RESULT_FAILED = 2,
+            CANCELLED = PSM_PRINT_COMPLETE_RESULT_CANCEL,
         }
     }
 }

@@ -1,8 +1,8 @@
 using System;
 using System.Runtime.InteropServices;
-using static D700D800Wrapper.Common.PSMSDKCommonDefines;
-using static D700D800Wrapper.Common.PSMSDKEvents;
-using static D700D800Wrapper.Define.D8001000;
+using D700D800Wrapper.Define.D8001000;
+using PSM_SDKVERSIONINFO = D700D800Wrapper.Common.PSMSDKCommonDefines.PSM_SDKVERSIONINFO;
+using PSM_SYSINFO_LOG = D700D800Wrapper.Define.D700.PSM_SYSINFO_LOG;
 
 namespace D700D800Wrapper.D1000
 {

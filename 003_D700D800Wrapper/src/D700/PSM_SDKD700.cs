@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using D700D800Wrapper.Common;
-using D700D800Wrapper.Define.D8001000;
 using static D700D800Wrapper.Common.PSMSDKEvents;
 
 namespace D700D800Wrapper.D700;
@@ -253,7 +252,7 @@ public static class PSM_SDKD700
 
     [DllImport( sPsmSdkLibDLLName, EntryPoint = "PSM_PerformMaintenance", CallingConvention = CallingConvention.Cdecl )]
     public static extern Common.PSMSDKCommonDefines.PSMERROR PSM_PerformCleaning( IntPtr in_pPrinterHandle, Define.D700.PSM_MAINTENANCEID in_nMaintenanceID,
-        ref PSM_MAINTENANCE_CLEANING in_pParameter, ref IntPtr out_pReturn );
+        ref Define.D8001000.PSM_MAINTENANCE_CLEANING in_pParameter, ref IntPtr out_pReturn );
 
     /// <summary>
     /// Routed to "PSM_PerformMaintenance" with no input parameter and a typed return struct.
@@ -262,7 +261,7 @@ public static class PSM_SDKD700
     /// </summary>
     [DllImport( sPsmSdkLibDLLName, EntryPoint = "PSM_PerformMaintenance", CallingConvention = CallingConvention.Cdecl )]
     public static extern Common.PSMSDKCommonDefines.PSMERROR PSM_PerformAutoCleaning( IntPtr in_pPrinterHandle, Define.D700.PSM_MAINTENANCEID in_nMaintenanceID, IntPtr in_pParameter,
-        ref PSM_MAINTENANCE_RETURN_AUTONOZZLECHECK out_pReturn );
+        ref Define.D8001000.PSM_MAINTENANCE_RETURN_AUTONOZZLECHECK out_pReturn );
 
     /// <summary>
     /// Untyped form of the maintenance call. in_pParameter and out_pReturn are raw pointers whose

@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Security;
 using D700D800Wrapper.Common;
 using D700D800Wrapper.Define.D8001000;
+using PSM_SYSINFO_LOG = D700D800Wrapper.Define.D700.PSM_SYSINFO_LOG;
 
 namespace D700D800Wrapper.D800D1000D500
 {

@@ -4,9 +4,8 @@ using BeltaLix.Data;
 using D700D800Wrapper;
 using D700D800Wrapper.Define;
 using D700D800Wrapper.Common;
-using D700D800Wrapper.External;
-using D700D800Wrapper.Ralreno;
 using D700D800Wrapper.D800D1000D500;
+using D8001000 = D700D800Wrapper.Define.D8001000;
 using System.Runtime.InteropServices;
 
 namespace GarveVex
@@ -80,6 +79,55 @@ namespace GarveVex
             printSdk = printingInfo.nSDKTotal;
             printSpooler = printingInfo.nInSpooler;
             return StatusHelper.GetError(psmError);
+        }
+
+        /// <summary>
+        /// model and serial are copied even when the SDK call fails; check the returned error first.
+        /// </summary>
+        public static PSMSDKCommonDefines.PSMERROR GetPrinterInformation_Printer_D800(PrinterModelEnum modelEnum, nint printerHandle, out string modelName, out string serialNumber)
+        {
+            PSMSDKCommonDefines.PSM_INFO_PRINTER psmInfoPrinter = new();
+            var psmError = PSMSDKLib.PSM_GetPrinterInformation(printerHandle, PSMSDKCommonDefines.PSM_INFO_ID.PSM_INFO_ID_PRINTER, ref psmInfoPrinter);
+            modelName = psmInfoPrinter.ModelName;
+            serialNumber = psmInfoPrinter.SerialNumber;
+            return psmError;
+        }
+
+        /// <summary>
+        /// Returns the raw SDK error alongside the status, leaving its mapping to the caller.
+        /// </summary>
+        public static (PSMSDKCommonDefines.PSM_PRINTERSTATUS, PSMSDKCommonDefines.PSMERROR) GetPrinterStatus_D800(PrinterModelEnum modelEnum, nint printerHandle)
+        {
+            PSMSDKCommonDefines.PSM_PRINTERSTATUS psmPrinterStatus = new();
+            var psmError = PSMSDKLib.PSM_GetPrinterStatus(printerHandle, ref psmPrinterStatus);
+            return (psmPrinterStatus, psmError);
+        }
+
+        /// <summary>
+        /// The out value is filled from the struct even when the SDK call failed; check the
+        /// returned error text first.
+        /// </summary>
+        public static string GetPrinterInformation_Pack1(PrinterModelEnum modelEnum, nint printerHandle, out InfoPack1 infoPack1)
+        {
+            D8001000.PSM_INFO_PACK1 psmPack1 = new();
+            var psmError = PSMSDKLib.PSM_GetPack1Information(printerHandle, PSMSDKCommonDefines.PSM_INFO_ID.PSM_INFO_ID_PACK1, ref psmPack1);
+            infoPack1 = GetInfoPaper(psmPack1);
+            return StatusHelper.GetError(psmError);
+        }
+
+        public static string GetPrinterInformation_PrintCount_D800(PrinterModelEnum modelEnum, nint printerHandle, out uint printCount)
+        {
+            PSMSDKCommonDefines.PSM_INFO_TOTALNUMBERPRINT psmInfoTotalnumberprint = new();
+            var psmError = PSMSDKLib.PSM_GetTotalNumberPrintInformation(printerHandle, PSMSDKCommonDefines.PSM_INFO_ID.PSM_INFO_ID_TOTALNUMBERPRINT, ref psmInfoTotalnumberprint);
+            // The count is read whatever the outcome; check the returned error text before using it.
+            printCount = psmInfoTotalnumberprint.TotalNumberPrint;
+            return StatusHelper.GetError(psmError);
+        }
+
+        public static string GetPrinterInformation_Firmware(PrinterModelEnum modelEnum, nint printerHandle, out PSMSDKCommonDefines.PSM_INFO_FIRMWAREVERSION firmware)
+        {
+            firmware = new();
+            return StatusHelper.GetError(PSMSDKLib.PSM_GetFirmwareVesion(printerHandle, PSMSDKCommonDefines.PSM_INFO_ID.PSM_INFO_ID_FIRMWAREVERSION, ref firmware));
         }
 
         private static InfoPack1 GetInfoPaper(D8001000.PSM_INFO_PACK1 psmInfoPack1)

@@ -1,5 +1,5 @@
 using D700D800Wrapper.Common;
-using D700D800Wrapper.Common.PSMSDKEvents;
+using static D700D800Wrapper.Common.PSMSDKEvents;
 using System;
 
 namespace GarveVex
@@ -39,7 +39,7 @@ namespace GarveVex
     /// </summary>
     public interface ISldPrintController
     {
-        bool Initialized { get; set; }
+        bool? Initialized { get; set; }
 
         bool NozzleCheck { get; set; }
 
@@ -72,18 +72,18 @@ namespace GarveVex
         /// </summary>
         PSMSDKCommonDefines.PSMERROR InitializePrinter(bool? nozzleCheck);
 
-        PSMSDKCommonDefines.PSMERROR GetPrinterStatus(out PSMSDKCommonDefines.PSM_STATUS message);
+        PSMSDKCommonDefines.PSMERROR GetPrinterStatus(ref PSMSDKCommonDefines.PSM_STATUS message);
 
         /// <summary>
         /// A job is opened with BeginJob, filled with PrintRequest calls that use the jobId it
         /// returns, and then closed with EndJob or CancelJob.
         /// </summary>
-        PSMSDKCommonDefines.PSMERROR BeginJob(ref byte[] devMode, out uint jobId);
+        PSMSDKCommonDefines.PSMERROR BeginJob(ref byte[] devMode, ref uint jobId);
 
         /// <summary>
         /// devMode is passed by ref, so the implementation may swap in a new array.
         /// </summary>
-        PSMSDKCommonDefines.PSMERROR PrintRequest(string fileName, ref byte[] devMode, int xOffset, int yOffset, int copies, uint jobId, out nint printId);
+        PSMSDKCommonDefines.PSMERROR PrintRequest(string fileName, ref byte[] devMode, int xOffset, int yOffset, int copies, uint jobId, ref nint printId);
 
         void FreePointers();
 

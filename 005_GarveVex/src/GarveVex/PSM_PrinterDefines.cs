@@ -12,7 +12,17 @@ namespace GarveVex
 		PSM_STATUS_SLEEP,
 		PSM_STATUS_OFFLINE,
 		PSM_STATUS_BUSY,
-		PSM_STATUS_FIRMUPDATE = 100
+		PSM_STATUS_FIRMUPDATE = 100,
+		// Names the print engine (019) uses for these states, matched as in PSM_STATUS.
+		Psm_Sts_Idle = PSM_STATUS_STANDBY,
+		Psm_Sts_Printing = PSM_STATUS_PRINTING,
+		Psm_Sts_Error = PSM_STATUS_ERROR,
+		Psm_Sts_Restructure = PSM_STATUS_OPERATING,
+		Psm_Sts_Sleep_Mode = PSM_STATUS_SLEEP,
+		Psm_Sts_OffLine = PSM_STATUS_OFFLINE,
+		Psm_Sts_Busy = PSM_STATUS_BUSY,
+		// Paper type mismatch: no SDK state reports it.
+		Psm_Prt_NonMatch_PaperType = -1
 	}
 
 	/// <summary>

@@ -1,14 +1,12 @@
 using D700D800Wrapper;
-using D700D800Wrapper.Common.PickWrapperDefines;
-using D700D800Wrapper.Common.PSMSDKCommonDefines;
-using D700D800Wrapper.Common.PSMSDKEvents;
+using static D700D800Wrapper.Common.PSMSDKCommonDefines;
+using static D700D800Wrapper.Common.PSMSDKEvents;
 using D700D800Wrapper.D700;
 using D700D800Wrapper.D800D1000D500;
 using D700D800Wrapper.Define.D700;
 using PicWrapper64;
 using BeltaLix;
 using BeltaLix.Data;
-using BeltaLix.Helpers;
 using BeltaLix.PrinterMedia;
 using System;
 using System.Collections.Concurrent;
@@ -70,7 +68,11 @@ public sealed class SldPrintController : ISldPrintController
     /// </summary>
     private static readonly object OpenLock = new();
 
-    public bool Initialized { get; set; }
+    /// <summary>
+    /// false until initialised; null while an accepted InitializePrinter request waits for its
+    /// completion callback, which sets true (completed OK) or false.
+    /// </summary>
+    public bool? Initialized { get; set; } = false;
     public bool NozzleCheck { get; set; }
 
 
@@ -151,6 +153,8 @@ public sealed class SldPrintController : ISldPrintController
             eError = PSMSDKLib.PSM_InitializePrinter(PrinterDetail.Handle, iFlag);
         }
 
+        if (eError == PSMERROR.PSMERROR_NO_ERROR)
+            Initialized = null;
         return eError;
     }
 
@@ -163,7 +167,7 @@ public sealed class SldPrintController : ISldPrintController
     ///     <see cref="PSMERROR" /> depending on the value of the error number received from
     ///     the printer such as PSM_ERR_SUCCESS ,PSM_ERR_ERROR ,INVALID_HANDLE
     /// </returns>
-    public PSMERROR GetPrinterStatus(out PSM_STATUS message)
+    public PSMERROR GetPrinterStatus(ref PSM_STATUS message)
     {
         var psmPrinterStatus = new PSM_PRINTERSTATUS();
         PSMERROR eError;
@@ -196,7 +200,7 @@ public sealed class SldPrintController : ISldPrintController
     ///     <see cref="PSMERROR" /> depending on the value of the error number received from
     ///     the printer such as PSM_ERR_SUCCESS ,PSM_ERR_ERROR ,INVALID_HANDLE
     /// </returns>
-    public static PSMERROR GetPrinterStatus(IntPtr printerHandle, PrinterModelEnum printerModelEnum, out PSM_STATUS message)
+    public static PSMERROR GetPrinterStatus(IntPtr printerHandle, PrinterModelEnum printerModelEnum, ref PSM_STATUS message)
     {
         lock (OpenLock)
         {
@@ -245,7 +249,7 @@ public sealed class SldPrintController : ISldPrintController
     /// <summary>
     ///     Printing begins here and we retrieve the Job ID.
     /// </summary>
-    public PSMERROR BeginJob(ref byte[] devMode, out uint jobId)
+    public PSMERROR BeginJob(ref byte[] devMode, ref uint jobId)
     {
         IntPtr portMe;
         // A null devMode reaches the SDK as IntPtr.Zero.
@@ -315,6 +319,46 @@ public sealed class SldPrintController : ISldPrintController
         var psmRectPtr = Marshal.AllocHGlobal(Marshal.SizeOf(psmRect));
         Marshal.StructureToPtr(psmRect, psmRectPtr, false);
         return psmRectPtr;
+    }
+
+    /// <summary>
+    ///     Sends one rendered image file of the job to the printer with its DEVMODE, copies and draw
+    ///     rectangle. The file name, rectangle and DEVMODE blocks stay allocated until FreePointers,
+    ///     because the SDK may read them while the job prints.
+    /// </summary>
+    public PSMERROR PrintRequest(string fileName, ref byte[] devMode, int xOffset, int yOffset, int copies, uint jobId, ref nint printId)
+    {
+        IntPtr pImage = Marshal.StringToHGlobalUni(fileName);
+        IntPtr pDrawRect = GetPtrForPsmRect(xOffset, yOffset);
+        IntPtr pDevMode = Marshal.AllocHGlobal(devMode.Length);
+        Marshal.Copy(devMode, 0, pDevMode, devMode.Length);
+        _imagePointers.AddRange([pImage, pDrawRect, pDevMode]);
+
+        PSMERROR eError;
+        if (PrinterDetail.PrinterModelEnum == PrinterModelEnum.D700)
+        {
+            eError = PSM_PrintRequest(PrinterDetail.Handle, jobId, PSM_PRINT_IMAGE_SOURCE.PSM_PRINT_IMAGE_SOURCE_FILE, pImage,
+                pDrawRect, copies, ref printId, pDevMode, fnCallbackPrintdraw == null, fnCallbackPrintdraw, IntPtr.Zero);
+        }
+        else
+        {
+            eError = PSMSDKLib.PSM_PrintRequest(PrinterDetail.Handle, jobId, PSM_PRINT_IMAGE_SOURCE.PSM_PRINT_IMAGE_SOURCE_FILE, pImage,
+                pDrawRect, copies, ref printId, pDevMode, fnCallbackPrintdraw == null, fnCallbackPrintdraw, IntPtr.Zero);
+        }
+
+        return eError;
+    }
+
+    /// <summary>
+    ///     Frees the blocks PrintRequest kept for the job.
+    /// </summary>
+    public void FreePointers()
+    {
+        foreach (var pointer in _imagePointers)
+        {
+            Marshal.FreeHGlobal(pointer);
+        }
+        _imagePointers.Clear();
     }
 
     /// <summary>
@@ -435,8 +479,9 @@ public sealed class SldPrintController : ISldPrintController
     {
         // With no match, FirstOrDefault returns a default pair whose Value is null. That ends the
         // call here without raising anything.
+        var handle = eventInfo.PrinterHandle;
         var (key, printController) = PrintControllerList.FirstOrDefault(p =>
-            p.Value.PrinterDetail.Handle == eventInfo.PrinterHandle &&
+            p.Value.PrinterDetail.Handle == handle &&
             p.Value.PrinterDetail.PrinterModelEnum == PrinterModelEnum.D700);
         if (printController == null)
         {
@@ -455,23 +500,26 @@ public sealed class SldPrintController : ISldPrintController
     /// </summary>
     public static void OnPSM_NOTIFYEVENTD800(ref PSM_EVENTINFO eventInfo)
     {
+        var handle = eventInfo.PrinterHandle;
         var (key, printController) = PrintControllerList.FirstOrDefault(p =>
-            p.Value.PrinterDetail.Handle == eventInfo.PrinterHandle &&
+            p.Value.PrinterDetail.Handle == handle &&
             p.Value.PrinterDetail.PrinterModelEnum == PrinterModelEnum.D800);
         printController?.NotifyEvent?.Invoke(eventInfo, PrinterModelEnum.D800);
 
     }
     public static void OnPSM_NOTIFYEVENTD1000(ref PSM_EVENTINFO eventInfo)
     {
+        var handle = eventInfo.PrinterHandle;
         var (key, printController) = PrintControllerList.FirstOrDefault(p =>
-            p.Value.PrinterDetail.Handle == eventInfo.PrinterHandle &&
+            p.Value.PrinterDetail.Handle == handle &&
             p.Value.PrinterDetail.PrinterModelEnum == PrinterModelEnum.D1000);
         printController?.NotifyEvent?.Invoke(eventInfo, PrinterModelEnum.D1000);
     }
     public static void OnPSM_NOTIFYEVENTD500(ref PSM_EVENTINFO eventInfo)
     {
+        var handle = eventInfo.PrinterHandle;
         var (key, printController) = PrintControllerList.FirstOrDefault(p =>
-            p.Value.PrinterDetail.Handle == eventInfo.PrinterHandle &&
+            p.Value.PrinterDetail.Handle == handle &&
             p.Value.PrinterDetail.PrinterModelEnum == PrinterModelEnum.D500);
         printController?.NotifyEvent?.Invoke(eventInfo, PrinterModelEnum.D500);
     }
@@ -484,32 +532,36 @@ public sealed class SldPrintController : ISldPrintController
     /// </summary>
     public static void OnPSM_NOTIFYPRINTCOMPLETIOND700(ref PSM_PRINTCOMPLETIONINFO eventInfo)
     {
+        var handle = eventInfo.PrinterHandle;
         var (key, printController) = PrintControllerList.FirstOrDefault(p =>
-            p.Value.PrinterDetail.Handle == eventInfo.PrinterHandle &&
+            p.Value.PrinterDetail.Handle == handle &&
             p.Value.PrinterDetail.PrinterModelEnum == PrinterModelEnum.D700);
 
         printController?.PrintProgressNotifyEventD700?.Invoke(eventInfo);
     }
     public static void OnPSM_NOTIFYPRINTCOMPLETIOND800(ref PSM_PRINTCOMPLETIONINFO eventInfo)
     {
+        var handle = eventInfo.PrinterHandle;
         var (key, printController) = PrintControllerList.FirstOrDefault(p =>
-            p.Value.PrinterDetail.Handle == eventInfo.PrinterHandle &&
+            p.Value.PrinterDetail.Handle == handle &&
             p.Value.PrinterDetail.PrinterModelEnum == PrinterModelEnum.D800);
 
         printController?.PrintProgressNotifyEvent?.Invoke(eventInfo);
     }
     public static void OnPSM_NOTIFYPRINTCOMPLETIOND1000(ref PSM_PRINTCOMPLETIONINFO eventInfo)
     {
+        var handle = eventInfo.PrinterHandle;
         var (key, printController) = PrintControllerList.FirstOrDefault(p =>
-            p.Value.PrinterDetail.Handle == eventInfo.PrinterHandle &&
+            p.Value.PrinterDetail.Handle == handle &&
             p.Value.PrinterDetail.PrinterModelEnum == PrinterModelEnum.D1000);
 
         printController?.PrintProgressNotifyEvent?.Invoke(eventInfo);
     }
     public static void OnPSM_NOTIFYPRINTCOMPLETIOND500(ref PSM_PRINTCOMPLETIONINFO eventInfo)
     {
+        var handle = eventInfo.PrinterHandle;
         var (key, printController) = PrintControllerList.FirstOrDefault(p =>
-            p.Value.PrinterDetail.Handle == eventInfo.PrinterHandle &&
+            p.Value.PrinterDetail.Handle == handle &&
             p.Value.PrinterDetail.PrinterModelEnum == PrinterModelEnum.D500);
 
         printController?.PrintProgressNotifyEvent?.Invoke(eventInfo);
@@ -521,32 +573,36 @@ public sealed class SldPrintController : ISldPrintController
     /// </summary>
     public static void OnPSM_NOTIFYPRINTCOMPLETIONEXD700(ref PSM_PRINTCOMPLETIONINFO_EX eventInfo)
     {
+        var handle = eventInfo.pPrinterHandle;
         var (key, printController) = PrintControllerList.FirstOrDefault(p =>
-            p.Value.PrinterDetail.Handle == eventInfo.pPrinterHandle &&
+            p.Value.PrinterDetail.Handle == handle &&
             p.Value.PrinterDetail.PrinterModelEnum == PrinterModelEnum.D700);
 
         printController?.PrintExNotifyEventD700?.Invoke(eventInfo);
     }
     public static void OnPSM_NOTIFYPRINTCOMPLETIONEXD800(ref PSM_PRINTCOMPLETIONINFO_EX eventInfo)
     {
+        var handle = eventInfo.pPrinterHandle;
         var (key, printController) = PrintControllerList.FirstOrDefault(p =>
-            p.Value.PrinterDetail.Handle == eventInfo.pPrinterHandle &&
+            p.Value.PrinterDetail.Handle == handle &&
             p.Value.PrinterDetail.PrinterModelEnum == PrinterModelEnum.D800);
 
         printController?.PrintExNotifyEvent?.Invoke(eventInfo);
     }
     public static void OnPSM_NOTIFYPRINTCOMPLETIONEXD1000(ref PSM_PRINTCOMPLETIONINFO_EX eventInfo)
     {
+        var handle = eventInfo.pPrinterHandle;
         var (key, printController) = PrintControllerList.FirstOrDefault(p =>
-            p.Value.PrinterDetail.Handle == eventInfo.pPrinterHandle &&
+            p.Value.PrinterDetail.Handle == handle &&
             p.Value.PrinterDetail.PrinterModelEnum == PrinterModelEnum.D1000);
 
         printController?.PrintExNotifyEvent?.Invoke(eventInfo);
     }
     public static void OnPSM_NOTIFYPRINTCOMPLETIONEXD500(ref PSM_PRINTCOMPLETIONINFO_EX eventInfo)
     {
+        var handle = eventInfo.pPrinterHandle;
         var (key, printController) = PrintControllerList.FirstOrDefault(p =>
-            p.Value.PrinterDetail.Handle == eventInfo.pPrinterHandle &&
+            p.Value.PrinterDetail.Handle == handle &&
             p.Value.PrinterDetail.PrinterModelEnum == PrinterModelEnum.D500);
 
         printController?.PrintExNotifyEvent?.Invoke(eventInfo);
@@ -566,34 +622,42 @@ public sealed class SldPrintController : ISldPrintController
     /// </summary>
     public static void OnPSM_NOTIFYINITIALIZECOMPLETIOND700(ref PSM_INITIALIZECOMPLETEINFO eventInfo)
     {
+        var handle = eventInfo.PrinterHandle;
         var (key, printController) = PrintControllerList.FirstOrDefault(p =>
-            p.Value.PrinterDetail.Handle == eventInfo.PrinterHandle &&
+            p.Value.PrinterDetail.Handle == handle &&
             p.Value.PrinterDetail.PrinterModelEnum == PrinterModelEnum.D700);
 
+        if (printController != null) printController.Initialized = eventInfo.Result == D700D800Wrapper.Common.PSMSDKEvents.PSM_COMPLETION.PSM_COMPLETION_OK;
         printController?.InitNotifyEventD700?.Invoke(eventInfo);
     }
     public static void OnPSM_NOTIFYINITIALIZECOMPLETIOND800(ref PSM_INITIALIZECOMPLETEINFO eventInfo)
     {
+        var handle = eventInfo.PrinterHandle;
         var (key, printController) = PrintControllerList.FirstOrDefault(p =>
-            p.Value.PrinterDetail.Handle == eventInfo.PrinterHandle &&
+            p.Value.PrinterDetail.Handle == handle &&
             p.Value.PrinterDetail.PrinterModelEnum == PrinterModelEnum.D800);
 
+        if (printController != null) printController.Initialized = eventInfo.Result == D700D800Wrapper.Common.PSMSDKEvents.PSM_COMPLETION.PSM_COMPLETION_OK;
         printController?.InitNotifyEvent?.Invoke(eventInfo);
     }
     public static void OnPSM_NOTIFYINITIALIZECOMPLETIOND1000(ref PSM_INITIALIZECOMPLETEINFO eventInfo)
     {
+        var handle = eventInfo.PrinterHandle;
         var (key, printController) = PrintControllerList.FirstOrDefault(p =>
-            p.Value.PrinterDetail.Handle == eventInfo.PrinterHandle &&
+            p.Value.PrinterDetail.Handle == handle &&
             p.Value.PrinterDetail.PrinterModelEnum == PrinterModelEnum.D1000);
 
+        if (printController != null) printController.Initialized = eventInfo.Result == D700D800Wrapper.Common.PSMSDKEvents.PSM_COMPLETION.PSM_COMPLETION_OK;
         printController?.InitNotifyEvent?.Invoke(eventInfo);
     }
     public static void OnPSM_NOTIFYINITIALIZECOMPLETIOND500(ref PSM_INITIALIZECOMPLETEINFO eventInfo)
     {
+        var handle = eventInfo.PrinterHandle;
         var (key, printController) = PrintControllerList.FirstOrDefault(p =>
-            p.Value.PrinterDetail.Handle == eventInfo.PrinterHandle &&
+            p.Value.PrinterDetail.Handle == handle &&
             p.Value.PrinterDetail.PrinterModelEnum == PrinterModelEnum.D500);
 
+        if (printController != null) printController.Initialized = eventInfo.Result == D700D800Wrapper.Common.PSMSDKEvents.PSM_COMPLETION.PSM_COMPLETION_OK;
         printController?.InitNotifyEvent?.Invoke(eventInfo);
     }
 
@@ -615,7 +679,16 @@ public sealed class SldPrintController : ISldPrintController
         Maint,
 
         //Other errors.
-        Error
+        Error,
+
+        //Job is paused and cannot be cancelled (not reported by CancelJob).
+        NoCancelPaused,
+
+        // Names the print engine (019) uses for these results.
+        CancelSuccess = Ok,
+        NoCancelPrinting = Parameter,
+        Aborting = LockReject,
+        Pausing = Maint
     }
 
     /// <summary>
@@ -648,7 +721,13 @@ public sealed class SldPrintController : ISldPrintController
         Firmupdate = 100,
 
         //Invalid operation.
-        Invalid = 999
+        Invalid = 999,
+
+        // Names the print engine (019) uses for these states.
+        Wakeup = Sleep,
+        Maintenance = Operating,
+        Firmware = Firmupdate,
+        Unknown = Invalid
     }
 
     /// <summary>

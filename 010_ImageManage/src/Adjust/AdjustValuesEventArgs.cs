@@ -72,6 +72,7 @@ namespace ImageManage.Adjust
       newClass.Red = Red;
       newClass.Contrast = Contrast;
       newClass.Reset = Reset;
+      newClass.Rotation = Rotation;
       return newClass;
     }
   }

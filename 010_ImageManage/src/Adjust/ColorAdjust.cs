@@ -173,7 +173,7 @@ namespace ImageManage.Adjust
         public static void Adjust(ref WriteableBitmap bitmapImage, BitmapSource bitmapImageOriginal, sbyte denAdjust, sbyte redAdjust, sbyte greenAdjust, sbyte blueAdjust, sbyte contrast, bool reset)
         {
             // Pixel format support only 24bppBGR, 32bppBGR, 32bppBGRA
-            if (bitmapImageOriginal.Format != PixelFormats.Bgr24 && bitmapImage.Format != PixelFormats.Bgr32 && bitmapImage.Format != PixelFormats.Bgra32)
+            if (bitmapImageOriginal.Format != PixelFormats.Bgr24 && bitmapImageOriginal.Format != PixelFormats.Bgr32 && bitmapImageOriginal.Format != PixelFormats.Bgra32)
             {
                 // Grey images take a separate single-channel path and skip the colour code.
                 if (bitmapImageOriginal.Format == PixelFormats.Gray8)

@@ -5,9 +5,9 @@ namespace ImageManage.Index {
 
     public interface IIndexPrint {
         /// <summary>
-        /// Writes the order's index print and returns the lab names with their totals.
+        /// Writes the order's index print and returns each page's file name with its height in mm.
         /// </summary>
-        public List<(string labName, double totalXl)> SaveIndexPrint(
+        public List<(string fileName, double heightMm)> SaveIndexPrint(
             string labName, string customerName, string orderNumber,
             string date, int printQuantity,
             int imageQuantity, string folder,

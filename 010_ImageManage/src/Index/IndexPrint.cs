@@ -1,4 +1,3 @@
-using ImageManage.Utils;
 using BeltaLix.Data;
 using System;
 using System.Collections.Generic;
@@ -76,19 +75,19 @@ namespace ImageManage.Index
         }
 
         /// <summary>
-        /// Returns null when encoding or writing the file throws. Otherwise returns the path of a
+        /// Returns null when encoding or writing the file fails. Otherwise returns the path of a
         /// new JPEG with a GUID name.
         /// </summary>
         private string? SaveIdPrint(Size printSize, string orderNumber,
           string media, string size, string lengths, int quantity,
           int imageQuantity, string folder, string imageFile1, string? imageFile2)
         {
-            RotateSize(printSize);
+            RotateSize(ref printSize);
             var dv = GetDvOrderPrint(printSize, orderNumber, media, size, lengths, quantity, imageQuantity, imageFile1, imageFile2);
             var fileName = Path.Combine(folder, $"{Guid.NewGuid()}.jpg");
             try
             {
-                SaveImage(dv, printSize, Dpi, fileName);
+                if (!SaveImage(dv, printSize, Dpi, fileName)) return null;
             } catch (Exception exc)
             {
                 return null;
@@ -152,7 +151,7 @@ namespace ImageManage.Index
         /// <summary>
         /// Only swaps when the height is at least the width, so the long side ends up as the width.
         /// </summary>
-        private static void RotateSize(Size size)
+        private static void RotateSize(ref Size size)
         {
             if (size.Width > size.Height) return;
 
@@ -563,9 +562,9 @@ namespace ImageManage.Index
             {
                 var nFolder = folder;
                 var fileName = Path.Combine(nFolder, $"{Guid.NewGuid()}.jpg");
-                SaveIndexPrint(indexpage.ImageRects, indexpage.PageHeightIn, labName, orderNumber ?? "", printCount,
+                var heightIn = SaveIndexPrint(indexpage.ImageRects, indexpage.PageHeightIn, labName, orderNumber ?? "", printCount,
                     $"{++page}/{pageCount}", fileName, _logoFileName);
-                list.Add((fileName, indexpage.PageHeightIn * 25.4));
+                if (heightIn != null) list.Add((fileName, heightIn.Value * 25.4));
             }
             return list;
         }
@@ -591,7 +590,7 @@ namespace ImageManage.Index
             }
         }
 
-        private void SaveIndexPrint(IList<ImageRect> imageRects, double pageHeightIn,
+        private double? SaveIndexPrint(IList<ImageRect> imageRects, double pageHeightIn,
             string labName, string headerText, string printCount, string indexCount, string fileName, string logoFileName)
         {
             // This minimum height stops short index pages from falling below the printer's
@@ -651,7 +650,7 @@ namespace ImageManage.Index
                 DrawThumbnail(dc, rect, 5, imageRect.FileName, Path.GetFileName(imageRect.FileName), imageRect.PrintSize, imageRect.Qty, true);
             }
             dc.Close();
-            SaveImage(dv, pageSize, Dpi, fileName);
+            return SaveImage(dv, pageSize, Dpi, fileName) ? pageHeightIn : null;
         }
 
         private FormattedText GetFormattedText(string text, double headerEmSize, Brush brush)

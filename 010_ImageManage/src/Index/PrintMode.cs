@@ -8,6 +8,8 @@ namespace ImageManage.Index
     public enum PrintMode
     {
         Fixed,
-        Variable
+        Variable,
+        FixedSize = Fixed,
+        Growhorizontal = Variable
     }
 }

@@ -1,8 +1,8 @@
 using System.ComponentModel;
 
-namespace BeltaLix.Data;
+namespace BeltaLix.Enums;
 
-public static class EnumDescription
+public static class Enumerations
 {
     /// <summary>
     /// Returns the first Description attribute's text, or the enum's own name when there is none,

@@ -52,5 +52,19 @@ public enum PrinterModelEnum
     [Description("SL-D800")] D800,
     [Description("SL-D1000")] D1000,
     [Description("MIVOLIX SL-D500 Series")] D500,
-    [Description("KODAK 305 Photo Printer")] Kodak305
+    [Description("KODAK 305 Photo Printer")] Kodak305,
+    // Other printer families named by shared code; no printer of this product reports them.
+    Ultra3_5, Ultra3_5_Gloss, Cp1500_3_5, SureLab770, Dnp, DnpLib,
+    // Other names for the models above (each with its model's description): printer choice groups
+    // roll models, the roll+cassette model and the cassette-only model.
+    [Description("SL-D700")] SLD700 = D700,
+    [Description("SL-D700")] D70 = D700,
+    [Description("SL-D700")] Roll64IJ = D700,
+    [Description("SL-D800")] SLD800 = D800,
+    [Description("SL-D800")] Roll44IJ = D800,
+    [Description("SL-D1000")] Combined = D1000,
+    [Description("MIVOLIX SL-D500 Series")] SLD500 = D500,
+    [Description("MIVOLIX SL-D500 Series")] Roll64IJ4Cass = D500,
+    [Description("MIVOLIX SL-D500 Series")] D820 = D500,
+    Mc400 = Unknown
 }

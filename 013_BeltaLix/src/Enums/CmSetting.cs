@@ -18,14 +18,20 @@ public enum Duplexing
     Unknown = 0,
     OneSided = 1,
     TwoSidedShortEdge = 2,
-    TwoSidedLongEdge = 3
+    TwoSidedLongEdge = 3,
+    // Names used by the duplex converter (002): one-sided, long-edge, short-edge and booklet.
+    Single = OneSided,
+    Normal = TwoSidedLongEdge,
+    TumbleBooklet = TwoSidedShortEdge,
+    SpecialBooklet = 4
 }
 
 public enum FitSetting
 {
     FillBoth,
     FillWidth,
-    FillHeight
+    FillHeight,
+    Fit = FillBoth
 }
 
 /// <summary>
@@ -38,6 +44,17 @@ public enum IndexIdPrint
     [Description("ID print at end of order")] LastId,
     [Description("Index print at start of order")] FirstIndex,
     [Description("Index print at end of order")] LastIndex,
+    // Other names callers use for the same choices; each carries its member's description.
+    [Description("None")] NoIndexPrinting = None,
+    [Description("None")] LeaveNoteDirectl = None,
+    [Description("ID print at start of order")] Start = FirstId,
+    [Description("ID print at start of order")] IdAtStart = FirstId,
+    [Description("ID print at end of order")] End = LastId,
+    [Description("ID print at end of order")] IdAtEnd = LastId,
+    [Description("Index print at start of order")] IndexStart = FirstIndex,
+    [Description("Index print at start of order")] IndexAtStart = FirstIndex,
+    [Description("Index print at end of order")] IndexEnd = LastIndex,
+    [Description("Index print at end of order")] IndexAtEnd = LastIndex,
 }
 
 /// <summary>
@@ -96,7 +113,17 @@ public enum MediaSource
     /// <summary>
     /// Paper in a core providing various sheet sizes
     /// </summary>
-    Cassette = 2
+    Cassette = 2,
+    /// <summary>
+    /// Trays of sheet printers (T1 front, T2 back).
+    /// </summary>
+    Front = 4,
+    Back = 8,
+    // Other names for the same sources: automatic selection and the first/upper roll read as
+    // Roll; the spool, second roll and lower source read as Cassette.
+    AutoSelect = Roll, Auto = Roll, SelectAutomatically = Roll, B = Roll, Roll1 = Roll, Upper = Roll,
+    Spool = Cassette, Roll2 = Cassette, Lower = Cassette,
+    T1 = Front, T2 = Back
 }
 
 /// <summary>
@@ -104,7 +131,8 @@ public enum MediaSource
 /// </summary>
 public enum PageBorderless
 {
-    Unknown = 0, Borderless = 1, None = 2
+    Unknown = 0, Borderless = 1, None = 2,
+    Single = None
 }
 
 /// <summary>
@@ -112,9 +140,15 @@ public enum PageBorderless
 /// </summary>
 public enum SLDPrintQuality
 {
-    Speed = 1, Standard = 2, Quality = 3
+    Speed = 1, Standard = 2, Quality = 3,
+    Low = Speed, Medium = Standard, High = Quality,
+    Normal2 = Standard, PhotoEconomy = Speed
 }
 
+/// <summary>
+/// Callers compare by order: the print engine needs NotSet &lt; Printing &lt; Cancelled &lt; Printed
+/// (a cancelled job can still end Printed), and everything from Printed on counts as finished.
+/// </summary>
 public enum SuccessStatus
 {
     NotPrinted,
@@ -123,12 +157,39 @@ public enum SuccessStatus
     Event,
     Warning,
     Cancelling,
+    Cancelled,
     Printed,
     Error,
-    Cancelled
+    // Other names callers use for the same states.
+    NotSet = NotPrinted, Undefined = NotPrinted, None = NotPrinted, OK = NotPrinted,
+    Process = Preparing,
+    Printing = IsPrinting, NodePrinting = IsPrinting,
+    Cancel = Cancelling, UserCancelled = Cancelling,
+    Success = Printed, Successful = Printed, Finished = Printed, OrderCompleted = Printed,
+    OrderFinish = Printed, Completed = Printed,
+    Failed = Error,
+    // States with no equivalent above; nothing in the print engine sets them.
+    Succeeded,
+    FinishedPartly,
+    OutOfMedia,
+    NodeCutting,
+    CameraBusy,
+    ReprintMaking,
+    NodeEncoding,
+    CameraReady,
+    Uploaded,
+    Downloaded,
+    Exported,
+    Transformed,
+    Modified,
+    Ptrans
 }
 
 public enum SurfaceTypeEnum
 {
-    Any, Glossy, Luster, Matte
+    Any, Glossy, Luster, Matte,
+    MetallicLeft, MetallicRight, MetallicNone,
+    // Other names for the same surfaces; "no particular surface" reads as Any.
+    Generic = Any, Empty = Any, Undefined = Any, Default = Any, Paper = Any,
+    Gloss = Glossy, Lustre = Luster, LustrousMetallic = Luster, LustrousPlatinumMatte = Matte
 }

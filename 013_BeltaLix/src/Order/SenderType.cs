@@ -5,5 +5,7 @@ namespace BeltaLix.Order;
 /// </summary>
 public enum SenderType
 {
-    Hotfolder, Remote, RalrenoKiosk
+    Hotfolder, Remote, RalrenoKiosk,
+    // Kiosk (XML) orders go by these names too; they must stay the one value.
+    Kiosk = RalrenoKiosk, Sld = RalrenoKiosk
 }

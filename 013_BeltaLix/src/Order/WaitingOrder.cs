@@ -19,7 +19,7 @@ public record WaitingOrder
         string Sender,
         Guid WaitingOrderId,
         string OrderNumber,
-        List<BelnezoPrint> Prints,
+        List<SldPrint> Prints,
         bool Border,
         bool? Flexible,
         SurfaceTypeEnum Surface,
@@ -49,7 +49,7 @@ public record WaitingOrder
     public string Sender { get; init; }
     public Guid WaitingOrderId { get; init; }
     public string OrderNumber { get; init; }
-    public List<BelnezoPrint> Prints { get; init; }
+    public List<SldPrint> Prints { get; init; }
     public bool Border { get; init; }
     public bool? Flexible { get; init; }
     public SurfaceTypeEnum Surface { get; init; }
@@ -62,7 +62,7 @@ public record WaitingOrder
     public MachineSpec? MachineSpec { get; set; }
     public IndexIdPrint? IndexPrint { get; init; }
     public string? LogoFile { get; init; }
-    public BELNEZOPrintQuality? PrintQuality { get; init; }
+    public SLDPrintQuality? PrintQuality { get; init; }
     public int Sorted { get; set; }
     /// <summary>
     /// Sums quantities across prints; an empty list gives 0.
@@ -98,7 +98,7 @@ public record WaitingOrder
         out string Sender,
         out Guid WaitingOrderId,
         out string OrderNumber,
-        out List<BelnezoPrint> Prints,
+        out List<SldPrint> Prints,
         out bool Border,
         out bool? Flexible,
         out SurfaceTypeEnum Surface,

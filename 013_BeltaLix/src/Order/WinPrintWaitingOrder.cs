@@ -1,9 +1,4 @@
 using System.Runtime.CompilerServices;
-using RegionData;
-using BelnezoPrnData;
-using BelnezoPrnData.Flickr;
-using BelnezoPrnData.Models;
-using BelnezoSftData;
 
 namespace BeltaLix.Order;
 

@@ -24,7 +24,7 @@ public static class ConvertSplitOrder
         var sldOrder =
             new SldOrder(waitingOrder.WaitingOrderId,waitingOrder.SenderType, waitingOrder.WorkingFolder, waitingOrder.OrderNumber, waitingOrder.WidthMm,
                 waitingOrder.Border, printQuality, waitingOrder.TimeQueued, indexIdPrint, colorManage,waitingOrder.Prints,waitingOrder.FitSetting)
-                {Sorted = waitingOrder.Sorted == 1};
+                {Sorted = waitingOrder.Sorted == 1, CancellationTokenSource = waitingOrder.TokenSource};
 
         return sldOrder;
     }

@@ -27,6 +27,11 @@ public static class PrintingOrdersManage
         return PrintingOrders.FirstOrDefault(o => o.Value.Path == path);
     }
     
+    internal static IEnumerable<SldOrder> GetPrintingOrdersByPath(string path)
+    {
+        return PrintingOrders.Where(o => o.Value.Path == path).Select(o => o.Value).ToList();
+    }
+
     public static KeyValuePair<Guid, SldOrder> GetPrintingOrderById(Guid id)
     {
         return PrintingOrders.FirstOrDefault(o => o.Key == id);

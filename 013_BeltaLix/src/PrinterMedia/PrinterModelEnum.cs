@@ -46,7 +46,17 @@ public static class PrinterModelParse
         }
         return PrinterModelEnum.Unknown;
     }
+
+    /// <summary>
+    /// Every model of the product prints from a roll except the cassette-only D500.
+    /// </summary>
+    public static PrinterInfo GetPrinterInfo(PrinterModelEnum printerModelEnum)
+    {
+        return new PrinterInfo(printerModelEnum is PrinterModelEnum.D700 or PrinterModelEnum.D800 or PrinterModelEnum.D1000);
+    }
 }
+
+public record PrinterInfo(bool IsRoll);
 
 public static class MediaData
 {

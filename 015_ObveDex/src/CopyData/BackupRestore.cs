@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using Microsoft.EntityFrameworkCore;
 using System.Linq;
 using System.Threading.Tasks;
+using SldData2;
+using BelnezoDataEntities = ObveDex.SldDataEntities;
 
 namespace ObveDex.CopyData
 {

@@ -106,12 +106,21 @@ namespace SldData2.CopyData
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Error: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                ShowError(ex);
                 // After an exception, the list holds only this failed entry, so the result is
                 // false and per-part results are lost.
                 success.Add(new UpgradeReport("Data error", false));
             }
             return success.All(p => p.Result);
+        }
+
+        /// <summary>
+        /// The one WPF call, kept in its own method so the copy itself runs without WPF.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void ShowError(Exception ex)
+        {
+            MessageBox.Show("Error: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
         /// <summary>
@@ -243,6 +252,7 @@ namespace SldData2.CopyData
                 mySource.PrinterId = source.PrinterId;
                 mySource.SourceNumber = source.SourceNumber;
                 mySource.SourceName = source.SourceName;
+                mySource.MediaSource = source.MediaSource;
             }
             return await Data.SaveEntityAsync(sldDataEntitiesOther);
         }
@@ -294,6 +304,7 @@ namespace SldData2.CopyData
                 cmgt.PrinterId = colorManagement.PrinterId;
                 cmgt.MediaId = colorManagement.MediaId;
                 cmgt.IccProfileUrl = colorManagement.IccProfileUrl;
+                cmgt.Correction = colorManagement.Correction;
             }
             return await Data.SaveEntityAsync(sldDataEntitiesOther);
         }

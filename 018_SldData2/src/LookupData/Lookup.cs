@@ -65,7 +65,7 @@ public class Lookup : ILookup
         hf.WidthIn = widthIn;
         hf.MediaNumber = mediaNumber;
         hf.IndexIdPrint = index;
-        // The border argument is never written to the row.
+        hf.Border = border;
         hf.Printer = printer;
         try
         {
@@ -115,6 +115,7 @@ public class Lookup : ILookup
                 PrintWidth = p.WidthIn,
                 Printer = p.Printer,
                 SurfaceType = (SurfaceTypeEnum?)p.MediaNumber ?? SurfaceTypeEnum.Generic,
+                IndexIdPrint = p.IndexIdPrint,
             }).FirstOrDefaultAsync();
         return item;
     }
@@ -126,5 +127,6 @@ public class LookupData
     public double? PrintWidth { get; init; }
     public double? PrintLength { get; init; }
     public SurfaceTypeEnum SurfaceType { get; init; }
+    public IndexIdPrint IndexIdPrint { get; init; }
     public string Printer { get; set; }
 }

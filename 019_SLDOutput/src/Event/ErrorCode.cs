@@ -8,9 +8,7 @@ using IniParser;
 using IniParser.Model;
 using Microsoft.Win32;
 using BeltaLix.Data;
-using BeltaLix.Modes;
 using BeltaLix.Status;
-using SLDStatus.SldPsmError;
 using GarveVex;
 
 namespace SLDOutput.Event
@@ -268,9 +266,9 @@ namespace SLDOutput.Event
         do
         {
           // eventinfo values select ink names 0 to 7; at most 8 markers are replaced.
-          if (inks.ContainsKey(count))
+          var inkevent = eventinfo[count];
+          if (inks.ContainsKey(inkevent))
           {
-            var inkevent = eventinfo[count];
             result = regex.Replace(result, inks[inkevent], 1);
           }
           count++;

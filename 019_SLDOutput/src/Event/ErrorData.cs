@@ -53,11 +53,9 @@ namespace SLDOutput.Event
                     return;
                 }
                 _notifyEvent = value;
-                // Assigning the current value back raises no notification, because the setter
-                // ignores an unchanged value.
-                PrinterName = _printerName;
-                // _errorData is not cleared here, so a new event still shows the text loaded for
-                // the first event.
+                PrinterName = value.PrinterName;
+                // The text of the previous event is dropped, so the new event's text is loaded.
+                _errorData = null;
                 OnPropertyChanged(nameof(ErrorData));
             }
         }

@@ -66,6 +66,7 @@ public static class SldEventManager
 
         var eventArg = new EventArg(Guid.NewGuid(), eventinfo, printerName, eventinfo.ModelEnum, kioskPath);
         EventQueueManager.Add2Queue(eventArg);
+        EventClass.AddEvent(eventArg);
 
         ProcessEvents();
     }
@@ -146,7 +147,8 @@ public static class SldEventManager
                 }
                 else
                 {
-                    Dispatcher.CurrentDispatcher.BeginInvoke(() => { ewindow?.Activate(); });
+                    // The window lives on its own thread, so it is activated through its own dispatcher.
+                    ewindow.Dispatcher.BeginInvoke(() => { ewindow?.Activate(); });
                 }
             }
             else

@@ -25,11 +25,9 @@ public static class D1000Info
     {
         IntPtr pSizeNeeded = IntPtr.Zero;
         var retinfo = PSMSDKLib.PSM_GetPaperSources(printerHandle, PSM_INFO_ID.PSM_INFO_ID_PAPERSOURCE_INFO, null, 0, ref pSizeNeeded);
-        // The size is cut to a byte, so any size above 255 wraps around and the count comes out
-        // wrong.
-        byte numNeeded = (byte)pSizeNeeded;
+        uint numNeeded = (uint)pSizeNeeded;
         // Integer division drops any remainder; under 60 bytes gives an empty array.
-        byte papersourceCount = (byte)(numNeeded / 60);
+        uint papersourceCount = numNeeded / 60;
         var outPrinterInfo = new PSM_INFO_PAPERSOURCE[papersourceCount];
 
         var error = PSMSDKLib.PSM_GetPaperSources(printerHandle, PSM_INFO_ID.PSM_INFO_ID_PAPERSOURCE_INFO, outPrinterInfo, numNeeded, ref pSizeNeeded);
@@ -78,8 +76,8 @@ public static class D1000Info
     {
         IntPtr pSizeNeeded = IntPtr.Zero;
         var retinfo = PSMSDKLib.PSM_GetPaperSources(printerHandle, PSM_INFO_ID.PSM_INFO_ID_PAPERSOURCE_INFO, null, 0, ref pSizeNeeded);
-        byte numNeeded = (byte)pSizeNeeded;
-        byte papersourceCount = (byte)(numNeeded / 60);
+        uint numNeeded = (uint)pSizeNeeded;
+        uint papersourceCount = numNeeded / 60;
         outPrinterInfo = new PSM_INFO_PAPERSOURCE[papersourceCount];
         return PSMSDKLib.PSM_GetPaperSources(printerHandle, PSM_INFO_ID.PSM_INFO_ID_PAPERSOURCE_INFO, outPrinterInfo, numNeeded, ref pSizeNeeded);
     }

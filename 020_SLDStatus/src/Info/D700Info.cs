@@ -1,12 +1,12 @@
 using D700D800Wrapper;
 using D700D800Wrapper.Common;
 using D700D800Wrapper.Define.D700;
-using D700D800Wrapper.Define.InfoStruct;
 using D700D800Wrapper.D700;
 using BeltaLix.Data;
 using BeltaLix.Enums;
 using System.Runtime.Versioning;
 using static D700D800Wrapper.Common.PSMSDKCommonDefines;
+using D800Info = GarveVex.D800Info;
 
 namespace SLDStatus.Info
 {
@@ -28,7 +28,7 @@ namespace SLDStatus.Info
                 {
                     InfoPaper = new()
                     {
-                        MediaSource = MediaSource.Auto
+                        MediaSource = MediaSource.AutoSelect
                     ,
                         PaperRemaining = psmPack1D700.InfoPaper.PaperRemaining
                     ,
@@ -54,9 +54,9 @@ namespace SLDStatus.Info
         {
             int printSdk;
             int printSpooler;
-            // Only D70 uses the D700 SDK call here; every other model is routed to D800Info, so
+            // Only D700 uses the D700 SDK call here; every other model is routed to D800Info, so
             // adding a model that shares this SDK means widening this test.
-            if (modelEnum == PrinterModelEnum.D70)
+            if (modelEnum == PrinterModelEnum.D700)
                 GetPrintingInformation(printerHandle, out printSdk, out printSpooler);
             else
                 D800Info.GetPrintingInformation(modelEnum, printerHandle, out printSdk, out printSpooler);
@@ -107,7 +107,7 @@ namespace SLDStatus.Info
 
         public static string GetPrintingInformation(nint printerHandle, out int printSdk, out int printSpooler)
         {
-            PSM_PRINTING_INFO pSM_INFO_TOTALCOUNT = new();
+            PSMSDKCommonDefines.PSM_PRINTING_INFO pSM_INFO_TOTALCOUNT = new();
             var error = PSM_SDKD700.PSM_GetPrintingInformation(printerHandle, ref pSM_INFO_TOTALCOUNT);
             printSdk = pSM_INFO_TOTALCOUNT.nSDKTotal;
             printSpooler = pSM_INFO_TOTALCOUNT.nInSpooler;

@@ -12,6 +12,26 @@ public class InfoPack1
     public int MaintTankRemaining;
 
     public int[] InkRemaining = Array.Empty<int>();
+
+    /// <summary>
+    /// The reading of GarveVex.D800Info (D800, D1000, D500) in this form; its paper width is in mm.
+    /// </summary>
+    internal static InfoPack1 FromD800(GarveVex.InfoPack1 pack1)
+    {
+        return new InfoPack1
+        {
+            TotalPrints = pack1.TotalPrints,
+            InfoPaper = pack1.InfoPaper == null ? null : new InfoPaper
+            {
+                MediaSource = pack1.InfoPaper.MediaSource,
+                PaperType = pack1.InfoPaper.PaperType,
+                PaperRemaining = pack1.InfoPaper.PaperRemaining,
+                PaperWidthMmx10 = pack1.InfoPaper.PaperWidth * 10
+            },
+            MaintTankRemaining = pack1.MaintTankRemaining,
+            InkRemaining = pack1.InkRemaining
+        };
+    }
 }
 
 /// <summary>

@@ -3,6 +3,7 @@ using ProtoLibrary.ImageflowServices;
 using BeltaLix.OrderQueue;
 using BeltaLix.OrderStatus;
 using BeltaLix.Order;
+using BeltaLix.Enums;
 using System.Windows.Controls;
 
 namespace SLDStatus.ServiceMonitor;
@@ -33,14 +34,15 @@ public class GrpcServiceManager
     }
     /// <summary>
     /// Handlers are attached before the server starts so no early order or cancellation is missed.
-    /// The order, cancel, URL and settings events are static, so calling this twice subscribes the
-    /// handlers twice.
+    /// The order, cancel, URL and settings events are static, so they are detached again when the
+    /// server stops or fails to start.
     /// </summary>
     public async Task<(bool isStarted, string message)> StartServer()
     {
         grpcServer = new GrpcServer();
         grpcServer.ReportPrinterStatusChanged += GrpcServer_ReportPrinterStatusChanged;
 
+        Unsubscribe();
         SldOrderService.sldPrintOrderRecieved += SldOrderService_sldPrintOrderReceived;
         SldOrderService.sldOrderCancelled += SldOrderService_sldOrderCancelled;
         SldOrderService.sldResponseUrl += SldOrderService_sldResponseUrl;
@@ -52,10 +54,19 @@ public class GrpcServiceManager
         }
         catch (Exception ex)
         {
+            Unsubscribe();
             // Failures are returned as a message rather than thrown, so the caller decides how to
             // report them.
             return (false, "Not supported " + ex.Message);
         }
+    }
+
+    private void Unsubscribe()
+    {
+        SldOrderService.sldPrintOrderRecieved -= SldOrderService_sldPrintOrderReceived;
+        SldOrderService.sldOrderCancelled -= SldOrderService_sldOrderCancelled;
+        SldOrderService.sldResponseUrl -= SldOrderService_sldResponseUrl;
+        SldOrderService.sldRequestSettingsEvent -= SldOrderService_sldRequestSettingsEvent;
     }
 
     /// <summary>
@@ -86,6 +97,7 @@ public class GrpcServiceManager
         {
             return (true, "Already closed");
         }
+        Unsubscribe();
         try
         {
             await grpcServer.StopServer();
@@ -117,26 +129,21 @@ public class GrpcServiceManager
         }
         catch (Exception ex)
         {
-            System.Windows.MessageBox.Show(ex.Message);
+            MessageMonitor.ShowMessage("Remote order", ex.Message);
         }
     }
 
     /// <summary>
-    /// Each remote print keeps its image file name as both the working and the original name, and
-    /// its bytes are copied out of the protobuf ByteString.
+    /// Each remote print keeps its image file name as the original name, and its bytes are copied
+    /// out of the protobuf ByteString.
     /// </summary>
     private WaitingOrder GetWaitingOrder(GPrintOrder order)
     {
         var prints = new List<SldPrint>();
         foreach (var remotePrint in order.Remoteprints)
         {
-            var sldPrint = new SldPrint()
+            var sldPrint = new SldPrint(remotePrint.ImageFileName, remotePrint.Quantity, remotePrint.WidthIn, remotePrint.HeightIn)
             {
-                FileName = remotePrint.ImageFileName,
-                OriginalFilename = remotePrint.ImageFileName,
-                Quantity = remotePrint.Quantity,
-                WidthIn = remotePrint.WidthIn,
-                HeightIn = remotePrint.HeightIn,
                 ImageBytes = remotePrint.ImageFileBytes.ToByteArray(),
             };
             prints.Add(sldPrint);
@@ -154,7 +161,7 @@ public class GrpcServiceManager
             border = true;
         }
         // Remote orders are stamped with the local receive time, not a time from the server.
-        var waitingOrder = new WaitingOrder(SenderType.Remote, "Remote", Guid.Parse(order.Id), order.OrderNumber, prints, border, flexible, order.SurfaceType, string.Empty, "", DateTime.Now, order.PrinterName)
+        var waitingOrder = new WaitingOrder(SenderType.Remote, "Remote", Guid.Parse(order.Id), order.OrderNumber, prints, border, flexible, (SurfaceTypeEnum)order.SurfaceType, string.Empty, "", DateTime.Now, order.PrinterName)
         {
             WidthInOrMm = order.WidthIn,
         };

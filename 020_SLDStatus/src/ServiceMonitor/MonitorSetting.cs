@@ -2,8 +2,6 @@ using GRpcClient;
 using ProtoLibrary.ImageflowServices;
 using BeltaLix.Enums;
 using BeltaLix.OrderStatus;
-using BeltaLix.SldSetting;
-using BeltaLix.Utils;
 using SureLabInterfaces;
 
 namespace SLDStatus.ServiceMonitor;
@@ -282,7 +280,7 @@ public class MonitorSetting
             // PaperState is cast straight to GPaperPrintState, so its byte values must match that
             // enum.
             return await gRpcClient.CallSldPaperStatuses(localPaperStatus.PrinterId, localPaperStatus.PaperWidthMm,
-                                                        gPaperSurface, localPaperStatus.MediaSource,
+                                                        gPaperSurface, localPaperStatus.MediaSource == MediaSource.Lower ? GPaperSource.Source2 : GPaperSource.Source1,
                                                         (GPaperPrintState)localPaperStatus.PaperState, localPaperStatus.SourceName);
 
 

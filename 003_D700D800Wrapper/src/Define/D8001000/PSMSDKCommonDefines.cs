@@ -517,7 +517,12 @@ namespace D700D800Wrapper.Define.D8001000
 		/// <summary>
 		/// 手差し
 		/// </summary>
-		PSM_PAPERSOURCE_MANUAL					= 0x0111
+		PSM_PAPERSOURCE_MANUAL					= 0x0111,
+		/// <summary>
+		/// Roll positions callers test; the SDK has no value for them and never reports these.
+		/// </summary>
+		PSM_PAPERSOURCE_TYPE_PAPER_ROLL1 = -1,
+		PSM_PAPERSOURCE_TYPE_PAPER_ROLL3 = -3
 	}
 
 	/// <summary>

@@ -1,6 +1,6 @@
 namespace BeltaLix.Order;
 
-public sealed record BelnezoPrint
+public sealed record SldPrint
 {
     public string OriginalFilename { get; init; }
     public int    Quantity         { get; init; }
@@ -29,7 +29,14 @@ public sealed record BelnezoPrint
     public bool    IsBorder           { get; set; }
 
     public byte[]? ImageBytes { get; set; }
-    public BelnezoPrint(string OriginalFilename,  int Quantity,  double WidthInOrMm, double HeightInOrMm)
+    /// <summary>
+    /// Object-initializer form (remote prints): the size is then set through WidthIn and HeightIn.
+    /// </summary>
+    public SldPrint() => OriginalFilename = string.Empty;
+
+    public string? FileName { get; init; }
+
+    public SldPrint(string OriginalFilename,  int Quantity,  double WidthInOrMm, double HeightInOrMm)
     {
         this.OriginalFilename = OriginalFilename;
         this.Quantity         = Quantity;
@@ -47,8 +54,9 @@ public sealed record BelnezoPrint
     /// <summary>
     /// Values below 40 are inches as given; otherwise millimetres convert, 152 giving 6.0 in.
     /// </summary>
-    public double WidthIn => WidthInOrMm < 40 ? WidthInOrMm : Convert2Ins(WidthInOrMm);
+    public double WidthIn { get => WidthInOrMm < 40 ? WidthInOrMm : Convert2Ins(WidthInOrMm); init => WidthInOrMm = value; }
     public double LengthIn => HeightInOrMm < 40 ? HeightInOrMm : Convert2Ins(HeightInOrMm);
+    public double HeightIn { get => LengthIn; init => HeightInOrMm = value; }
 
     static double
         Convert2Mm(double inches) =>

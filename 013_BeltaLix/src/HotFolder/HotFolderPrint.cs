@@ -1,0 +1,6 @@
+namespace BeltaLix.HotFolder;
+
+/// <summary>
+/// A print found in a hot folder.
+/// </summary>
+public record HotFolderPrint;
