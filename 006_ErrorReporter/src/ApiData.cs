@@ -8,9 +8,9 @@ namespace ErrorReporter
     public static class ApiData
     {
         /// <summary>
-        /// Web api path
+        /// Web api path; a caller may point it at another licence service (keep the trailing slash)
         /// </summary>
-        public static string Url { get { return url; } }
+        public static string Url { get { return url; } set { url = value; } }
         /// <summary>
         /// get the http client to use for api messages
         /// </summary>

@@ -142,8 +142,8 @@ public class SldOrderService : ImageflowStatusService.ImageflowStatusServiceBase
         });
 
         // Polls the shared status once a second and streams every snapshot it finds, including
-        // unchanged ones. Only PrintFinish, Completed, FinishedPartly or Error end the stream.
-        // Cancelled and Cancelling do not.
+        // unchanged ones. Only Completed, FinishedPartly or Error end the stream. Cancelled and
+        // Cancelling do not.
         while (true)
         {
             // Client cancellation is passed on through the cancelled event. The loop keeps polling
@@ -262,14 +262,13 @@ public class SldOrderService : ImageflowStatusService.ImageflowStatusServiceBase
     }
 
     /// <summary>
-    /// These are the end states that close an order's status stream. PrintFinish is the finished
-    /// stage that OrderStatusManage gives a finished order. Any other status keeps the stream polling.
+    /// These are the end states that close an order's status stream. Any other status keeps the
+    /// stream polling.
     /// </summary>
     private static bool IsEnded(GPrintingStatus gPrintingStatus)
     {
         var b = gPrintingStatus switch
         {
-            GPrintingStatus.PrintFinish => true,
             GPrintingStatus.Completed => true,
             GPrintingStatus.FinishedPartly => true,
             GPrintingStatus.Error => true,

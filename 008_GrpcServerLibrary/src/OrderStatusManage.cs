@@ -143,18 +143,19 @@ public static class OrderStatusManage
 
     private static GPrintingStatus GetGPrintingStatus(SuccessStatus finishCode)
     {
-        // Codes not listed here take SldOrderService's mapping (Completed, FinishedPartly, Error...).
+        // Codes not listed here map to Reprinting, the same as ReprintMaking. The end codes take
+        // SldOrderService's mapping, which yields the end states of the order streams.
         return finishCode switch
         {
             SuccessStatus.None => GPrintingStatus.NotStart,
-            SuccessStatus.OrderFinish => GPrintingStatus.PrintFinish,
+            SuccessStatus.Completed or SuccessStatus.FinishedPartly or SuccessStatus.Error => SldOrderService.GetGPrintingStatus(finishCode),
             SuccessStatus.NodeCutting => GPrintingStatus.Cutting,
             SuccessStatus.CameraBusy => GPrintingStatus.CameraBusy,
             SuccessStatus.NodePrinting => GPrintingStatus.Printing,
             SuccessStatus.ReprintMaking => GPrintingStatus.Reprinting,
             SuccessStatus.NodeEncoding => GPrintingStatus.Encoding,
             SuccessStatus.CameraReady => GPrintingStatus.Ready,
-            _ => SldOrderService.GetGPrintingStatus(finishCode)
+            _ => GPrintingStatus.Reprinting
         };
     }
 

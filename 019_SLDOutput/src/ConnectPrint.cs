@@ -381,7 +381,7 @@ namespace SLDOutput
             // The wait stops once no open printer is busy or after at least 15 seconds, checking
             // every 2 seconds, so it can last up to about 16 seconds.
             DateTime t = DateTime.Now.AddSeconds(15);
-            while (SldPrintController.OpenPrinterList.Any(p => IsBusy(p.Value.Status)))
+            while (SldPrintController.OpenPrinterList.Any(p => IsBusy((PSMSDKCommonDefines.PSM_STATUS)p.Value.Status)))
             {
                 Thread.Sleep(2000);
                 if (DateTime.Now > t)

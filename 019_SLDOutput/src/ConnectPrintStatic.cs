@@ -6,7 +6,6 @@ using static D700D800Wrapper.Common.PSMSDKCommonDefines;
 using BeltaLix;
 using BeltaLix.OrderStatus;
 using BeltaLix.PrinterMedia;
-using BeltaLix.ReceiveOrder;
 using BeltaLix.Status;
 using System.Threading;
 using SLDStatus;
@@ -269,7 +268,7 @@ public static class ConnectPrintStatic
         printerStatusSelection.PrinterMediaCassette.LengthMmx10 = currentStatus.PaperWidthCassette.LengthMmx10;
         printerStatusSelection.PrinterMediaCassette.MediaRollNo = currentStatus.PaperSurfaceCassetteNumber;
         printerStatusSelection.PrinterMediaCassette.PaperSurfaceName = currentStatus.PaperSurfaceCassetteName;
-        printerStatusSelection.Status = currentStatus.PrinterStatus;
+        printerStatusSelection.Status = (Psm_Status)currentStatus.PrinterStatus;
         printerStatusSelection.SpoolerCount = currentStatus.SpoolerCount;
     }
 

@@ -198,7 +198,7 @@ public class PrepareForPrint
         PSM_STATUS psmStatus = default;
         token.ThrowIfCancellationRequested();
         
-        switch (SldPrintController.GetPrinterStatus(_printerDetail.Handle, _printerDetail.PrinterModelEnum, out psmStatus))
+        switch (SldPrintController.GetPrinterStatus(_printerDetail.Handle, _printerDetail.PrinterModelEnum, ref psmStatus))
         {
             case PSMERROR.PSM_OPT_ILLEGAL_HANDLE:
                 return (default, "cannot get status");
@@ -242,7 +242,7 @@ public class PrepareForPrint
     {
         PSM_STATUS psmStatus = default;
         token.ThrowIfCancellationRequested();
-        switch (SldPrintController.GetPrinterStatus(_printerDetail.Handle, _printerDetail.PrinterModelEnum, out psmStatus))
+        switch (SldPrintController.GetPrinterStatus(_printerDetail.Handle, _printerDetail.PrinterModelEnum, ref psmStatus))
         {
             case PSMERROR.PSM_OPT_ILLEGAL_HANDLE:
                 return (default, "cannot get status");

@@ -639,7 +639,7 @@ public sealed partial class PrintSld : IPrintSld, IDisposable
             byte[] devMode = sldDevMode;
             nint printId = 0;
             PSMERROR err = _printParameters.SldPrintController.PrintRequest(sldPrint.PrintImageFilename, ref devMode, 0, 0,
-                (int)copies, jobId, out printId);
+                (int)copies, jobId, ref printId);
             if (err != PSMERROR.PSMERROR_NO_ERROR)
                 return "Error on one or more images;";
             // The returned id links later page events to this print through PrintId.
@@ -680,7 +680,7 @@ public sealed partial class PrintSld : IPrintSld, IDisposable
         do
         {
             var devMode = _printParameters.DevMode;
-            PSMERROR err = _printParameters.SldPrintController.BeginJob(ref devMode, out jobId);
+            PSMERROR err = _printParameters.SldPrintController.BeginJob(ref devMode, ref jobId);
             
             switch (err)
             {
@@ -731,7 +731,7 @@ public sealed partial class PrintSld : IPrintSld, IDisposable
             if (success == SuccessStatus.NotSet)
             {
                 PSM_STATUS status = default;
-                PSMERROR error = _printParameters.SldPrintController.GetPrinterStatus(out status);
+                PSMERROR error = _printParameters.SldPrintController.GetPrinterStatus(ref status);
                 if (error != PSMERROR.PSMERROR_NO_ERROR)
                     return (SuccessStatus.Failed, "Invalid response");
                 // A printer that reports printing or warming up, but has sent no page event yet,
@@ -969,6 +969,27 @@ public enum PrintType
 {
     Job,
     Print
+}
+
+/// <summary>
+/// Media and paper source of the SureLab770, named only by PrintSld's test helper
+/// FillDevModeTest. Their driver numbers are not known here, so the members keep the default
+/// numbering.
+/// </summary>
+public enum Media
+{
+    ECrystal,
+    Essentials,
+    Pearl,
+    ECrystalUv,
+    EssentialsUv,
+    PearlUv
+}
+
+public enum Source
+{
+    LongSheet,
+    RollSheet
 }
 
 /// <summary>

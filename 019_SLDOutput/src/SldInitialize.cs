@@ -180,7 +180,7 @@ namespace SLDOutput
       {
         return false;
       }
-      var result = _sldPrintController.GetPrinterStatus(out status);
+      var result = _sldPrintController.GetPrinterStatus(ref status);
       switch (result)
       {
         case PSMSDKCommonDefines.PSMERROR.PSM_ERROR_COMMUNICATION_INITIALIZATION:
@@ -335,7 +335,7 @@ namespace SLDOutput
     private bool CanMaintenance()
     {
       PSMSDKCommonDefines.PSM_STATUS status = default;
-      var result = _sldPrintController.GetPrinterStatus(out status);
+      var result = _sldPrintController.GetPrinterStatus(ref status);
       if (result != PSMSDKCommonDefines.PSMERROR.PSM_ERROR_SUCCESS)
       {
         return false;

@@ -141,7 +141,10 @@ public sealed class SldPrintController : ISldPrintController
             iFlag = PSM_INITIALIZE_FLAG.PSM_INIT_FINISH;
         }
 
-        // This call runs without OpenLock, unlike ClosePrinter.
+        // This call runs without OpenLock, unlike ClosePrinter. Initialized is pending (null) before
+        // the call, since the completion callback may come before it returns.
+        var initialized = Initialized;
+        Initialized = null;
         PSMERROR eError;
         if (PrinterDetail.PrinterModelEnum == PrinterModelEnum.D700)
         {
@@ -153,8 +156,8 @@ public sealed class SldPrintController : ISldPrintController
             eError = PSMSDKLib.PSM_InitializePrinter(PrinterDetail.Handle, iFlag);
         }
 
-        if (eError == PSMERROR.PSMERROR_NO_ERROR)
-            Initialized = null;
+        if (eError != PSMERROR.PSMERROR_NO_ERROR)
+            Initialized = initialized;
         return eError;
     }
 

@@ -106,7 +106,7 @@ namespace SldControl.RalrenoKiosk
             var workOrderId = printingOrder.TaskID;
             var xmlType = SenderType.Sld;
             var vimeId = string.Empty;
-            var surfaceType = SurfaceTypeEnum.Default;
+            var surfaceType = BeltaLix.Enums.SurfaceTypeEnum.Default;
 
             var list = new List<WaitingOrder>();
 

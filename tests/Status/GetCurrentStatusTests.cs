@@ -1,0 +1,64 @@
+using System.Runtime.InteropServices;
+using BeltaLix.Data;
+using BeltaLix.PrinterMedia;
+using D700D800Wrapper.D700;
+using SLDStatus;
+using SureLabInterfaces;
+using static D700D800Wrapper.Common.PSMSDKCommonDefines;
+
+namespace Tests;
+
+[Collection("SLDStatus")]
+public class GetCurrentStatusTests
+{
+    [Fact]
+    public async Task A_status_pass_fills_PrinterStatusDict_and_the_bar_data_of_a_registered_printer()
+    {
+        // the SDK stand-in simulates its D700 printer: standby, 152 mm roll with 700 prints left,
+        // every ink at 80 %, tank at 90 %
+        Assert.Equal(PSMERROR.PSMERROR_NO_ERROR, PSM_SDKD700.PSM_InitInstance());
+        nint handle = 0, needed = 0;
+        PSM_SDKD700.PSM_EnumRegisteredPrinters(null, 0, ref needed);
+        var printers = new PSM_REGISTEREDPRINTER[needed / Marshal.SizeOf<PSM_REGISTEREDPRINTER>()];
+        PSM_SDKD700.PSM_EnumRegisteredPrinters(printers, (uint)needed, ref needed);
+        var (name, serial) = (printers[0].szPrinterName, printers[0].szSerialNo);
+        Assert.Equal(PSMERROR.PSMERROR_NO_ERROR, PSM_SDKD700.PSM_OpenPrinter(name, ref handle, null, null, null, null));
+        var media = new MediaPrinter(name, PrinterModelEnum.D700, handle);
+        media.MediaRecords[1] = "Glossy";
+        MediaData.MediaPrinters = new List<MediaPrinter> { media };
+        var bar = ServiceManagerTests.NewBar(name, handle, PrinterModelEnum.D700);
+        var poller = GetCurrentStatus.GetCurrentStatusInstance;
+        poller.StartViewData(bar);
+        poller.StartTimer();
+        try
+        {
+            var deadline = DateTime.Now.AddSeconds(15);
+            while (bar.Papers.FirstOrDefault()?.WidthMmx10 != 1520 && DateTime.Now < deadline)
+            {
+                await Task.Delay(100);
+            }
+
+            var current = GetCurrentStatus.PrinterStatusDict[new PrinterStatusId(handle, PrinterModelEnum.D700)];
+            Assert.Equal(PSM_STATUS.PSM_STATUS_STANDBY, current.PrinterStatus);
+            Assert.Equal(1520, current.PaperWidthRoll.WidthMmx10);
+            Assert.Equal("Glossy", current.PaperSurfaceRollName);
+
+            Assert.Equal(serial, bar.PrinterData.Serial);
+            Assert.Equal("Standby", bar.PrinterData.Online);
+            Assert.Equal(PrinterState.PaperOk, bar.PrinterState);
+            Assert.Equal(80, bar.InkStatusYellow.Percent);
+            Assert.Equal(80, bar.InkStatusBlack.Percent);
+            Assert.Equal(90, bar.MaintTankStatus.Percent);
+            var paper = Assert.Single(bar.Papers);
+            Assert.Equal(7, paper.Remaining);
+            Assert.Equal("Glossy", paper.SurfaceName);
+        }
+        finally
+        {
+            GetCurrentStatus.StopTimer();
+            poller.RemoveViewData(bar);
+            PSM_SDKD700.PSM_ClosePrinter(handle);
+            PSM_SDKD700.PSM_ExitInstance();
+        }
+    }
+}
