@@ -161,8 +161,9 @@ namespace Poller
                 return;
             }
             if (_moveImages) { MoveTopImages(); }
-            // Reset each poll so a ready result from an earlier poll is never reused.
+            // Reset each poll so a ready result or a folder gone since an earlier poll is never reused.
             _fileEventArgs = null;
+            _folders.Clear();
             long total;
             try
             {
@@ -250,8 +251,15 @@ namespace Poller
             // Stopped during the poll so a slow scan or the one-second wait cannot overlap the
             // next tick.
             timer.Stop();
-            GetFiles();
-            timer.Start();
+            try
+            {
+                GetFiles();
+            }
+            finally
+            {
+                // Restarted even when the poll or a listener threw, so one error does not end polling.
+                timer.Start();
+            }
         }
 
         public event PollerSettings.FileRequest fileRequest;

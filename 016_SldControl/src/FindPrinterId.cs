@@ -388,7 +388,8 @@ public class FindPrinterHelper
         if (Math.Abs(dxPrintHeight - dxPrintWidth) > Tolerance)
         {
             var maxSize = Math.Max(dxPrintWidth, dxPrintHeight);
-            var exactPrinter = findPrinterByWidthByLengthCassette(maxSize, dxPrintHeight, dxPrintSurface);
+            var minSize = Math.Min(dxPrintWidth, dxPrintHeight);
+            var exactPrinter = findPrinterByWidthByLengthCassette(maxSize, minSize, dxPrintSurface);
             if (exactPrinter != null)
             {
                 if (Math.Abs(maxSize - dxPrintHeight) < Tolerance)
@@ -410,10 +411,7 @@ public class FindPrinterHelper
                 return exactPrinter;
             }
 
-            var minSize = Math.Min(dxPrintWidth, dxPrintHeight);
-            // For a cassette the length argument stays dxPrintHeight on the longer- and
-            // shorter-side passes, so a match needs that length on the cassette as well.
-            exactPrinter = findPrinterByWidthByLengthCassette(minSize, dxPrintHeight, dxPrintSurface);
+            exactPrinter = findPrinterByWidthByLengthCassette(minSize, maxSize, dxPrintSurface);
             if (exactPrinter != null)
             {
                 if (Math.Abs(minSize - dxPrintHeight) < Tolerance)

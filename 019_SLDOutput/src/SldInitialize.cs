@@ -60,7 +60,8 @@ namespace SLDOutput
       {
         return false;
       }
-      if (!result.Value)
+      // The wait ends on any result of the init callback, so a failed one is read here.
+      if (!result.Value || _sldPrintController.Initialized == false)
       {
         return false;
       }
@@ -255,7 +256,7 @@ namespace SLDOutput
     
     /// <summary>
     /// The printer's init-complete callback: Initialized is set from its result, which ends
-    /// WaitForInitialize, and the result is reported as this printer's status.
+    /// WaitForInitialize, and the printer's state after it is reported as its status.
     /// </summary>
     private void SldInteropInitNotifyEvent(PSMSDKEvents.PSM_INITIALIZECOMPLETEINFO initEventArgs)
     {
@@ -267,7 +268,14 @@ namespace SLDOutput
       _sldPrintController.InitNotifyEventD700 -= SldInteropInitNotifyEventD700;
       bool initialized = initEventArgs.Result == PSMSDKEvents.PSM_COMPLETION.PSM_COMPLETION_OK;
       _sldPrintController.Initialized = initialized;
-      InitEventMessage = initialized ? "Initialized" : "Init failure";
+      if (!initialized)
+      {
+        InitEventMessage = "Init failure";
+        return;
+      }
+      PSMSDKCommonDefines.PSM_STATUS status = default;
+      _sldPrintController.GetPrinterStatus(ref status);
+      InitEventMessage = ConvertPrinterStatus((SldPrintController.Printerstatus)status);
     }
 
     private void SldInteropInitNotifyEventD700(PSMSDKEvents.PSM_INITIALIZECOMPLETEINFO initEventArgs)

@@ -17,8 +17,8 @@ public class PsmSdkTests
     [DllImport("libc", EntryPoint = "setenv")]
     private static extern int SetNativeEnvironment(string name, string value, int overwrite);
 
-    static PsmSdkTests() =>
-        SetNativeEnvironment("PSM_STUB_PRINTERS", "SL-D700:Shop D700:S700;SL-D800:Shop D800:S800;SL-D1000:Shop D1000:S1000", 1);
+    [DllImport("libc", EntryPoint = "unsetenv")]
+    private static extern int UnsetNativeEnvironment(string name);
 
     private static PSM_REGISTEREDPRINTER[] Enum(Func<PSM_REGISTEREDPRINTER[]?, uint, (PSMERROR, nint)> call)
     {
@@ -32,6 +32,8 @@ public class PsmSdkTests
     [Fact]
     public void InstanceEnumeratesOpensAndReadsStatusAndPacks()
     {
+        // the printers are set for this test only; the other tests see the stand-in's default ones
+        SetNativeEnvironment("PSM_STUB_PRINTERS", "SL-D700:Shop D700:S700;SL-D800:Shop D800:S800;SL-D1000:Shop D1000:S1000", 1);
         var info = new D700D800Wrapper.Define.D8001000.PSM_SDKINSTANCEINFO { SDKVersion = PSMSDKLib.PSM_INTERFACE_VERSION };
         Assert.Equal(PSMERROR.PSMERROR_NO_ERROR, PSM_SDKD700.PSM_InitInstance());
         Assert.Equal(PSMERROR.PSMERROR_NO_ERROR, PSMSDKLib.PSM_InitInstanceEx(ref info));
@@ -76,6 +78,7 @@ public class PsmSdkTests
         {
             PSM_SDKD700.PSM_ExitInstance();
             PSMSDKLib.PSM_ExitInstance();
+            UnsetNativeEnvironment("PSM_STUB_PRINTERS");
         }
     }
 

@@ -315,17 +315,19 @@ namespace SLDConnector.Views;
             serviceManager.Server = Properties.Settings.Default.ImageflowServer;
             serviceManager.Port = Properties.Settings.Default.ImageflowPort;
             serviceManager.IsEnabled = Properties.Settings.Default.EnableRemoteOrders;
+            // StartTimer replaces _orderProcessing, so the server is started again on the new one.
+            StartTimer(Properties.Settings.Default.NozzleCheck);
             if (Properties.Settings.Default.StartServer)
             {
-                // StartServer passes the existing _orderProcessing. StartTimer below then replaces
-                // _orderProcessing with a new instance.
+                await StopServer();
                 await StartServer();
             }
             else
             {
                 await StopServer();
             }
-            StartTimer(Properties.Settings.Default.NozzleCheck);
+            if (OrderTimerManage is not null)
+                OrderTimerManage.TimerEnabled = true;
             await StartXml();
             OnPropertyChanged(nameof(AllowPrinterSelect));
             OnPropertyChanged(nameof(D700Quality));
@@ -512,7 +514,8 @@ namespace SLDConnector.Views;
         public async Task StartXml()
         {
             var xmlInstance = XmlManage.XmlManageInstance();
-            // The handler is attached again on every call, including after each settings change.
+            // Detached first, so the handler is attached once however often this runs.
+            xmlInstance._xmlOrderProcessing.OrderMessageNotify -= _orderProcessing_OrderStatusEvent;
             xmlInstance._xmlOrderProcessing.OrderMessageNotify += _orderProcessing_OrderStatusEvent;
             // With kiosk polling off, the XML timers are stopped and folders are not read.
             if (!Properties.Settings.Default.EnableRalrenoKiosk)
@@ -582,12 +585,7 @@ namespace SLDConnector.Views;
                 {
                     Count = orderStatus.TotalPages
                 };
-                await Application.Current.Dispatcher.InvokeAsync(() =>
-                {
-                    OrderStatuses.Add(status);
-                    // Keeps the newest order visible in the grid.
-                    MainWindow.dataGridOrders.ScrollIntoView(status);
-                });
+                await AddOrderStatusAsync(status);
             }
             status.Printer = orderStatus.Printer;
             status.Message = message;
@@ -601,6 +599,16 @@ namespace SLDConnector.Views;
             {
                 UpdateRalrenoKiosk(orderStatus.OrderPath, orderStatus);
             }
+        }
+
+        private static async Task AddOrderStatusAsync(WaitingOrderStatus status)
+        {
+            await Application.Current.Dispatcher.InvokeAsync(() =>
+            {
+                OrderStatuses.Add(status);
+                // Keeps the newest order visible in the grid.
+                MainWindow.dataGridOrders.ScrollIntoView(status);
+            });
         }
 
         /// <summary>
@@ -665,7 +673,7 @@ namespace SLDConnector.Views;
         private static void UpdatePrinterStatus(PrinterPrintingStatus printerStatus,
             PrinterOrderStatus orderStatus)
         {
-            var isCancelledOrFinished = orderStatus.OrderStatus == SuccessStatus.Finished;
+            var isCancelledOrFinished = orderStatus.OrderStatus is SuccessStatus.Finished or SuccessStatus.Cancelled;
             var isFailed = orderStatus.OrderStatus == SuccessStatus.Failed;
             var status = printerStatus.PrintingOrderStatuses.FirstOrDefault(p => p.SplitOrderId == orderStatus.SplitOrderId);
             if (status is null)
@@ -768,6 +776,10 @@ namespace SLDConnector.Views;
             // cancellation already sees Cancelling.
             waitingOrder.SuccessStatus = SuccessStatus.Cancelling;
             waitingOrder.TokenSource.Cancel();
+            // A waiting order never reaches a printer, so its row gets its final status here.
+            _ = UpdateWaitingStatusAsync(new PrinterOrderStatus(waitingOrder.WaitingOrderId, waitingOrder.SenderType,
+                waitingOrder.OrderNumber, waitingOrder.Sender, null, PrinterModelEnum.Unknown, waitingOrder.WorkingFolder,
+                waitingOrder.PrintCount, SuccessStatus.Cancelled) { Message = "Cancelled" });
             CancelCommand.NotifyCanExecuteChanged();
         }
 

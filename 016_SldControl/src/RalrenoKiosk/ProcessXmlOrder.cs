@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using BeltaLix.Data;
 using BeltaLix.Enums;
 using BeltaLix.Order;
 using BeltaLix.OrderQueue;
@@ -35,11 +36,11 @@ namespace SldControl.RalrenoKiosk
             }
             catch (Exception)
             {
-                throw new Exception("Cannot process kiosk order");
+                throw Refuse(ralrenoPhotoOrderPath, commandFilename, string.Empty, "Cannot process kiosk order");
             }
             if (printOrder == null)
             {
-                throw new Exception("KIosk order is empty");
+                throw Refuse(ralrenoPhotoOrderPath, commandFilename, string.Empty, "KIosk order is empty");
             }
 
             // The order is reset under its TaskID before queueing. A null result stops processing,
@@ -47,10 +48,10 @@ namespace SldControl.RalrenoKiosk
             string folder = XmlCommands.ResetOrder(commandFilename, printOrder.TaskID);
             if (folder == null)
             {
-                throw new Exception("Cannot rename kiosk order");
+                throw Refuse(ralrenoPhotoOrderPath, commandFilename, printOrder.TaskID, "Cannot rename kiosk order");
             }
 
-            QueueHandling.AddPrints2Queue(SplitAndAddXmlOrder(ralrenoPhotoOrderPath, folder, printOrder));
+            Queue(SplitAndAddXmlOrder(ralrenoPhotoOrderPath, folder, printOrder));
         }
 
         public void ProcessD700Order(string ralrenoPhotoOrderPath, string commandFilename)
@@ -65,17 +66,42 @@ namespace SldControl.RalrenoKiosk
                 // Both failure paths reset the command file under "error", flagging the unreadable
                 // order before the caller sees the exception.
                 XmlCommands.ResetOrder(commandFilename,"error");
-                throw new Exception("Cannot process order");
+                throw Refuse(ralrenoPhotoOrderPath, commandFilename, string.Empty, "Cannot process order");
             }
             if (result.printingOrder == null)
             {
                 XmlCommands.ResetOrder(commandFilename, "error");
-                throw new Exception("Cannot process order");
+                throw Refuse(ralrenoPhotoOrderPath, commandFilename, string.Empty, "Cannot process order");
             }
 
             // Unlike DX100, the original command file name is passed on, so storage is its own
             // folder.
-            QueueHandling.AddPrints2Queue(SplitAndAddXmlOrder(ralrenoPhotoOrderPath, commandFilename, result.printingOrder));
+            Queue(SplitAndAddXmlOrder(ralrenoPhotoOrderPath, commandFilename, result.printingOrder));
+        }
+
+        /// <summary>
+        /// Queues the size groups and reports each one as queued through OrderMessageNotify.
+        /// </summary>
+        private void Queue(IList<WaitingOrder> waitingOrders)
+        {
+            QueueHandling.AddPrints2Queue(waitingOrders);
+            foreach (var waitingOrder in waitingOrders)
+            {
+                OrderMessageNotify?.Invoke(this, new PrinterOrderStatus(waitingOrder.WaitingOrderId, waitingOrder.SenderType,
+                    waitingOrder.OrderNumber, waitingOrder.Sender, null, PrinterModelEnum.Unknown, waitingOrder.WorkingFolder,
+                    waitingOrder.PrintCount, SuccessStatus.NotPrinted) { Message = $"Queued {waitingOrder.PrintCount} prints" });
+            }
+        }
+
+        /// <summary>
+        /// Reports a refused order through OrderMessageNotify and returns the exception to throw.
+        /// </summary>
+        private Exception Refuse(string sender, string commandFilename, string orderNumber, string message)
+        {
+            OrderMessageNotify?.Invoke(this, new PrinterOrderStatus(Guid.NewGuid(), SenderType.Sld, orderNumber,
+                sender, null, PrinterModelEnum.Unknown, Path.GetDirectoryName(commandFilename), 0, SuccessStatus.Failed)
+                { Message = message });
+            return new Exception(message);
         }
 
         private static string GetServer(string ralrenoPhotoOrderFolder) => Path.GetPathRoot(ralrenoPhotoOrderFolder);
@@ -133,7 +159,7 @@ namespace SldControl.RalrenoKiosk
                     if (imagePath == null)
                     {
                         // One missing image aborts the whole order before anything is queued.
-                        throw new Exception("Missing image");
+                        throw Refuse(ralrenoPhotoOrderFolder, commandFilename, workOrderId, "Missing image");
                     }
                     // Display names restart at image1 within each size group.
                     prints.Add(new SldPrint(imagePath, print.Qty, print.WidthIn, print.HeightIn) { DisplayImageName = $"image{++index}" });

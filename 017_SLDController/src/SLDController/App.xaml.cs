@@ -27,6 +27,7 @@ namespace SLDController
             {
                 MessageBox.Show("SldController is already running", "Check", MessageBoxButton.OK, MessageBoxImage.Warning);
                 Current.Shutdown();
+                return;
             }
             Current.DispatcherUnhandledException += Current_DispatcherUnhandledException;
             // Covers exceptions thrown off the UI thread, which the dispatcher handler never sees.
@@ -38,7 +39,7 @@ namespace SLDController
             object sender,
             System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
         {
-            MessageBox.Show(e.ToString(), "Sorry, A fatal error, type 1, has occurred", MessageBoxButton.OK, MessageBoxImage.Error);
+            MessageBox.Show(e.Exception.ToString(), "Sorry, A fatal error, type 1, has occurred", MessageBoxButton.OK, MessageBoxImage.Error);
             Current.Shutdown();
         }
 
@@ -46,7 +47,7 @@ namespace SLDController
             object sender,
             UnhandledExceptionEventArgs e)
         {
-            MessageBox.Show(e.ToString(), "Sorry,A fatal error, type 2, has occurred", MessageBoxButton.OK, MessageBoxImage.Error);
+            MessageBox.Show(e.ExceptionObject.ToString(), "Sorry,A fatal error, type 2, has occurred", MessageBoxButton.OK, MessageBoxImage.Error);
             Current.Shutdown();
         }
     }

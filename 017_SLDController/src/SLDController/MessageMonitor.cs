@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
+using MessageAdded = SLDStatus.MessageAdded;
 
 namespace SLDController;
 

@@ -13,5 +13,6 @@ namespace SLDController.ViewData
         public string? Length;
         public SurfaceTypeEnum Surface;
         public string? Printer;
+        public IndexIdPrint IndexPrint;
     }
 }

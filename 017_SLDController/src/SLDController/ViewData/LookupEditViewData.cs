@@ -100,6 +100,7 @@ namespace SLDController.ViewData
         private SurfaceTypeEnum _selectedSurfaceTypeEnum;
 
         [ObservableProperty]
+        [NotifyCanExecuteChangedFor(nameof(SaveCommand))]
         private IndexIdPrint _selectedIndexPrint;
 
         [ObservableProperty]
@@ -120,14 +121,14 @@ namespace SLDController.ViewData
 
             if (!width.HasValue || !length.HasValue)
             {
-                MessageBox.Show("The page does not have width or length set", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                ShowError("The page does not have width or length set");
                 return;
             }
 
             // Length must lie between 2 and 39 inclusive; width gets no range check here.
             if ((length.HasValue) && ((length < 2.0) || (length > 39)))
             {
-                MessageBox.Show($"The length {length} is out of range", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                ShowError($"The length {length} is out of range");
                 return;
             }
 
@@ -149,9 +150,17 @@ namespace SLDController.ViewData
             }
             else
             {
-                MessageBox.Show("Data error");
+                ShowError("Data error");
             }
 
+        }
+
+        /// <summary>
+        /// The save path names no WPF type itself, so it also runs where WPF is not loaded (tests).
+        /// </summary>
+        private static void ShowError(string message)
+        {
+            MessageBox.Show(message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
         private void MakeDirectory(string subFolder)
@@ -165,6 +174,11 @@ namespace SLDController.ViewData
                 return;
             }
 
+            AskMakeDirectory(folderName);
+        }
+
+        private static void AskMakeDirectory(string folderName)
+        {
             if (MessageBox.Show("Create this folder: " + folderName, "Create folder", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.Yes) == MessageBoxResult.Yes)
             {
                 try
@@ -212,13 +226,13 @@ namespace SLDController.ViewData
                 PrintWidthIn = lookup.PrintWidth.ToString();
                 PrintLengthIn = lookup.PrintLength.ToString();
                 SelectedSurfaceTypeEnum = lookup.SurfaceType;
+                SelectedIndexPrint = lookup.IndexIdPrint;
                 SelectedPrinter = lookup.Printer;
 
                 // The snapshot is built from the property values after they were set, so it
                 // already matches CurrentLookupItem and Save stays disabled until something
-                // changes. Printer is not copied into it, so a loaded printer is compared against
-                // null in the snapshot.
-                SavedLookupItem = new LookupDataItem(_lookupId) { Folder = FolderName, Length = PrintLengthIn, Width = PrintWidthIn, Surface = SelectedSurfaceTypeEnum };
+                // changes.
+                SavedLookupItem = new LookupDataItem(_lookupId) { Folder = FolderName, Length = PrintLengthIn, Width = PrintWidthIn, Surface = SelectedSurfaceTypeEnum, IndexPrint = SelectedIndexPrint, Printer = SelectedPrinter };
                 // Both items are rebuilt after the setters ran, so the setters' changes went to
                 // the previous item and are replaced here by the same values.
                 CurrentLookupItem = SavedLookupItem with { };
@@ -352,6 +366,11 @@ namespace SLDController.ViewData
         partial void OnSelectedPrinterChanged(string value)
         {
             CurrentLookupItem.Printer = value;
+        }
+
+        partial void OnSelectedIndexPrintChanged(IndexIdPrint value)
+        {
+            CurrentLookupItem.IndexPrint = value;
         }
 
         public void LoadPrinters()

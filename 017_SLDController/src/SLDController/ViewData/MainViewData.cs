@@ -25,12 +25,12 @@ using SLDStatus;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using BeltaLix.Message;
-using UserReg;
 using Settings = SLDController.Properties.Settings;
 
 namespace SLDController.ViewData;
@@ -88,8 +88,6 @@ public class MainViewData : ObservableObject, IDisposable
     /// Static, like OrderStatuses, so the selection is shared by every instance of this class.
     /// </summary>
     private static WaitingOrderStatus _selectedWaitingOrderStatus;
-
-    private bool _indexPrintEnabled;
 
     private bool waitingHotfolder = false;
 
@@ -368,7 +366,7 @@ public class MainViewData : ObservableObject, IDisposable
         }
 
         hotfolder.DeleteFolder = deleteHotFolder;
-        hotfolder.StartPoller(MyGuid, Settings.Default.HotFolderFolder, 5);
+        hotfolder.StartPoller(MyGuid, hotFolder, 5);
     }
 
     /// <summary>
@@ -536,6 +534,8 @@ public class MainViewData : ObservableObject, IDisposable
 
         _orderProcessing.OpenPrinters(nozzleCheck);
 
+        // A rescan with no printer open has not stopped the earlier timer.
+        OrderTimerManage?.Dispose();
         OrderTimerManage = new OrderTimerManage(_orderProcessing);
         OrderTimerManage.Quality = (SLDPrintQuality
             )Settings.Default.SLDPrintQuality;
@@ -925,10 +925,10 @@ public class MainViewData : ObservableObject, IDisposable
         get => IdPrint != IndexIdPrint.None;
         set
         {
-            if (value == _indexPrintEnabled) return;
+            if (value == IndexPrintEnabled) return;
 
-            _indexPrintEnabled = value;
-            OnPropertyChanged();
+            // Stored through IdPrint, which the getter reads; switching on starts with an index print first.
+            IdPrint = value ? IndexIdPrint.FirstIndex : IndexIdPrint.None;
         }
     }
 
@@ -978,6 +978,24 @@ public class MainViewData : ObservableObject, IDisposable
 
         // The dispatcher is passed so the monitor can add the message on the UI thread.
         Monitor.AddMessage(messageItem, Application.Current.Dispatcher);
+    }
+
+    /// <summary>
+    /// The nozzle check is allowed while not printing; RelayCommand asks CanNozzleCheck again only when told.
+    /// </summary>
+    protected override void OnPropertyChanged(PropertyChangedEventArgs e)
+    {
+        base.OnPropertyChanged(e);
+        if (e.PropertyName == nameof(IsPrinting)) RefreshNozzleCheck();
+    }
+
+    /// <summary>
+    /// A separate method, so that other property changes load no WPF type.
+    /// </summary>
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private void RefreshNozzleCheck()
+    {
+        Application.Current?.Dispatcher.InvokeAsync(NozzleCheckCommand.NotifyCanExecuteChanged);
     }
 
     public void Dispose()

@@ -18,6 +18,18 @@ namespace SLDController.Views
 
         public string HotFolder { get; set; }
 
+        /// <summary>
+        /// The subfolder a new lookup starts with, e.g. one listed as missing.
+        /// </summary>
+        public string FolderName { get; set; }
+
+        /// <summary>
+        /// Opens the editor on a new lookup.
+        /// </summary>
+        public LookupEdit() : this(null)
+        {
+        }
+
         public LookupEdit(Guid? selectedLookupId)
         {
             InitializeComponent();
@@ -42,6 +54,10 @@ namespace SLDController.Views
 
         private async void LookupEdit_OnLoaded(object sender, RoutedEventArgs e)
         {
+            // A hot folder given by the caller replaces the one from the settings.
+            if (!string.IsNullOrEmpty(HotFolder))
+                _lookupViewData.HotFolder = HotFolder;
+
             if (_selectedLookupId.HasValue)
             {
                 // Existing lookup: its data loads first, then its printer choices.
@@ -50,10 +66,12 @@ namespace SLDController.Views
             }
             else
             {
-                // New lookup: data loads under a fresh id and gets its own new hot folder id; no
-                // printers are loaded.
+                // New lookup: data loads under a fresh id and gets its own new hot folder id, then
+                // the printer choices and the given subfolder, if any.
                 await _lookupViewData.LoadData(Guid.NewGuid());
                 _lookupViewData.hotFolderId = Guid.NewGuid();
+                _lookupViewData.LoadPrinters();
+                _lookupViewData.FolderName = FolderName;
             }
             // Subscribed only after loading, so changes made while loading never reach the
             // handler.

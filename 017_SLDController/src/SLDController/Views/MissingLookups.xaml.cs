@@ -34,9 +34,9 @@ public partial class MissingLookups : Window, INotifyPropertyChanged
     }
 
     /// <summary>
-    /// With "add", the editor opens only if a lookup is selected; any other parameter opens it
-    /// regardless. Close runs after ShowDialog returns, so this dialog stays open while the editor
-    /// is up.
+    /// With "add", the editor opens for the selected folder, only if one is selected; any other
+    /// parameter ("ignore") just closes. Close runs after ShowDialog returns, so this dialog stays
+    /// open while the editor is up.
     /// </summary>
     private void OnAdd(object arg)
     {
@@ -44,12 +44,7 @@ public partial class MissingLookups : Window, INotifyPropertyChanged
         {
             if (SelectedLookup == null)
                 return;
-            var leditWindow = new LookupEdit();
-            leditWindow.ShowDialog();
-        }
-        else
-        {
-            var leditWindow = new LookupEdit();
+            var leditWindow = new LookupEdit { HotFolder = _hotfolder, FolderName = SelectedLookup };
             leditWindow.ShowDialog();
         }
         Close();

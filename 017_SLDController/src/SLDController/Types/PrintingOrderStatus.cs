@@ -1,0 +1,24 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+
+namespace SLDController.Types;
+
+/// <summary>
+/// An order a printer is printing, as shown in its printer row.
+/// </summary>
+public partial class PrintingOrderStatus : ObservableObject
+{
+    public PrintingOrderStatus(Guid splitOrderId, string orderNumber)
+    {
+        SplitOrderId = splitOrderId;
+        OrderNumber = orderNumber;
+    }
+
+    public Guid SplitOrderId { get; }
+
+    public string OrderNumber { get; }
+
+    [ObservableProperty] private DateTime _lastDateTime;
+    [ObservableProperty] private string _message = string.Empty;
+    [ObservableProperty] private int _printed;
+    [ObservableProperty] private int _total;
+}

@@ -1,0 +1,268 @@
+using System.Globalization;
+using System.Text;
+using BeltaLix.Data;
+using BeltaLix.DevModeManage;
+using BeltaLix.Enums;
+using BeltaLix.Order;
+using BeltaLix.OrderStatus;
+using BeltaLix.PrinterMedia;
+using BeltaLix.Status;
+using D700D800Wrapper.D700;
+using D700D800Wrapper.D800D1000D500;
+using GarveVex;
+using ImageManage;
+using PrinterController;
+using SLDOutput;
+using SLDOutput.DevMode;
+using SLDOutput.Event;
+using SLDStatus;
+using XmlLibrary;
+using static D700D800Wrapper.Common.PSMSDKCommonDefines;
+
+namespace Tests;
+
+/// <summary>
+/// 019's print engine on the printer SDK and driver stand-ins (stubs/PsmSdk, stubs/PicWrapper64) with
+/// their default printers, one per model named after it. The open printer lists of 005 are
+/// process-wide, so these share the "PsmSdk" collection and leave the lists empty.
+/// </summary>
+[Collection("PsmSdk")]
+public class PrintEngineTests
+{
+    [Fact]
+    public void OpenPrinters_opens_every_stand_in_printer_with_its_letter_code_and_initialises_it()
+    {
+        Assert.True(PrinterInstance.Instance.Start());
+        var statuses = new List<string>();
+        var connectPrint = new ConnectPrint(PrepareOrder.GetTempPath(), ProfileSource.sRgb, "", true);
+        connectPrint.ConnectPrintPrinterStatus += (_, e) =>
+        {
+            lock (statuses) statuses.Add($"{e.PrinterDetail.PrinterName}: {e.Message}");
+        };
+        try
+        {
+            connectPrint.OpenPrinters(false);
+
+            var registered = PrinterInstance.Instance.EnumRegisteredPrinters().Select(p => p.szPrinterName).ToList();
+            Assert.Equal(4, registered.Count);
+            var codes = new[] { "A", "B", "C", "D" };
+            Assert.Equal(codes, SldPrintController.OpenPrinterList.Keys.Order());
+            for (var i = 0; i < registered.Count; i++)
+            {
+                var name = registered[i];
+                Assert.Equal(name, SldPrintController.OpenPrinterList[codes[i]].Name);
+                Assert.Equal(name, ConnectPrintStatic.GetNameFromRalrenoCode(codes[i]));
+                Assert.True(SldPrintController.PrintControllerList[name].Initialized);
+                Assert.Contains($"{name}: Opened", statuses);
+                Assert.Contains($"{name}: Standby", statuses);
+            }
+        }
+        finally
+        {
+            PrinterManager.ClosePrinters();
+            SldPrintController.PrintControllerList.Clear();
+            SldPrintController.OpenPrinterList.Clear();
+            PSM_SDKD700.PSM_ExitInstance();
+            PSMSDKLib.PSM_ExitInstance();
+        }
+    }
+
+    [Fact]
+    public void FillDevMode_keeps_a_driver_block_for_each_length_of_an_order()
+    {
+        // 152 mm twice, 203 mm, and 50 mm, which the D700 prints at its shortest length, 89 mm
+        Assert.True(DevModeManager.FillDevMode(new List<double> { 152, 203, 152, 50 }, "SL-D700", PrinterModelEnum.D700,
+            1520, 700, SLDPrintQuality.Standard, true, false));
+
+        foreach (var lengthx10 in new[] { 1520, 2030, 890 })
+        {
+            var setting = DevModeListing.GetDevModeSetting("SL-D700", 1520, lengthx10, 700, PrinterModelEnum.D700);
+            Assert.NotNull(setting);
+            Assert.Equal(300, setting.Dpi);
+            Assert.Equal("SL-D700", Encoding.Unicode.GetString(setting.DevMode, 0, 64).TrimEnd('\0'));
+        }
+
+        Assert.Null(DevModeListing.GetDevModeSetting("SL-D700", 1520, 500, 700, PrinterModelEnum.D700));
+        // a printer the driver does not know gives no block
+        Assert.False(DevModeManager.FillDevMode(new List<double> { 152 }, "No such printer", PrinterModelEnum.D700,
+            1520, 700, SLDPrintQuality.Standard, true, false));
+    }
+
+    [Fact]
+    public void SendXmlStatus_writes_the_kiosk_status_files()
+    {
+        using var kiosk = new TempFolder();
+        AddPrinter("Kiosk D800", "L", 0x7801, PrinterModelEnum.D800);
+        var statusId = new PrinterStatusId(0x7801, PrinterModelEnum.D800);
+        GetCurrentStatus.PrinterStatusDict[statusId] = new CurrentStatus("Glossy", 700,
+            new PaperWidth { WidthMmx10 = 1520 }, "", new PaperWidth(), 0, PSM_STATUS.PSM_STATUS_STANDBY, 12, 0);
+        try
+        {
+            SendXmlStatus.SaveOrderStatus(kiosk.Path, new SaveOrderStatus
+            {
+                Machine = "L", OrderNumber = "K-7", Total = 4, Printed = 1, Status = "Printing", Message = "Printing"
+            });
+            SendXmlStatus.SaveReport(kiosk.Path, FinishType.success, "K-7", "Printed 4/4", "");
+            SendXmlStatus.SaveError(kiosk.Path, ConnectPrintStatic.FakeError());
+            var printers = SendXmlStatus.SavePrinterStatus(kiosk.Path);
+
+            var order = Assert.Single(TimeFiles(kiosk, "order_status.xml"));
+            Assert.Contains("<OrderNo>K-7</OrderNo>", order);
+            Assert.Contains("<printedNum>1</printedNum>", order);
+            Assert.Contains("<Text>Printed 4/4</Text>", File.ReadAllText(Path.Combine(kiosk.Path, "report.xml")));
+            Assert.Contains("<ErrorNo>W-1304</ErrorNo>", Assert.Single(TimeFiles(kiosk, "error.xml")));
+            var list = Assert.Single(TimeFiles(kiosk, "printer_list.xml"));
+            Assert.Contains("<ID>L</ID>", list);
+            Assert.Contains("<Status>Standby</Status>", list);
+            Assert.Contains("<PaperWidth>1520</PaperWidth>", list);
+            var printer = Assert.Single(printers);
+            Assert.Equal(("Kiosk D800", "L", "Standby"), (printer.PrinterName, printer.PrinterCode, printer.Message));
+        }
+        finally
+        {
+            GetCurrentStatus.PrinterStatusDict.TryRemove(statusId, out _);
+            SldPrintController.OpenPrinterList.Clear();
+        }
+    }
+
+    [Fact]
+    public void ErrorCode_reads_a_message_and_fills_its_macros_from_the_error_table()
+    {
+        using var table = WriteErrorTable();
+
+        var error = ErrorCode.GetErrorMessageIni(PrinterModelEnum.D800, 1304, new[] { 2, 3, 0, 0, 0, 0, 0, 0 });
+
+        Assert.Equal(("W-1304", "Top cover open.", "Replace the Cyan and Black ink.", "Close it within 2 minutes."),
+            (error.ErrorID, error.Message1, error.Message2, error.Message3));
+        Assert.Equal((2, "OK", "Cancel", 1), (error.NumberOfButton, error.ButtonString1, error.ButtonString2, error.AutoRecovery));
+        // an ink number the table does not list is passed over
+        Assert.Equal("Check the Magenta ink.",
+            ErrorCode.GetErrorMessageIni(PrinterModelEnum.D800, 2201, new[] { 9, 1, 0, 0, 0, 0, 0, 0 }).Message2);
+    }
+
+    [Fact]
+    public void An_event_of_a_printer_printing_a_kiosk_order_is_kept_reported_and_written_as_error_xml()
+    {
+        // The error windows of SldEventManager are WPF; what runs here is its routing and the kiosk
+        // error it writes: the printer's kiosk folder, the error from the table, error.xml.
+        using var table = WriteErrorTable();
+        using var kiosk = new TempFolder();
+        AddPrinter("Kiosk D700", "B", 0x7702, PrinterModelEnum.D700);
+        var order = new SldOrder(Guid.NewGuid(), SenderType.RalrenoKiosk, kiosk.Path, "K-8", 152, false,
+            SLDPrintQuality.Standard, DateTime.Now, IndexIdPrint.None, false, new List<SldPrint>(), FitSetting.FillBoth)
+        {
+            PrinterDetail = new PrinterDetail("Kiosk D700", "B", 0x7702, PrinterModelEnum.D700)
+        };
+        Assert.True(PrintingOrdersManage.AddPrintingOrder(order));
+        var messages = new List<(string, Error)>();
+        EventClass.D700MessageDel onMessage = (name, error) => messages.Add((name, error));
+        EventClass.D700Message += onMessage;
+        try
+        {
+            // an event of a printer that is not open is dropped before it is queued
+            SldEventManager.NotifyEvent(Event(0x7777, EventFlag.Yes), kiosk.Path);
+            Assert.True(EventQueueManager.IsEmpty());
+
+            var kioskPath = PrintingOrdersManage.GetKioskPath(0x7702, PrinterModelEnum.D700);
+            Assert.Equal(kiosk.Path, kioskPath);
+            var occurred = new EventArg(Guid.NewGuid(), Event(0x7702, EventFlag.Yes), "Kiosk D700", PrinterModelEnum.D700, kioskPath);
+            EventQueueManager.Add2Queue(occurred);
+            Assert.Same(occurred, EventQueueManager.Dequeue());
+            EventClass.AddEvent(occurred);
+            var error = EventClass.GetError(PrinterModelEnum.D700, occurred.Eventinfo);
+            SendXmlStatus.SaveError(kioskPath, error);
+
+            Assert.Equal(("B", "W-1304", "Top cover open.", ErrorReset.NeedsReset),
+                (error.MachineID, error.ErrorNo, error.ErrorString1, error.IsReset));
+            var xml = Assert.Single(TimeFiles(kiosk, "error.xml"));
+            Assert.Contains("<MachineID>B</MachineID>", xml);
+            Assert.Contains("<ErrorString2>Replace the Cyan and Black ink.</ErrorString2>", xml);
+            Assert.True(EventClass.NotifyEventArgsToReset.ContainsKey(occurred.Id));
+
+            // the printer reports the event over: it is no longer kept, and is reported as reset
+            EventClass.AddEvent(occurred with { Id = Guid.NewGuid(), Eventinfo = Event(0x7702, EventFlag.No) });
+            Assert.Empty(EventClass.NotifyEventArgsToReset);
+            Assert.Equal(new[] { ErrorReset.NeedsReset, ErrorReset.HasReset }, messages.Select(m => m.Item2.IsReset));
+            Assert.All(messages, m => Assert.Equal("Kiosk D700", m.Item1));
+        }
+        finally
+        {
+            EventClass.D700Message -= onMessage;
+            PrintingOrdersManage.RemovePrintingOrder(order.Id);
+            SldPrintController.OpenPrinterList.Clear();
+        }
+    }
+
+    private static EventInfo Event(nint handle, EventFlag occurred) =>
+        new(handle, PrinterModelEnum.D700, 1304, 0, 0, occurred, EventFlag.Yes, new[] { 2, 3, 0, 0, 0, 0, 0, 0 });
+
+    private static void AddPrinter(string name, string code, nint handle, PrinterModelEnum model) =>
+        SldPrintController.OpenPrinterList[code] = new PrinterStatusSelection(new PrinterStatusDetail
+        {
+            Name = name, RalrenoCode = code, Handle = handle, PrinterModelEnum = model
+        });
+
+    /// <summary>The contents of the time-stamped files of one kind, each of which has its ".done" marker.</summary>
+    private static IEnumerable<string> TimeFiles(TempFolder folder, string name) =>
+        Directory.GetFiles(folder.Path, name + ".*").Where(f => !f.EndsWith(".done"))
+            .Select(f =>
+            {
+                Assert.Equal("1", File.ReadAllText(f + ".done"));
+                return File.ReadAllText(f);
+            }).ToList();
+
+    /// <summary>
+    /// D700/D800 take their table from the registry, which this machine lacks, and then from
+    /// PSM_ErrorCtrl_EN.ert beside the program.
+    /// </summary>
+    private static ErrorTable WriteErrorTable()
+    {
+        var table = new ErrorTable(CultureInfo.CurrentCulture);
+        // The table's language comes from the culture's name, which the invariant culture lacks.
+        CultureInfo.CurrentCulture = new CultureInfo("en-US");
+        File.WriteAllText(ErrorTable.File, """
+        [MACRO_INK]
+        0=Yellow
+        1=Magenta
+        2=Cyan
+        3=Black
+        4=Light Cyan
+        5=Light Magenta
+        6=Gray
+        7=Light Gray
+        [1304]
+        ErrorID=W-1304
+        Message1=Top cover open.
+        Message2=Replace the $MACRO_INK$ and $MACRO_INK$ ink.
+        Message3=Close it within $MACRO_NUMBER$ minutes.
+        NumberOfButton=2
+        ButtonString1=OK
+        ButtonString2=Cancel
+        AutoRecovery=1
+        AutoRecoveryForDriver=0
+        Comment=
+        [2201]
+        ErrorID=E-2201
+        Message1=Ink end.
+        Message2=Check the $MACRO_INK$ ink.
+        Message3=
+        NumberOfButton=1
+        ButtonString1=OK
+        AutoRecovery=0
+        AutoRecoveryForDriver=0
+        Comment=
+        """);
+        return table;
+    }
+
+    private sealed class ErrorTable(CultureInfo culture) : IDisposable
+    {
+        public static readonly string File = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PSM_ErrorCtrl_EN.ert");
+
+        public void Dispose()
+        {
+            CultureInfo.CurrentCulture = culture;
+            System.IO.File.Delete(File);
+        }
+    }
+}
