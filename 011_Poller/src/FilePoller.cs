@@ -200,9 +200,9 @@ namespace Poller
                 return;
             }
             // A changed total notifies listeners that content is still arriving, with no folder
-            // names.
-            AddFiles(null);
+            // names. The total is kept first, so a listener that throws cannot stop it settling.
             _lastFileLength = total;
+            AddFiles(null);
         }
 
         private bool WaitForUnlockedFiles(IList<string> folderNames)

@@ -1,4 +1,3 @@
-using System.Runtime.InteropServices;
 using BeltaLix.Enums;
 using BeltaLix.Order;
 using BeltaLix.OrderQueue;
@@ -24,15 +23,6 @@ namespace Tests;
 [Collection("SldControl")]
 public class OrderProcessingTests
 {
-    [DllImport("libc", EntryPoint = "setenv")]
-    private static extern int SetNativeEnvironment(string name, string? value, int overwrite);
-
-    [DllImport("libc", EntryPoint = "getenv")]
-    private static extern nint GetNativeEnvironment(string name);
-
-    [DllImport("libc", EntryPoint = "unsetenv")]
-    private static extern int UnsetNativeEnvironment(string name);
-
     private static WaitingOrder Order(string image, double width, double height) =>
         new(SenderType.Remote, "Remote", Guid.NewGuid(), $"R{width}x{height}",
             new List<SldPrint> { new(image, 1, width, height) }, false, false, SurfaceTypeEnum.Any, "", "", DateTime.Now, "")
@@ -41,8 +31,6 @@ public class OrderProcessingTests
     [Fact]
     public async Task The_next_order_goes_to_a_printer_with_its_paper_and_one_nobody_can_take_stays_queued()
     {
-        var printersBefore = Marshal.PtrToStringAnsi(GetNativeEnvironment("PSM_STUB_PRINTERS"));
-        SetNativeEnvironment("PSM_STUB_PRINTERS", "SL-D700:Queue D700:Q700;SL-D1000:Queue D1000:Q1000", 1);
         while (QueueHandling.GetNextOrder() is { } old) QueueHandling.RemoveQueuedOrder(old.WaitingOrderId);
         using var folder = new TempFolder();
         var orderProcessing = new OrderProcessing(folder.Path, ProfileSource.sRgb, "", false);
@@ -55,8 +43,8 @@ public class OrderProcessingTests
         try
         {
             orderProcessing.OpenPrinters(false);
-            Assert.Contains("Queue D1000", opened);
-            // the D700 (A) has a 6 in roll, the D1000 (B) an 8 in roll
+            Assert.Contains("SL-D1000", opened);
+            // the stand-in's default printers: the D700 (A) has a 6 in roll, the others an 8 in roll; the D1000 (C) takes the 8x10
             foreach (var printer in SldPrintController.OpenPrinterList.Values)
             {
                 var roll = new PaperWidth { WidthMmx10 = printer.PrinterModelEnum == BeltaLix.Data.PrinterModelEnum.D700 ? 1524 : 2032 };
@@ -70,7 +58,7 @@ public class OrderProcessingTests
             var print = orderProcessing.PrintNextOrder(IndexIdPrint.None, SLDPrintQuality.Standard, false, false, 0, 0);
             Assert.Same(print, await Task.WhenAny(print, Task.Delay(TimeSpan.FromSeconds(60))));
 
-            Assert.Equal(new MachineSpec("B", false), order.MachineSpec);
+            Assert.Equal(new MachineSpec("C", false), order.MachineSpec);
             List<PrinterOrderStatus> seen;
             lock (statuses) seen = statuses.ToList();
             Assert.Equal(new[] { SuccessStatus.NotPrinted, SuccessStatus.Warning },
@@ -78,12 +66,12 @@ public class OrderProcessingTests
             var forOrder = seen.Where(s => s.SplitOrderId == order.WaitingOrderId).ToList();
             Assert.Equal(SuccessStatus.NotPrinted, forOrder[0].OrderStatus);
             var preparing = Assert.Single(forOrder, s => s.OrderStatus == SuccessStatus.Preparing);
-            Assert.Equal(("Queue D1000", "B"), (preparing.Printer, preparing.PrinterLetter));
+            Assert.Equal(("SL-D1000", "C"), (preparing.Printer, preparing.PrinterLetter));
             Assert.True(forOrder.Last().OrderStatus >= SuccessStatus.Cancelled);
 
             // the printed order has left the queue and the busy list; the one too big waits on
             Assert.Null(QueueHandling.GetQueuedOrder(order.WaitingOrderId));
-            Assert.Equal(0, ManageBusyOrders.GetBusyCount("B"));
+            Assert.Equal(0, ManageBusyOrders.GetBusyCount("C"));
             Assert.True(QueueHandling.GetQueuedOrder(tooBig.WaitingOrderId)?.Queued);
         }
         finally
@@ -95,8 +83,6 @@ public class OrderProcessingTests
             GetCurrentStatus.PrinterStatusDict.Clear();
             PSM_SDKD700.PSM_ExitInstance();
             PSMSDKLib.PSM_ExitInstance();
-            if (printersBefore is null) UnsetNativeEnvironment("PSM_STUB_PRINTERS");
-            else SetNativeEnvironment("PSM_STUB_PRINTERS", printersBefore, 1);
         }
     }
 }

@@ -39,8 +39,8 @@ public class XmlManage
     }
 
     /// <summary>
-    /// Index print and quality that the kiosk orders queued from now on carry (null: the printing
-    /// settings decide).
+    /// Index print and quality copied onto the kiosk orders queued from now on (the kiosk store's
+    /// values; null when it has none).
     /// </summary>
     public void SetIndexQuality(IndexIdPrint? indexIdPrint, SLDPrintQuality? quality)
     {
@@ -123,17 +123,20 @@ public class XmlManage
     private void PollFolder(string folder)
     {
         // A missing folder (e.g. a share that is offline) is reported once until it is back.
-        bool exists = Directory.Exists(folder);
-        bool reported;
-        lock (_folders)
+        if (!Directory.Exists(folder))
         {
-            reported = exists ? !_missingFolders.Remove(folder) : !_missingFolders.Add(folder);
-        }
-        if (!exists)
-        {
-            if (!reported)
+            bool first;
+            lock (_folders)
+            {
+                first = _missingFolders.Add(folder);
+            }
+            if (first)
                 Report(folder, "Missing or inaccessible folder");
             return;
+        }
+        lock (_folders)
+        {
+            _missingFolders.Remove(folder);
         }
 
         var commandFile = RalrenoSettings.CommandXmlFile(folder);

@@ -25,6 +25,7 @@ using System.Windows;
 using System.Windows.Forms;
 using MessageBox = System.Windows.MessageBox;
 using OpenFileDialog = Microsoft.Win32.OpenFileDialog;
+using Settings = SLDConnector.Properties.Settings;
 
 namespace SLDConnector.ViewData
 {
@@ -136,6 +137,9 @@ namespace SLDConnector.ViewData
                     foreach (SettingsProperty s in Settings.Default.Properties)
                     {
                         var value = Settings.Default[s.Name];
+                        // A setting never saved (e.g. DisabledPrinters) is null; it is left out, so a
+                        // restore keeps its current value.
+                        if (value is null) continue;
                         allSettings.Add(s.Name, value is StringCollection collection ? string.Join("|", collection.Cast<string>()) : value.ToString());
                     }
                     await dataBackup.SaveSettingsAsync(allSettings);

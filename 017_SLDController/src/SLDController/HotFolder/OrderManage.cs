@@ -1,7 +1,7 @@
+using BeltaLix.Data;
 using BeltaLix.Enums;
 using BeltaLix.Order;
 using BeltaLix.OrderQueue;
-using BeltaLix.Data;
 using BeltaLix.Status;
 using HotFolderSettings;
 using Poller;

@@ -981,21 +981,18 @@ public class MainViewData : ObservableObject, IDisposable
     }
 
     /// <summary>
+    /// The UI thread's context (the window creates this view data), where the nozzle-check button is refreshed.
+    /// </summary>
+    private readonly SynchronizationContext? _uiContext = SynchronizationContext.Current;
+
+    /// <summary>
     /// The nozzle check is allowed while not printing; RelayCommand asks CanNozzleCheck again only when told.
     /// </summary>
     protected override void OnPropertyChanged(PropertyChangedEventArgs e)
     {
         base.OnPropertyChanged(e);
-        if (e.PropertyName == nameof(IsPrinting)) RefreshNozzleCheck();
-    }
-
-    /// <summary>
-    /// A separate method, so that other property changes load no WPF type.
-    /// </summary>
-    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void RefreshNozzleCheck()
-    {
-        Application.Current?.Dispatcher.InvokeAsync(NozzleCheckCommand.NotifyCanExecuteChanged);
+        if (e.PropertyName == nameof(IsPrinting))
+            _uiContext?.Post(_ => NozzleCheckCommand.NotifyCanExecuteChanged(), null);
     }
 
     public void Dispose()
