@@ -82,7 +82,6 @@ public class PrinterControllerTests
         Assert.True(done.Task.Wait(Wait));
         Assert.Equal(controller.PrinterDetail.Handle, done.Task.Result.PrinterHandle);
         Assert.Equal(PSM_COMPLETION.PSM_COMPLETION_OK, done.Task.Result.Result);
-        Assert.True(controller.Initialized);
     });
 
     [Fact]

@@ -70,7 +70,7 @@ public sealed class SldPrintController : ISldPrintController
 
     /// <summary>
     /// false until initialised; null while an accepted InitializePrinter request waits for its
-    /// completion callback, which sets true (completed OK) or false.
+    /// completion callback, whose handler (019 SldInitialize) sets true (completed OK) or false.
     /// </summary>
     public bool? Initialized { get; set; } = false;
     public bool NozzleCheck { get; set; }
@@ -630,7 +630,6 @@ public sealed class SldPrintController : ISldPrintController
             p.Value.PrinterDetail.Handle == handle &&
             p.Value.PrinterDetail.PrinterModelEnum == PrinterModelEnum.D700);
 
-        if (printController != null) printController.Initialized = eventInfo.Result == D700D800Wrapper.Common.PSMSDKEvents.PSM_COMPLETION.PSM_COMPLETION_OK;
         printController?.InitNotifyEventD700?.Invoke(eventInfo);
     }
     public static void OnPSM_NOTIFYINITIALIZECOMPLETIOND800(ref PSM_INITIALIZECOMPLETEINFO eventInfo)
@@ -640,7 +639,6 @@ public sealed class SldPrintController : ISldPrintController
             p.Value.PrinterDetail.Handle == handle &&
             p.Value.PrinterDetail.PrinterModelEnum == PrinterModelEnum.D800);
 
-        if (printController != null) printController.Initialized = eventInfo.Result == D700D800Wrapper.Common.PSMSDKEvents.PSM_COMPLETION.PSM_COMPLETION_OK;
         printController?.InitNotifyEvent?.Invoke(eventInfo);
     }
     public static void OnPSM_NOTIFYINITIALIZECOMPLETIOND1000(ref PSM_INITIALIZECOMPLETEINFO eventInfo)
@@ -650,7 +648,6 @@ public sealed class SldPrintController : ISldPrintController
             p.Value.PrinterDetail.Handle == handle &&
             p.Value.PrinterDetail.PrinterModelEnum == PrinterModelEnum.D1000);
 
-        if (printController != null) printController.Initialized = eventInfo.Result == D700D800Wrapper.Common.PSMSDKEvents.PSM_COMPLETION.PSM_COMPLETION_OK;
         printController?.InitNotifyEvent?.Invoke(eventInfo);
     }
     public static void OnPSM_NOTIFYINITIALIZECOMPLETIOND500(ref PSM_INITIALIZECOMPLETEINFO eventInfo)
@@ -660,7 +657,6 @@ public sealed class SldPrintController : ISldPrintController
             p.Value.PrinterDetail.Handle == handle &&
             p.Value.PrinterDetail.PrinterModelEnum == PrinterModelEnum.D500);
 
-        if (printController != null) printController.Initialized = eventInfo.Result == D700D800Wrapper.Common.PSMSDKEvents.PSM_COMPLETION.PSM_COMPLETION_OK;
         printController?.InitNotifyEvent?.Invoke(eventInfo);
     }
 
