@@ -1,7 +1,9 @@
 using System.Runtime.InteropServices;
 using BeltaLix.Data;
 using BeltaLix.PrinterMedia;
+using BeltaLix.Enums;
 using D700D800Wrapper.D700;
+using D700D800Wrapper.D800D1000D500;
 using SLDStatus;
 using SureLabInterfaces;
 using static D700D800Wrapper.Common.PSMSDKCommonDefines;
@@ -59,6 +61,42 @@ public class GetCurrentStatusTests
             poller.RemoveViewData(bar);
             PSM_SDKD700.PSM_ClosePrinter(handle);
             PSM_SDKD700.PSM_ExitInstance();
+        }
+    }
+
+    [Fact]
+    public async Task A_D1000_shows_its_roll_and_its_cassette()
+    {
+        // the stand-in's D1000 reports a roll source and a cassette (ASF) source
+        var info = new D700D800Wrapper.Define.D8001000.PSM_SDKINSTANCEINFO { SDKVersion = PSMSDKLib.PSM_INTERFACE_VERSION };
+        Assert.Equal(PSMERROR.PSMERROR_NO_ERROR, PSMSDKLib.PSM_InitInstanceEx(ref info));
+        nint handle = 0, needed = 0;
+        PSMSDKLib.PSM_EnumRegisteredPrinters(null, 0, ref needed);
+        var printers = new PSM_REGISTEREDPRINTER[needed / Marshal.SizeOf<PSM_REGISTEREDPRINTER>()];
+        PSMSDKLib.PSM_EnumRegisteredPrinters(printers, (uint)needed, ref needed);
+        var name = printers.First(p => p.szModelName.Contains("D1000")).szPrinterName;
+        Assert.Equal(PSMERROR.PSMERROR_NO_ERROR, PSMSDKLib.PSM_OpenPrinter(name, ref handle, null, null, null, null));
+        var bar = ServiceManagerTests.NewBar(name, handle, PrinterModelEnum.D1000);
+        var poller = GetCurrentStatus.GetCurrentStatusInstance;
+        poller.StartViewData(bar);
+        poller.StartTimer();
+        try
+        {
+            var deadline = DateTime.Now.AddSeconds(15);
+            while (bar.Papers.Count(p => p.WidthMmx10 > 0) < 2 && DateTime.Now < deadline)
+            {
+                await Task.Delay(100);
+            }
+
+            Assert.True(bar.GetMediaType(MediaSource.Roll).WidthMmx10 > 0);
+            Assert.True(bar.GetMediaType(MediaSource.Cassette).LengthMmx10 > 0);
+        }
+        finally
+        {
+            GetCurrentStatus.StopTimer();
+            poller.RemoveViewData(bar);
+            PSMSDKLib.PSM_ClosePrinter(handle);
+            PSMSDKLib.PSM_ExitInstance();
         }
     }
 }

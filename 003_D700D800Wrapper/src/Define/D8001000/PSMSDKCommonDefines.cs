@@ -519,10 +519,10 @@ namespace D700D800Wrapper.Define.D8001000
 		/// </summary>
 		PSM_PAPERSOURCE_MANUAL					= 0x0111,
 		/// <summary>
-		/// Roll positions callers test; the SDK has no value for them and never reports these.
+		/// Names 020 tests: the first source is the roll, the other one (Roll2) the paper cassette.
 		/// </summary>
-		PSM_PAPERSOURCE_TYPE_PAPER_ROLL1 = -1,
-		PSM_PAPERSOURCE_TYPE_PAPER_ROLL3 = -3
+		PSM_PAPERSOURCE_TYPE_PAPER_ROLL1 = PSM_PAPERSOURCE_ROLL,
+		PSM_PAPERSOURCE_TYPE_PAPER_ROLL3 = PSM_PAPERSOURCE_ASF
 	}
 
 	/// <summary>
