@@ -60,9 +60,11 @@ namespace SLDOutput
       {
         return false;
       }
-      // The wait ends on any result of the init callback, so a failed one is read here.
+      // The wait ends on any result of the init callback, so a failed one is read here. A timed-out
+      // wait leaves the printer uninitialised, so a later Initialize tries it again.
       if (!result.Value || _sldPrintController.Initialized == false)
       {
+        _sldPrintController.Initialized = false;
         return false;
       }
       _sldPrintController.Initialized = true;

@@ -59,6 +59,7 @@ public class GetCurrentStatusTests
         {
             GetCurrentStatus.StopTimer();
             poller.RemoveViewData(bar);
+            GetCurrentStatus.PrinterStatusDict.Clear();
             PSM_SDKD700.PSM_ClosePrinter(handle);
             PSM_SDKD700.PSM_ExitInstance();
         }
@@ -76,6 +77,7 @@ public class GetCurrentStatusTests
         PSMSDKLib.PSM_EnumRegisteredPrinters(printers, (uint)needed, ref needed);
         var name = printers.First(p => p.szModelName.Contains("D1000")).szPrinterName;
         Assert.Equal(PSMERROR.PSMERROR_NO_ERROR, PSMSDKLib.PSM_OpenPrinter(name, ref handle, null, null, null, null));
+        MediaData.MediaPrinters = new List<MediaPrinter>();
         var bar = ServiceManagerTests.NewBar(name, handle, PrinterModelEnum.D1000);
         var poller = GetCurrentStatus.GetCurrentStatusInstance;
         poller.StartViewData(bar);
@@ -95,6 +97,7 @@ public class GetCurrentStatusTests
         {
             GetCurrentStatus.StopTimer();
             poller.RemoveViewData(bar);
+            GetCurrentStatus.PrinterStatusDict.Clear();
             PSMSDKLib.PSM_ClosePrinter(handle);
             PSMSDKLib.PSM_ExitInstance();
         }
