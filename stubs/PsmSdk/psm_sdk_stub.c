@@ -44,6 +44,7 @@ typedef void (*NOTIFYPRINT)(PRINTCOMPLETIONINFO *);
 typedef void (*NOTIFYINIT)(INITCOMPLETEINFO *);
 typedef void (*NOTIFYPRINT_EX)(PRINTCOMPLETIONINFO_EX *);
 
+#define MEDIA 700 /* paper type = the driver's media number (Glossy), listed for every model by stubs/PicWrapper64 */
 #define MAXP 16
 #define MAXJ 64
 typedef struct {
@@ -305,7 +306,7 @@ EXPORT int PSM_GetPrinterStatus(void *h, int32_t *status)
 
 static void fill_pack(PRINTER *p, INFO_PAPER *paper, int32_t *ink, int32_t *tank)
 {
-    paper->type = 1; paper->remaining = p->paper;
+    paper->type = MEDIA; paper->remaining = p->paper;
     paper->width = strstr(p->model, "D1000") ? 210 : 152;
     memcpy(ink, p->ink, sizeof p->ink);
     *tank = p->tank;
@@ -347,13 +348,16 @@ EXPORT int PSM_GetPrinterInformationEx(void *h, int32_t id, void *out, uint32_t 
     if (!needed) return ERR_PARAMETER;
     pthread_mutex_lock(&lock);
     int i = find(h), r = i >= 0 ? NO_ERROR : ERR_INVALIDPRINTER;
-    if (r == NO_ERROR && id == 1010) { /* PSM_INFO_PAPERSOURCE: the roll, and the cassette of a D1000 */
+    if (r == NO_ERROR && id == 1010) { /* PSM_INFO_PAPERSOURCE: the roll, a D1000's roll and cassette, a D500's cassette */
         PRINTER *p = &printers[i];
-        int n = strstr(p->model, "D1000") ? 2 : 1;
+        int n = strstr(p->model, "D1000") ? 2 : 1, d500 = strstr(p->model, "D500") != NULL;
         *needed = n * (intptr_t)sizeof(INFO_PAPERSOURCE);
         if (out && cb_buf < (uint32_t)*needed) r = ERR_PARAMETER;
         else if (out) for (int k = 0; k < n; k++) {
-            INFO_PAPERSOURCE s = { k ? 0x0102 : 541, 1, k ? 50 : p->paper, 1, 0, k ? 210 : 152, k ? 297 : 0, {0} };
+            /* this SDK gives sizes in tenths of a millimetre: a D1000 has an 8" roll and an A4 cassette,
+               a D500 a 6x8" cassette */
+            INFO_PAPERSOURCE s = { k || d500 ? 0x0102 : 541, 1, k ? 50 : p->paper, MEDIA, 0,
+                                   k ? 2100 : n == 2 ? 2032 : 1520, k ? 2970 : d500 ? 2032 : 0, {0} };
             ((INFO_PAPERSOURCE *)out)[k] = s;
         }
     } else if (r == NO_ERROR && id >= 1000 && id <= 1002) *needed = 0; /* empty error history */

@@ -26,7 +26,7 @@ public class GetCurrentStatusTests
         var (name, serial) = (printers[0].szPrinterName, printers[0].szSerialNo);
         Assert.Equal(PSMERROR.PSMERROR_NO_ERROR, PSM_SDKD700.PSM_OpenPrinter(name, ref handle, null, null, null, null));
         var media = new MediaPrinter(name, PrinterModelEnum.D700, handle);
-        media.MediaRecords[1] = "Glossy";
+        media.MediaRecords[700] = "Glossy";
         MediaData.MediaPrinters = new List<MediaPrinter> { media };
         var bar = ServiceManagerTests.NewBar(name, handle, PrinterModelEnum.D700);
         var poller = GetCurrentStatus.GetCurrentStatusInstance;

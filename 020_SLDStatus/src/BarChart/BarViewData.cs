@@ -26,14 +26,12 @@ public partial class BarViewData : ObservableObject, IBarViewData
         get => _printerStatusSelection;
         set
         {
-            if (!SetProperty(ref _printerStatusSelection, value))
-            {
-                return;
-            }
-
+            // Copied before the change is raised: a row registers with the poller, which keys rows
+            // by PrinterData.Name, in its change handler.
             PrinterData.Name = value.Name;
             PrinterData.Handle = value.Handle;
             PrinterData.PrinterModelEnum = value.PrinterModelEnum;
+            SetProperty(ref _printerStatusSelection, value);
         }
     }
 
