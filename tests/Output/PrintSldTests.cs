@@ -72,6 +72,8 @@ public class PrintSldTests
         var result = Print(controller, order, statuses);
 
         Assert.Equal((SuccessStatus.Cancelled, "T-1 Order Cancelled"), (result.Response, result.Message));
+        // the programs count every status from Successful on as finished (their order grids and printer panels)
+        Assert.True(result.Response >= SuccessStatus.Successful);
         Assert.Equal(1, controller.Cancels);
         Assert.Contains(statuses, s => s.OrderStatus == SuccessStatus.Cancelled);
     }

@@ -67,7 +67,7 @@ public class OrderProcessingTests
             Assert.Equal(SuccessStatus.NotPrinted, forOrder[0].OrderStatus);
             var preparing = Assert.Single(forOrder, s => s.OrderStatus == SuccessStatus.Preparing);
             Assert.Equal(("SL-D1000", "C"), (preparing.Printer, preparing.PrinterLetter));
-            Assert.True(forOrder.Last().OrderStatus >= SuccessStatus.Cancelled);
+            Assert.True(forOrder.Last().OrderStatus >= SuccessStatus.Successful);
 
             // the printed order has left the queue and the busy list; the one too big waits on
             Assert.Null(QueueHandling.GetQueuedOrder(order.WaitingOrderId));

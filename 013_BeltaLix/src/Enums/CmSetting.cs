@@ -146,8 +146,8 @@ public enum SLDPrintQuality
 }
 
 /// <summary>
-/// Callers compare by order: the print engine needs NotSet &lt; Printing &lt; Cancelled &lt; Printed
-/// (a cancelled job can still end Printed), and everything from Printed on counts as finished.
+/// Callers compare by order: NotSet &lt; Printing &lt; Cancelling, and everything from Printed on
+/// (Printed, Error, Cancelled) counts as finished.
 /// </summary>
 public enum SuccessStatus
 {
@@ -157,9 +157,9 @@ public enum SuccessStatus
     Event,
     Warning,
     Cancelling,
-    Cancelled,
     Printed,
     Error,
+    Cancelled,
     // Other names callers use for the same states.
     NotSet = NotPrinted, Undefined = NotPrinted, None = NotPrinted, OK = NotPrinted,
     Process = Preparing,
@@ -169,7 +169,7 @@ public enum SuccessStatus
     OrderFinish = Printed, Completed = Printed,
     Failed = Error,
     // States with no equivalent above; nothing in the print engine sets them.
-    Succeeded,
+    Succeeded = Cancelled + 1,
     FinishedPartly,
     OutOfMedia,
     NodeCutting,

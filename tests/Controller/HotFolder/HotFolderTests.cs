@@ -21,13 +21,17 @@ public class HotFolderTests
         using var data = new ControllerData(temp.Path);
         var lookupId = Guid.NewGuid();
         await new Lookup().AddLookupAsync("4x6", lookupId, 4, 6, (int)SurfaceTypeEnum.Luster, IndexIdPrint.LastIndex, 0, "---");
-        var first = temp.File("hot/4x6/a.jpg", "image a");
-        var second = temp.File("hot/4x6/b.jpg", "image b");
-        var other = temp.File("hot/nolookup/c.jpg", "image c");
         var mainViewData = new MainViewData();
         WaitingOrder? waitingOrder = null;
         try
         {
+            // The Settings window stops the hot folder and starts it again as it closes (OnSettingsAsync).
+            mainViewData.StartHotFolder(Path.Combine(temp.Path, "hot"), true, true);
+            typeof(MainViewData).GetMethod("StopHotFolder", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(mainViewData, null);
+            var first = temp.File("hot/4x6/a.jpg", "image a");
+            var second = temp.File("hot/4x6/b.jpg", "image b");
+            var other = temp.File("hot/nolookup/c.jpg", "image c");
+
             // A file still open for writing keeps the job back (the poller polls every 5 s at least).
             using (new FileStream(second, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
             {
@@ -35,6 +39,8 @@ public class HotFolderTests
                 await Task.Delay(TimeSpan.FromSeconds(12));
                 Assert.DoesNotContain(QueueHandling.QueuedOrders.Values, p => p.LookupId == lookupId);
                 Assert.True(File.Exists(first));
+                // the poller's "files still arriving" has reached the view data
+                Assert.True(mainViewData.WaitingHotfolder);
             }
 
             var deadline = DateTime.Now.AddSeconds(20);

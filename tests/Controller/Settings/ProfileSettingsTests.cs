@@ -1,5 +1,6 @@
 using BeltaLix.Data;
 using GarveVex;
+using SLDOutput;
 using SLDController.UserControls;
 using SLDController.ViewData;
 
@@ -75,5 +76,19 @@ public class ProfileSettingsTests
         updates.Clear();
         ProfileSettingsViewData.CopyProfiles(a, b, updates);
         Assert.Empty(updates);
+    });
+
+    [Fact]
+    public Task A_saved_profile_is_found_by_the_print_engine_once_the_profiles_are_handed_on() => InFolder(async t =>
+    {
+        await Rows("Prof A", PrinterModelEnum.D1000);
+        ISldData data = new SldData2.Data(Path.Combine(t.Path, "SldControllerData3.db"));
+        Assert.True(await data.SaveIccProfile("Prof A", 701, "lustre.icc"));
+
+        // as the start, a rescan and the ICC window's closing do
+        await ProfileSettingsViewData.AddIccProfilesAsync();
+
+        Assert.Equal("lustre.icc", IccProfileManage.GetIccProfile("Prof A", 701));
+        Assert.Null(IccProfileManage.GetIccProfile("Prof A", 700));
     });
 }

@@ -312,6 +312,9 @@ public class MainViewData : ObservableObject, IDisposable
 
         orderManage.missingChannels -= OrderManage_missingChannels;
         orderManage.alertOrder -= OrderManage_alertOrder;
+        // A later StartHotFolder builds and subscribes both again.
+        orderManage = null;
+        hotfolder = null;
     }
 
     /// <summary>
@@ -360,8 +363,8 @@ public class MainViewData : ObservableObject, IDisposable
             HotfolderSort hotfolderSort = new HotfolderSort()
                 { SortMode = HotfolderSortMode.ModifiedDateTime, SortOrder = HotfolderSortOrder.Ascending };
             hotfolder = new HotFolderSettings.HotFolder(hotfolderSort, deleteHotFolder);
-            // The hot folder is created once. Later calls reuse it and only update DeleteFolder
-            // before restarting the poller.
+            // The hot folder is created once until it is stopped. Later calls reuse it and only
+            // update DeleteFolder before restarting the poller.
             hotfolder.AlertOrders += orderManage.Hotfolder_AlertOrders;
         }
 
@@ -553,6 +556,7 @@ public class MainViewData : ObservableObject, IDisposable
             try
             {
                 MediaData.MediaPrinters = PicInterop.GetMedias(printerInfoList);
+                ProfileSettingsViewData.AddIccProfilesAsync().Wait();
             }
             catch (Exception)
             {

@@ -304,6 +304,16 @@ namespace SLDController.ViewData
             }
         }
 
+        /// <summary>
+        /// Hands the stored profiles to the print engine, which takes each order's profile by printer
+        /// and media from IccProfileManage: when the printers' media are read and when this window closes.
+        /// </summary>
+        public static async Task AddIccProfilesAsync()
+        {
+            ISldData data = new Data();
+            IccProfileManage.AddIccProfiles(await data.GetAllProfiles());
+        }
+
         private static async Task RemovePrinterMediaLookups()
         {
             ISldData data = new Data();

@@ -42,9 +42,10 @@ namespace SLDController.ViewData
         /// <summary>
         /// Opens the ICC profile settings (profiles per printer and media, input profile).
         /// </summary>
-        private void OnProfile()
+        private async void OnProfile()
         {
             new ProfileSettings().ShowDialog();
+            await ProfileSettingsViewData.AddIccProfilesAsync();
         }
 
         private bool CanRegister()

@@ -17,8 +17,9 @@ public partial class MissingLookups : Window, INotifyPropertyChanged
 
     public MissingLookups(string hotfolder)
     {
-        InitializeComponent();
+        // Created before the bindings of InitializeComponent read it.
         AddLookupCommand = new RelayCommand<object>(OnAdd, CanAdd);
+        InitializeComponent();
         _hotfolder = hotfolder;
 
     }
@@ -35,7 +36,7 @@ public partial class MissingLookups : Window, INotifyPropertyChanged
 
     /// <summary>
     /// With "add", the editor opens for the selected folder, only if one is selected; any other
-    /// parameter ("ignore") just closes. Close runs after ShowDialog returns, so this dialog stays
+    /// parameter opens it regardless. Close runs after ShowDialog returns, so this dialog stays
     /// open while the editor is up.
     /// </summary>
     private void OnAdd(object arg)
@@ -45,6 +46,11 @@ public partial class MissingLookups : Window, INotifyPropertyChanged
             if (SelectedLookup == null)
                 return;
             var leditWindow = new LookupEdit { HotFolder = _hotfolder, FolderName = SelectedLookup };
+            leditWindow.ShowDialog();
+        }
+        else
+        {
+            var leditWindow = new LookupEdit();
             leditWindow.ShowDialog();
         }
         Close();
