@@ -20,7 +20,8 @@ public partial class App : Application
         {
             MessageBox.Show("SLDConnector is already running", "Check", MessageBoxButton.OK, MessageBoxImage.Warning);
             Current.Shutdown();
-            return;
+            // WPF would still open the StartupUri window after OnStartup, so this copy ends here.
+            Environment.Exit(0);
         }
         Current.DispatcherUnhandledException += Current_DispatcherUnhandledException;
         AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;

@@ -241,8 +241,8 @@ namespace SLDConnector.Views;
                 _ => "Notify",
             };
             Add2List(d700Error.MachineID, "", printerName, $"{d700Error.ErrorString1}: {reset}");
-            // A new error may be resettable, so the reset command's enabled state is refreshed.
-            Reset();
+            // A new error may be resettable, so the reset command's enabled state is refreshed (on the UI thread).
+            Application.Current.Dispatcher.InvokeAsync(Reset);
         }
 
         private bool CanRescan()
@@ -860,8 +860,12 @@ namespace SLDConnector.Views;
                 PrinterCode = ralrenoCode,
                 PrinterName = printerName
             };
-            CancelCommand.NotifyCanExecuteChanged();
-            OnPropertyChanged(nameof(IsPrinting));
+            // Printer alerts arrive on the printer library's thread; the buttons are refreshed on the UI thread.
+            Application.Current.Dispatcher.InvokeAsync(() =>
+            {
+                CancelCommand.NotifyCanExecuteChanged();
+                OnPropertyChanged(nameof(IsPrinting));
+            });
             // The dispatcher is passed so the message can be added on the UI thread.
             ViewData.Monitor.AddMessage(messageItem, Application.Current.Dispatcher);
         }

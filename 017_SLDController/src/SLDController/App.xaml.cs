@@ -27,7 +27,8 @@ namespace SLDController
             {
                 MessageBox.Show("SldController is already running", "Check", MessageBoxButton.OK, MessageBoxImage.Warning);
                 Current.Shutdown();
-                return;
+                // WPF would still open the StartupUri window after OnStartup, so this copy ends here.
+                Environment.Exit(0);
             }
             Current.DispatcherUnhandledException += Current_DispatcherUnhandledException;
             // Covers exceptions thrown off the UI thread, which the dispatcher handler never sees.

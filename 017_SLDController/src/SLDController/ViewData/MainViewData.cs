@@ -977,8 +977,12 @@ public class MainViewData : ObservableObject, IDisposable
             PrinterName = printerName
         };
 
-        CancelCommand.NotifyCanExecuteChanged();
-        OnPropertyChanged("IsPrinting");
+        // Printer alerts arrive on the printer library's thread; the buttons are refreshed on the UI thread.
+        Application.Current.Dispatcher.InvokeAsync(() =>
+        {
+            CancelCommand.NotifyCanExecuteChanged();
+            OnPropertyChanged("IsPrinting");
+        });
 
         // The dispatcher is passed so the monitor can add the message on the UI thread.
         Monitor.AddMessage(messageItem, Application.Current.Dispatcher);
