@@ -56,6 +56,7 @@ public class ObveDexTests
         Assert.True(await new BackupRestore(main).CopyTo(backup));
         var restored = new BackupRestore(t.File("restored.db"));
         Assert.True(await backup.CopyTo(restored));
+        Assert.False(await new BackupRestore(t.File("photo.SLDdb", "not a backup")).CopyTo(restored));
 
         Assert.Equal("True", (await restored.GetSettingsAsync())["IsMetric"]);
         await using var result = new SldDataEntities(restored.DataFile);

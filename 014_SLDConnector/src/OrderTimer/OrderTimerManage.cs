@@ -56,12 +56,12 @@ public class OrderTimerManage : IDisposable
         {
             var printing = _orderProcessing.PrintNextOrder((IndexIdPrint)Settings.Default.IndexPrint, Quality,
                 AllowPrinterSelect, false, 0, 0);
-            printing.ContinueWith(p => MessageMonitor.AddMessage(MessageMonitor.MessageTitle.Error,
+            printing.ContinueWith(p => SLDStatus.MessageMonitor.AddMessage(SLDStatus.MessageMonitor.MessageTitle.Error,
                 $"Printing failed: {p.Exception?.GetBaseException().Message}"), TaskContinuationOptions.OnlyOnFaulted);
         }
         catch (Exception e)
         {
-            MessageMonitor.AddMessage(MessageMonitor.MessageTitle.Error, $"Printing failed: {e.Message}");
+            SLDStatus.MessageMonitor.AddMessage(SLDStatus.MessageMonitor.MessageTitle.Error, $"Printing failed: {e.Message}");
         }
         finally
         {

@@ -524,9 +524,10 @@ namespace SLDConnector.Views;
                 return;
             }
             List<string> folders = await ((IRalrenoData)new RalrenoData()).GetRalrenoFolderListAsync();
-            // With no folders configured, the timers are neither started nor stopped.
+            // With no folders configured, the timers are stopped, so a folder removed last is not read.
             if (!folders.Any())
             {
+                xmlInstance.StopTimers(true);
                 return;
             }
             var (indexIdPrint, sLDPrintQuality) = await ((IRalrenoData)new RalrenoData()).GetRalrenoIndexQualityAsync();

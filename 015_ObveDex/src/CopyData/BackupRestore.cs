@@ -77,7 +77,15 @@ namespace ObveDex.CopyData
         {
             // The target context lives only for this call and is disposed once the copy finishes.
             await using var belnezoDatEntities = new BelnezoDataEntities(data.DataFile);
-            return await CopyTo(belnezoDatEntities);
+            try
+            {
+                return await CopyTo(belnezoDatEntities);
+            }
+            catch (Exception)
+            {
+                // A file that is not a backup (not a database, or without its tables) is not restored.
+                return false;
+            }
         }
 
         private async Task<bool> CopyTo(BelnezoDataEntities belnezoDataEntitiesOther)

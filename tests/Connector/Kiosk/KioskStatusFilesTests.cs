@@ -78,6 +78,13 @@ public class KioskStatusFilesTests
             update.Invoke(null, new object[] { kiosk.Path, printing with { OrderStatus = SuccessStatus.Finished, Message = "Printed" } });
             var report = Read<LogMessages>(Path.Combine(kiosk.Path, "report.xml"));
             Assert.Equal(("T1", "success", "Printed"), (report.TaskID, report.LogMessage.Type, report.LogMessage.Text));
+
+            // the folder removed in Settings, whose closing starts the kiosk polling again: an order dropped there stays
+            Assert.True(await store.RemoveRalrenoFolderAsync(kiosk.Path));
+            await main.StartXml();
+            File.WriteAllText(order, $"<DX100><TaskID>T5</TaskID>{KioskPollerTests.Prints}</DX100>");
+            Thread.Sleep(4500);
+            Assert.True(File.Exists(order));
         }
         finally
         {

@@ -66,6 +66,8 @@ public class ConnectorShellTests
             timer.TimerEnabled = true;
             Assert.Equal((IndexIdPrint.LastIndex, SLDPrintQuality.Quality, false), NextCall(processing));
             Assert.Equal((IndexIdPrint.LastIndex, SLDPrintQuality.Quality, false), NextCall(processing));
+            // the failed order is in the log the main window shows
+            lock (MessageMonitor.Messages) Assert.Contains(MessageMonitor.Messages, m => m.ToString.Contains("Printing failed: engine"));
 
             timer.AllowPrinterSelect = true;
             while (!NextCall(processing).allowPrinterSelect) { }
