@@ -82,6 +82,7 @@ public class KioskStatusFilesTests
             // the folder removed in Settings, whose closing starts the kiosk polling again: an order dropped there stays
             Assert.True(await store.RemoveRalrenoFolderAsync(kiosk.Path));
             await main.StartXml();
+            xml._xmlOrderProcessing.OrderMessageNotify -= main._orderProcessing_OrderStatusEvent;
             File.WriteAllText(order, $"<DX100><TaskID>T5</TaskID>{KioskPollerTests.Prints}</DX100>");
             Thread.Sleep(4500);
             Assert.True(File.Exists(order));
