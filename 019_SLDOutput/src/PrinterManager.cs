@@ -99,7 +99,15 @@ public static class PrinterManager
                                                        PrinterModelEnum modelEnum)
     {
         var path = PrintingOrdersManage.GetKioskPath(notifyEventArgs.PrinterHandle, modelEnum);
-        SldEventManager.NotifyEvent(GetEventInfo(notifyEventArgs, modelEnum), path);
+        // This runs on the SDK's callback thread, where an exception escaping into the SDK ends the program.
+        try
+        {
+            SldEventManager.NotifyEvent(GetEventInfo(notifyEventArgs, modelEnum), path);
+        }
+        catch (Exception ex)
+        {
+            MessageMonitor.AddMessage(MessageMonitor.MessageTitle.Error, $"Printer event {notifyEventArgs.EventCode}: {ex.Message}");
+        }
     }
 
     private static void CloseAllPrinters()

@@ -6,11 +6,18 @@
  * with the wrappers' struct layouts, and simulates printers instead of talking to a device.
  *
  * Printers: environment variable PSM_STUB_PRINTERS, else the file psm_stub_printers.txt beside
- * this library, else one printer per model. Format: entries "model:name:serial" separated by ';'
- * or new lines, e.g. PSM_STUB_PRINTERS="SL-D700:D700-A:SER1;SL-D800:D800-B:SER2". The D700
- * library serves the models that contain "D700", the other library all other models. The list is
- * read when the instance is initialised while no printer is open. PSM_STUB_DELAY_MS sets the delay of each callback
- * (default 100 ms); callbacks fire in order from one thread that the library starts.
+ * this library, else one printer per model. Format: entries "model:name:serial[:prints]" separated
+ * by ';' or new lines, e.g. PSM_STUB_PRINTERS="SL-D700:D700-A:SER1:0;SL-D800:D800-B:SER2"; prints is
+ * the paper left (default 700). The D700 library serves the models that contain "D700", the other
+ * library all other models. The list is read when the instance is initialised while no printer is
+ * open. PSM_STUB_DELAY_MS sets the delay of each callback (default 100 ms); callbacks fire in order
+ * from one thread that the library starts.
+ *
+ * Paper end: a printer with no paper left is in its error state, and a moment (ten callback
+ * delays) after it is opened reports the paper-end event (on_event, occurred); each printed page
+ * uses one sheet, and a printer that runs out stops there (the job's later pages fail) and reports
+ * the same event. PSM_ResetEvent(Ex) clears the error and reports the event over. Its text is in
+ * PSM_ErrorCtrl_EN.ert beside this file.
  */
 #define _GNU_SOURCE
 #include <dlfcn.h>
@@ -28,6 +35,7 @@ typedef uint16_t WCH; /* LPWStr: UTF-16, not wchar_t (32-bit on Linux) */
 enum { NO_ERROR = 0, ERR_PARAMETER = -1, ERR_INVALIDPRINTER = -2, ERR_NOTPREPAREPRINT = -9,
        ERR_EXIST_JOBS = -22, ERR_NOTINITINSTANCE = -25, ERR_NOTEXITINSTANCE = -26, ERR_PRINT_SEQUENCE = -201 };
 enum { ST_STANDBY = 0, ST_PRINTING = 1, ST_ERROR = 2, ST_OPERATING = 3, ST_SLEEP = 4 };
+enum { PSM_EVENTID_PAPER_END = 22101 }; /* the paper-end event, a section of PSM_ErrorCtrl_EN.ert */
 
 typedef struct { WCH name[256]; WCH model[32]; WCH serial[32]; WCH usbid[32]; uint8_t reserve[32]; } REGISTEREDPRINTER;
 typedef struct { void *h; int32_t code, fatal; int64_t time; int32_t occurred, reset, param[8]; uint8_t reserve[32]; } EVENTINFO;
@@ -54,7 +62,8 @@ typedef struct {
     NOTIFYEVENT on_event; NOTIFYPRINT on_print; NOTIFYINIT on_init;
 } PRINTER;
 typedef struct { int used, printer, ended, cancelled, total, done; uint32_t id; NOTIFYPRINT_EX on_done; } JOB;
-typedef struct EV { struct EV *next; int kind, printer, slot, copies; uint32_t id, number; } EV; /* kind: 0 init, 1 page, 2 job */
+typedef struct EV { struct EV *next; int kind, printer, slot, copies; uint32_t id, number; } EV; /* kind: 0 init, 1 page, 2 job,
+                                                                                                   3 paper end (number: occurred, copies: delays) */
 
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 static pthread_cond_t wake = PTHREAD_COND_INITIALIZER;
@@ -88,7 +97,7 @@ static int serves(const char *model)
 
 static void add_printer(char *entry)
 {
-    char *model = strtok(entry, ":"), *name = strtok(NULL, ":"), *serial = strtok(NULL, ":\r");
+    char *model = strtok(entry, ":"), *name = strtok(NULL, ":"), *serial = strtok(NULL, ":\r"), *prints = strtok(NULL, ":\r");
     if (!model || !name || count >= MAXP || !serves(model)) return;
     PRINTER *p = &printers[count];
     memset(p, 0, sizeof *p);
@@ -99,7 +108,8 @@ static void add_printer(char *entry)
     char usb[32];
     snprintf(usb, sizeof usb, "USB%03d", count + 1);
     put(p->reg.usbid, usb, 32);
-    p->paper = 700;
+    p->paper = prints ? atoi(prints) : 700;
+    p->status = p->paper ? ST_STANDBY : ST_ERROR;
     for (int i = 0; i < 8; i++) p->ink[i] = i < 6 ? 80 : -1;
     p->tank = 90;
     count++;
@@ -145,7 +155,7 @@ static int find_job(int printer, uint32_t id)
 static void close_printer(int i) /* under lock: drops its jobs and the pages waiting */
 {
     PRINTER *p = &printers[i];
-    p->open = 0; p->pending_open = p->pending_ended = 0; p->status = ST_STANDBY;
+    p->open = 0; p->pending_open = p->pending_ended = 0; p->status = p->paper ? ST_STANDBY : ST_ERROR;
     for (int k = 0; k < MAXJ; k++)
         if (jobs[k].printer == i) jobs[k].used = 0;
 }
@@ -155,43 +165,51 @@ static void *run(void *arg)
     (void)arg;
     const char *d = getenv("PSM_STUB_DELAY_MS");
     long ms = d ? atol(d) : 100;
-    struct timespec delay = { ms / 1000, (ms % 1000) * 1000000L };
     for (;;) {
         pthread_mutex_lock(&lock);
         while (!head) pthread_cond_wait(&wake, &lock);
         EV *e = head;
         head = e->next;
         if (!head) tail = NULL;
-        int valid = e->printer < count && printers[e->printer].open && (e->kind == 0 || (jobs[e->slot].used && jobs[e->slot].id == e->id));
+        int valid = e->printer < count && printers[e->printer].open && (e->kind % 3 == 0 || (jobs[e->slot].used && jobs[e->slot].id == e->id));
         int live = valid && (e->kind != 1 || !jobs[e->slot].cancelled);
         pthread_mutex_unlock(&lock);
+        long wait = e->kind == 3 ? ms * e->copies : ms;
+        struct timespec delay = { wait / 1000, (wait % 1000) * 1000000L };
         if (live) nanosleep(&delay, NULL);
 
         pthread_mutex_lock(&lock);
-        valid = valid && printers[e->printer].open && (e->kind == 0 || (jobs[e->slot].used && jobs[e->slot].id == e->id));
+        valid = valid && printers[e->printer].open && (e->kind % 3 == 0 || (jobs[e->slot].used && jobs[e->slot].id == e->id));
         if (!valid) { pthread_mutex_unlock(&lock); free(e); continue; } /* printer closed meanwhile */
         PRINTER *p = &printers[e->printer];
         void *h = (void *)(intptr_t)(HANDLE_BASE + (e->printer + 1) * 0x10);
-        NOTIFYINIT on_init = NULL; NOTIFYPRINT on_print = NULL; NOTIFYPRINT_EX on_done = NULL;
+        NOTIFYINIT on_init = NULL; NOTIFYPRINT on_print = NULL; NOTIFYPRINT_EX on_done = NULL; NOTIFYEVENT on_event = NULL;
+        EVENTINFO event = { h, PSM_EVENTID_PAPER_END, 0, (int64_t)time(NULL), (int32_t)e->number, 1, {0}, {0} };
         INITCOMPLETEINFO init = { h, e->id, 1, {0} };
         PRINTCOMPLETIONINFO page = { h, {0}, e->number, {0} };
         PRINTCOMPLETIONINFO_EX ex = { h, e->id, e->number, e->kind == 2 ? 0 : 1, 0, 0, 0, {0} };
         JOB *j = &jobs[e->slot];
         if (e->kind == 0) {
-            p->status = ST_STANDBY;
+            if (p->status == ST_OPERATING) p->status = ST_STANDBY;
             on_init = p->open ? p->on_init : NULL;
+        } else if (e->kind == 3) {
+            on_event = p->on_event;
         } else if (e->kind == 1) {
             if (j->ended) p->pending_ended -= e->copies; else p->pending_open -= e->copies;
-            if (!j->cancelled) {
+            if (!j->cancelled && !p->paper) { /* out of paper: the page fails */
+                ex.result = 2; ex.done = j->done; ex.total = j->total;
+                on_done = j->on_done;
+            } else if (!j->cancelled) {
                 j->done += e->copies;
                 p->total_prints += e->copies;
                 p->paper = p->paper > e->copies ? p->paper - e->copies : 0;
                 ex.done = j->done; ex.total = j->total;
                 on_done = p->open ? j->on_done : NULL;
                 on_print = p->open ? p->on_print : NULL;
+                if (!p->paper) { p->status = ST_ERROR; event.occurred = 1; on_event = p->on_event; } /* ran out: stops here */
             }
         } else {
-            ex.result = j->cancelled ? 1 : 0; ex.done = j->done; ex.total = j->total;
+            ex.result = j->cancelled ? 1 : j->done < j->total ? 2 : 0; ex.done = j->done; ex.total = j->total;
             on_done = p->open ? j->on_done : NULL;
             j->used = 0;
         }
@@ -201,6 +219,7 @@ static void *run(void *arg)
         if (on_init) on_init(&init);
         if (on_done) on_done(&ex);
         if (on_print) on_print(&page);
+        if (on_event) on_event(&event);
     }
     return NULL;
 }
@@ -278,6 +297,7 @@ EXPORT int PSM_OpenPrinter(const WCH *name, void **handle, NOTIFYEVENT on_event,
             PRINTER *p = &printers[i];
             p->open = 1; p->on_event = on_event; p->on_print = on_print; p->on_init = on_init;
             *handle = (void *)(intptr_t)(HANDLE_BASE + (i + 1) * 0x10);
+            if (p->status == ST_ERROR) queue(3, i, 0, 0, 1, 10);
             r = NO_ERROR;
         }
     }
@@ -386,7 +406,7 @@ EXPORT int PSM_InitializePrinter(void *h, uint16_t flag)
     pthread_mutex_lock(&lock);
     int i = find(h), r = i >= 0 ? NO_ERROR : ERR_INVALIDPRINTER;
     if (r == NO_ERROR && printers[i].pending_open + printers[i].pending_ended > 0) r = ERR_EXIST_JOBS;
-    if (r == NO_ERROR) { printers[i].status = ST_OPERATING; queue(0, i, 0, flag, 0, 0); }
+    if (r == NO_ERROR) { if (printers[i].status != ST_ERROR) printers[i].status = ST_OPERATING; queue(0, i, 0, flag, 0, 0); }
     pthread_mutex_unlock(&lock);
     return r;
 }
@@ -406,7 +426,7 @@ static int reset_event(void *h, int button)
     if (button < 1 || button > 4) return ERR_PARAMETER;
     pthread_mutex_lock(&lock);
     int i = find(h);
-    if (i >= 0 && printers[i].status == ST_ERROR) printers[i].status = ST_STANDBY;
+    if (i >= 0 && printers[i].status == ST_ERROR) { printers[i].status = ST_STANDBY; queue(3, i, 0, 0, 0, 1); }
     pthread_mutex_unlock(&lock);
     return i >= 0 ? NO_ERROR : ERR_INVALIDPRINTER;
 }
@@ -445,7 +465,7 @@ EXPORT int PSM_PrintRequest(void *h, uint32_t job_id, int32_t image_type, void *
         *print_id = id;
         jobs[k].total += copies;
         printers[i].pending_open += copies;
-        printers[i].status = ST_PRINTING;
+        if (printers[i].status != ST_ERROR) printers[i].status = ST_PRINTING;
         queue(1, i, k, job_id, id, copies);
         r = NO_ERROR;
     }

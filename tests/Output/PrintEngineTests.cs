@@ -4,6 +4,7 @@ using BeltaLix.Data;
 using BeltaLix.DevModeManage;
 using BeltaLix.Enums;
 using BeltaLix.Order;
+using BeltaLix.OrderQueue;
 using BeltaLix.OrderStatus;
 using BeltaLix.PrinterMedia;
 using BeltaLix.Status;
@@ -12,10 +13,12 @@ using D700D800Wrapper.D800D1000D500;
 using GarveVex;
 using ImageManage;
 using PrinterController;
+using SldControl;
 using SLDOutput;
 using SLDOutput.DevMode;
 using SLDOutput.Event;
 using SLDStatus;
+using SLDStatus.BarChart;
 using XmlLibrary;
 using static D700D800Wrapper.Common.PSMSDKCommonDefines;
 
@@ -23,7 +26,7 @@ namespace Tests;
 
 /// <summary>
 /// 019's print engine on the printer SDK and driver stand-ins (stubs/PsmSdk, stubs/PicWrapper64) with
-/// their default printers, one per model named after it. The open printer lists of 005 are
+/// their default printers, one per model named after it, unless a test sets its own. The open printer lists of 005 are
 /// process-wide, so these share the "PsmSdk" collection and leave the lists empty.
 /// </summary>
 [Collection("PsmSdk")]
@@ -141,57 +144,76 @@ public class PrintEngineTests
     }
 
     [Fact]
-    public void An_event_of_a_printer_printing_a_kiosk_order_is_kept_reported_and_written_as_error_xml()
+    public async Task A_printer_out_of_paper_reports_paper_end_gets_no_orders_and_is_reset()
     {
-        // The error windows of SldEventManager are WPF; what runs here is its routing and the kiosk
-        // error it writes: the printer's kiosk folder, the error from the table, error.xml.
-        using var table = WriteErrorTable();
-        using var kiosk = new TempFolder();
-        AddPrinter("Kiosk D700", "B", 0x7702, PrinterModelEnum.D700);
-        var order = new SldOrder(Guid.NewGuid(), SenderType.RalrenoKiosk, kiosk.Path, "K-8", 152, false,
-            SLDPrintQuality.Standard, DateTime.Now, IndexIdPrint.None, false, new List<SldPrint>(), FitSetting.FillBoth)
-        {
-            PrinterDetail = new PrinterDetail("Kiosk D700", "B", 0x7702, PrinterModelEnum.D700)
-        };
-        Assert.True(PrintingOrdersManage.AddPrintingOrder(order));
-        var messages = new List<(string, Error)>();
-        EventClass.D700MessageDel onMessage = (name, error) => messages.Add((name, error));
+        // The stand-in's D700 has no paper left (the printers keep the default names, under which the
+        // other tests' letter codes are kept); the program opens both through its order processing. The
+        // event comes on the SDK's callback thread, whose culture names the error table's language.
+        PsmSdkTests.SetNativeEnvironment("PSM_STUB_PRINTERS", "SL-D700:SL-D700:S1:0;SL-D1000:SL-D1000:S2", 1);
+        var culture = CultureInfo.DefaultThreadCurrentCulture;
+        CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("en-US");
+        var messages = new List<(string name, Error error)>();
+        EventClass.D700MessageDel onMessage = (name, error) => { lock (messages) messages.Add((name, error)); };
         EventClass.D700Message += onMessage;
+        using var folder = new TempFolder();
+        var orderProcessing = new OrderProcessing(folder.Path, ProfileSource.sRgb, "", false);
+        var small = Order(folder.File("a.jpg", "jpg"), 6, 4);
+        var large = Order(folder.File("b.jpg", "jpg"), 8, 10);
+        var bars = new List<BarViewData>();
+        Assert.True(PrinterInstance.Instance.Start());
         try
         {
-            // an event of a printer that is not open is dropped before it is queued
-            SldEventManager.NotifyEvent(Event(0x7777, EventFlag.Yes), kiosk.Path);
-            Assert.True(EventQueueManager.IsEmpty());
+            orderProcessing.OpenPrinters(false);
+            KioskPollerTests.WaitFor(() => { lock (messages) return messages.Count == 1; });
+            var (name, error) = messages[0];
+            Assert.Equal(("SL-D700", "A", "E-22101", "Paper end.", ErrorReset.NeedsReset),
+                (name, error.MachineID, error.ErrorNo, error.ErrorString1, error.IsReset));
+            Assert.Single(EventClass.NotifyEventArgsToReset);
 
-            var kioskPath = PrintingOrdersManage.GetKioskPath(0x7702, PrinterModelEnum.D700);
-            Assert.Equal(kiosk.Path, kioskPath);
-            var occurred = new EventArg(Guid.NewGuid(), Event(0x7702, EventFlag.Yes), "Kiosk D700", PrinterModelEnum.D700, kioskPath);
-            EventQueueManager.Add2Queue(occurred);
-            Assert.Same(occurred, EventQueueManager.Dequeue());
-            EventClass.AddEvent(occurred);
-            var error = EventClass.GetError(PrinterModelEnum.D700, occurred.Eventinfo);
-            SendXmlStatus.SaveError(kioskPath, error);
+            // the status poller reads both printers; the D700's 6 in roll would take the 6x4, the D1000's
+            // 8 in roll takes the 8x10
+            bars.AddRange(SldPrintController.OpenPrinterList.Values.Select(p => new BarViewData { printerStatusSelection = p }));
+            bars.ForEach(GetCurrentStatus.GetCurrentStatusInstance.StartViewData);
+            MediaData.MediaPrinters = new List<MediaPrinter>();
+            GetCurrentStatus.GetCurrentStatusInstance.StartTimer();
+            KioskPollerTests.WaitFor(() => GetCurrentStatus.PrinterStatusDict.Count == 2);
+            orderProcessing.AddToQueue(small);
+            orderProcessing.AddToQueue(large);
+            var print = orderProcessing.PrintNextOrder(IndexIdPrint.None, SLDPrintQuality.Standard, false, false, 0, 0);
+            Assert.Same(print, await Task.WhenAny(print, Task.Delay(TimeSpan.FromSeconds(60))));
+            Assert.Equal(new MachineSpec("B", false), large.MachineSpec);
+            Assert.True(QueueHandling.GetQueuedOrder(small.WaitingOrderId)?.Queued);
 
-            Assert.Equal(("B", "W-1304", "Top cover open.", ErrorReset.NeedsReset),
-                (error.MachineID, error.ErrorNo, error.ErrorString1, error.IsReset));
-            var xml = Assert.Single(TimeFiles(kiosk, "error.xml"));
-            Assert.Contains("<MachineID>B</MachineID>", xml);
-            Assert.Contains("<ErrorString2>Replace the Cyan and Black ink.</ErrorString2>", xml);
-            Assert.True(EventClass.NotifyEventArgsToReset.ContainsKey(occurred.Id));
-
-            // the printer reports the event over: it is no longer kept, and is reported as reset
-            EventClass.AddEvent(occurred with { Id = Guid.NewGuid(), Eventinfo = Event(0x7702, EventFlag.No) });
+            // the Reset button: the printer leaves its error state and reports the event over
+            EventClass.ResetEvents();
+            KioskPollerTests.WaitFor(() => { lock (messages) return messages.Count == 3; });
+            Assert.All(messages.Skip(1), m => Assert.Equal(("SL-D700", ErrorReset.HasReset), (m.name, m.error.IsReset)));
             Assert.Empty(EventClass.NotifyEventArgsToReset);
-            Assert.Equal(new[] { ErrorReset.NeedsReset, ErrorReset.HasReset }, messages.Select(m => m.Item2.IsReset));
-            Assert.All(messages, m => Assert.Equal("Kiosk D700", m.Item1));
+            KioskPollerTests.WaitFor(() => ConnectPrintStatic.GetEnabledPrinterStatuses().Single(p => p.Name == "SL-D700").IsReady);
         }
         finally
         {
             EventClass.D700Message -= onMessage;
-            PrintingOrdersManage.RemovePrintingOrder(order.Id);
+            CultureInfo.DefaultThreadCurrentCulture = culture;
+            GetCurrentStatus.StopTimer();
+            bars.ForEach(GetCurrentStatus.GetCurrentStatusInstance.RemoveViewData);
+            QueueHandling.RemoveQueuedOrder(small.WaitingOrderId);
+            // the events that SldEventManager, whose error windows are WPF, could not take here
+            while (EventQueueManager.Dequeue() != null) { }
+            PrinterManager.ClosePrinters();
+            SldPrintController.PrintControllerList.Clear();
             SldPrintController.OpenPrinterList.Clear();
+            GetCurrentStatus.PrinterStatusDict.Clear();
+            PSM_SDKD700.PSM_ExitInstance();
+            PSMSDKLib.PSM_ExitInstance();
+            PsmSdkTests.UnsetNativeEnvironment("PSM_STUB_PRINTERS");
         }
     }
+
+    private static WaitingOrder Order(string image, double width, double height) =>
+        new(SenderType.Remote, "Remote", Guid.NewGuid(), $"R{width}x{height}",
+            new List<SldPrint> { new(image, 1, width, height) }, false, false, BeltaLix.Enums.SurfaceTypeEnum.Any, "", "", DateTime.Now, "")
+        { WidthInOrMm = width };
 
     private static EventInfo Event(nint handle, EventFlag occurred) =>
         new(handle, PrinterModelEnum.D700, 1304, 0, 0, occurred, EventFlag.Yes, new[] { 2, 3, 0, 0, 0, 0, 0, 0 });
@@ -213,7 +235,7 @@ public class PrintEngineTests
 
     /// <summary>
     /// D700/D800 take their table from the registry, which this machine lacks, and then from
-    /// PSM_ErrorCtrl_EN.ert beside the program.
+    /// PSM_ErrorCtrl_EN.ert beside the program: a table with macros in place of the SDK stand-in's.
     /// </summary>
     private static ErrorTable WriteErrorTable()
     {
@@ -259,10 +281,12 @@ public class PrintEngineTests
     {
         public static readonly string File = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PSM_ErrorCtrl_EN.ert");
 
+        private readonly string _standIn = System.IO.File.ReadAllText(File);
+
         public void Dispose()
         {
             CultureInfo.CurrentCulture = culture;
-            System.IO.File.Delete(File);
+            System.IO.File.WriteAllText(File, _standIn);
         }
     }
 }

@@ -15,10 +15,10 @@ namespace Tests;
 public class PsmSdkTests
 {
     [DllImport("libc", EntryPoint = "setenv")]
-    private static extern int SetNativeEnvironment(string name, string value, int overwrite);
+    internal static extern int SetNativeEnvironment(string name, string value, int overwrite);
 
     [DllImport("libc", EntryPoint = "unsetenv")]
-    private static extern int UnsetNativeEnvironment(string name);
+    internal static extern int UnsetNativeEnvironment(string name);
 
     private static PSM_REGISTEREDPRINTER[] Enum(Func<PSM_REGISTEREDPRINTER[]?, uint, (PSMERROR, nint)> call)
     {
