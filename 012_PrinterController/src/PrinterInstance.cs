@@ -516,17 +516,17 @@ namespace PrinterController
         public static (IntPtr printerHandle, string errorMessage) OpenPrinter(string printerName, PrinterModelEnum modelEnum)
         {
             IntPtr hPrinter = IntPtr.Zero;
-            if (modelEnum == PrinterModelEnum.D700)
+            if (modelEnum == PrinterModelEnum.SLD700)
             {
                 var rc = D700.PSM_SDKD700.PSM_OpenPrinter(printerName, ref hPrinter, NotifyEventD700, NotifyPrintCompleteD700, NotifyMaintenanceCompleteD700, NotifyInitializeCompleteD700);
                 return (hPrinter, StatusHelper.GetError(rc));
             }
-            else if (modelEnum == PrinterModelEnum.D800)
+            else if (modelEnum == PrinterModelEnum.SLD800)
             {
                 var rc = PSMSDKLib.PSM_OpenPrinter(printerName, ref hPrinter, NotifyEventD800, NotifyPrintCompleteD800, NotifyMaintenanceCompleteD800, NotifyInitializeCompleteD800);
                 return (hPrinter, StatusHelper.GetError(rc));
             }
-            else if (modelEnum == PrinterModelEnum.D500)
+            else if (modelEnum == PrinterModelEnum.SLD500)
             {
                 var rc = PSMSDKLib.PSM_OpenPrinter(printerName, ref hPrinter, NotifyEventD500, NotifyPrintCompleteD500, NotifyMaintenanceCompleteD500, NotifyInitializeCompleteD500);
                 return (hPrinter, StatusHelper.GetError(rc));

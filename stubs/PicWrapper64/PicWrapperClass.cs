@@ -200,8 +200,6 @@ namespace PicWrapper64
             info.mediaNumber = BitConverter.ToInt32(devMode, OffMediaType);
             info.source = BitConverter.ToInt16(devMode, OffDefaultSource);
             info.cm = BitConverter.ToInt32(devMode, OffCm);
-            info.paperWidth = BitConverter.ToInt16(devMode, OffPaperWidth);
-            info.paperLength = BitConverter.ToInt16(devMode, OffPaperLength);
             return true;
         }
 

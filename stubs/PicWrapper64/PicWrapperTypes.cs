@@ -22,9 +22,6 @@ namespace PicWrapper64
         public short source;
         /// <summary>A PaperColorManagement value.</summary>
         public int cm;
-        /// <summary>dmPaperWidth / dmPaperLength in 0.1 mm.</summary>
-        public int paperWidth;
-        public int paperLength;
     }
 
     public enum PaperColorManagement

@@ -44,7 +44,6 @@ typedef struct { void *h; WCH document[128]; uint32_t number; uint8_t reserve[32
 typedef struct { void *h; uint32_t job, page; int32_t object, result, done, total; uint8_t reserve[32]; } PRINTCOMPLETIONINFO_EX;
 typedef struct { void *h; int32_t sdk_total, in_spooler; uint8_t reserve[32]; } PRINTING_INFO;
 typedef struct { int32_t type, remaining, width; } INFO_PAPER;
-typedef struct { int32_t type, remaining, width; WCH name[64]; uint8_t reserve[20]; } INFO_PAPER_2;
 typedef struct { int32_t source, has_paper, remaining, type, size, width, length; uint8_t reserve[32]; } INFO_PAPERSOURCE;
 typedef struct { WCH version[16]; void *printer_changed; uint32_t function_bit, target_bit; uint8_t reserve[28]; } SDKINSTANCEINFO;
 typedef void (*NOTIFYEVENT)(EVENTINFO *);
@@ -343,19 +342,10 @@ EXPORT int PSM_GetPrinterInformation(void *h, int32_t id, void *out)
         memcpy(out, p->reg.model, 64); memcpy((char *)out + 64, p->reg.serial, 64); break;
     case 1: /* PSM_INFO_FIRMWAREVERSION: version, PSM_FIRMWARE_VERSION_SAME */
         memset(out, 0, 68); put(out, "1.00", 32); break;
-    case 2: fill_pack(p, out, (int32_t[8]){0}, &(int32_t){0}); break;
-    case 3: memcpy(out, p->ink, sizeof p->ink); break;
-    case 4: *(int32_t *)out = p->tank; break;
     case 7: *(uint32_t *)out = p->total_prints; break;
     case 9: /* PSM_INFO_PACK1: paper, ink, tank */
         fill_pack(p, out, (int32_t *)((char *)out + 12), (int32_t *)((char *)out + 44)); break;
     case 11: *(int32_t *)out = 0; break; /* printer life not ended */
-    case 12: { /* PSM_INFO_PACK2: paper with type name, ink, tank */
-        INFO_PAPER_2 *paper = out;
-        memset(paper, 0, sizeof *paper);
-        fill_pack(p, out, (int32_t *)((char *)out + sizeof *paper), (int32_t *)((char *)out + sizeof *paper + 32));
-        put(paper->name, "Glossy", 64);
-        break; }
     default: r = ERR_PARAMETER;
     }
     pthread_mutex_unlock(&lock);
@@ -380,8 +370,7 @@ EXPORT int PSM_GetPrinterInformationEx(void *h, int32_t id, void *out, uint32_t 
                                    k ? 2100 : n == 2 ? 2032 : 1520, k ? 2970 : d500 ? 2032 : 0, {0} };
             ((INFO_PAPERSOURCE *)out)[k] = s;
         }
-    } else if (r == NO_ERROR && id >= 1000 && id <= 1002) *needed = 0; /* empty error history */
-    else if (r == NO_ERROR) r = ERR_PARAMETER;
+    } else if (r == NO_ERROR) r = ERR_PARAMETER;
     pthread_mutex_unlock(&lock);
     return r;
 }

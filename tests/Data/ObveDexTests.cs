@@ -7,21 +7,26 @@ namespace Tests;
 
 public class ObveDexTests
 {
-    [Fact]
-    public async Task KioskStoreKeepsFoldersOnceAndOneIndexQualityRow()
+    /// <summary>SLDConnector's kiosk store, as the program opens it: on the database in DataDirectory.</summary>
+    internal static IRalrenoData KioskStore(string folder)
     {
-        using var t = new TempFolder();
         var before = AppDomain.CurrentDomain.GetData("DataDirectory");
-        AppDomain.CurrentDomain.SetData("DataDirectory", t.Path);
-        IRalrenoData store;
+        AppDomain.CurrentDomain.SetData("DataDirectory", folder);
         try
         {
-            store = new RalrenoData();
+            return new RalrenoData();
         }
         finally
         {
             AppDomain.CurrentDomain.SetData("DataDirectory", before);
         }
+    }
+
+    [Fact]
+    public async Task KioskStoreKeepsFoldersOnceAndOneIndexQualityRow()
+    {
+        using var t = new TempFolder();
+        var store = KioskStore(t.Path);
 
         Assert.True(await store.AddRalrenoFolderAsync("Photos"));
         Assert.True(await store.AddRalrenoFolderAsync("photos"));

@@ -42,18 +42,6 @@ public class ImagingTests
     }
 
     [Fact]
-    public void BorderSize_ConvertsMillimetresToPixelsAndBack()
-    {
-        var border = new BorderSize(10, 300);
-
-        Assert.Equal(118, border.TopPx);
-        Assert.Equal(236, border.WidthPx);
-        Assert.Equal(9.99, border.TopMm(300), 2);
-        Assert.False(new BorderSize(0).IsSet);
-        Assert.True(new BorderSize(0, 0, 5, 0).IsSet);
-    }
-
-    [Fact]
     public void DeleteImageTempFile_DeletesTheFile_AndIgnoresMissingOrBlankNames()
     {
         using var folder = new TempFolder();

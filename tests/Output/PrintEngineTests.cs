@@ -94,38 +94,20 @@ public class PrintEngineTests
     [Fact]
     public void SendXmlStatus_writes_the_kiosk_status_files()
     {
+        // what 014's window writes for a kiosk order's statuses (its printer list: KioskPrinterStatusTests)
         using var kiosk = new TempFolder();
-        AddPrinter("Kiosk D800", "L", 0x7801, PrinterModelEnum.D800);
-        var statusId = new PrinterStatusId(0x7801, PrinterModelEnum.D800);
-        GetCurrentStatus.PrinterStatusDict[statusId] = new CurrentStatus("Glossy", 700,
-            new PaperWidth { WidthMmx10 = 1520 }, "", new PaperWidth(), 0, PSM_STATUS.PSM_STATUS_STANDBY, 12, 0);
-        try
+        SendXmlStatus.SaveOrderStatus(kiosk.Path, new SaveOrderStatus
         {
-            SendXmlStatus.SaveOrderStatus(kiosk.Path, new SaveOrderStatus
-            {
-                Machine = "L", OrderNumber = "K-7", Total = 4, Printed = 1, Status = "Printing", Message = "Printing"
-            });
-            SendXmlStatus.SaveReport(kiosk.Path, FinishType.success, "K-7", "Printed 4/4", "");
-            SendXmlStatus.SaveError(kiosk.Path, ConnectPrintStatic.FakeError());
-            var printers = SendXmlStatus.SavePrinterStatus(kiosk.Path);
+            Machine = "L", OrderNumber = "K-7", Total = 4, Printed = 1, Status = "Printing", Message = "Printing"
+        });
+        SendXmlStatus.SaveReport(kiosk.Path, FinishType.success, "K-7", "Printed 4/4", "");
+        SendXmlStatus.SaveError(kiosk.Path, ConnectPrintStatic.FakeError());
 
-            var order = Assert.Single(TimeFiles(kiosk, "order_status.xml"));
-            Assert.Contains("<OrderNo>K-7</OrderNo>", order);
-            Assert.Contains("<printedNum>1</printedNum>", order);
-            Assert.Contains("<Text>Printed 4/4</Text>", File.ReadAllText(Path.Combine(kiosk.Path, "report.xml")));
-            Assert.Contains("<ErrorNo>W-1304</ErrorNo>", Assert.Single(TimeFiles(kiosk, "error.xml")));
-            var list = Assert.Single(TimeFiles(kiosk, "printer_list.xml"));
-            Assert.Contains("<ID>L</ID>", list);
-            Assert.Contains("<Status>Standby</Status>", list);
-            Assert.Contains("<PaperWidth>1520</PaperWidth>", list);
-            var printer = Assert.Single(printers);
-            Assert.Equal(("Kiosk D800", "L", "Standby"), (printer.PrinterName, printer.PrinterCode, printer.Message));
-        }
-        finally
-        {
-            GetCurrentStatus.PrinterStatusDict.TryRemove(statusId, out _);
-            SldPrintController.OpenPrinterList.Clear();
-        }
+        var order = Assert.Single(TimeFiles(kiosk, "order_status.xml"));
+        Assert.Contains("<OrderNo>K-7</OrderNo>", order);
+        Assert.Contains("<printedNum>1</printedNum>", order);
+        Assert.Contains("<Text>Printed 4/4</Text>", File.ReadAllText(Path.Combine(kiosk.Path, "report.xml")));
+        Assert.Contains("<ErrorNo>W-1304</ErrorNo>", Assert.Single(TimeFiles(kiosk, "error.xml")));
     }
 
     [Fact]
@@ -217,12 +199,6 @@ public class PrintEngineTests
 
     private static EventInfo Event(nint handle, EventFlag occurred) =>
         new(handle, PrinterModelEnum.D700, 1304, 0, 0, occurred, EventFlag.Yes, new[] { 2, 3, 0, 0, 0, 0, 0, 0 });
-
-    private static void AddPrinter(string name, string code, nint handle, PrinterModelEnum model) =>
-        SldPrintController.OpenPrinterList[code] = new PrinterStatusSelection(new PrinterStatusDetail
-        {
-            Name = name, RalrenoCode = code, Handle = handle, PrinterModelEnum = model
-        });
 
     /// <summary>The contents of the time-stamped files of one kind, each of which has its ".done" marker.</summary>
     private static IEnumerable<string> TimeFiles(TempFolder folder, string name) =>

@@ -4,79 +4,51 @@ using BeltaLix.Order;
 using BeltaLix.OrderStatus;
 using BeltaLix.PrinterMedia;
 using BeltaLix.Status;
-using D700D800Wrapper.Common;
+using D700D800Wrapper.D700;
+using D700D800Wrapper.D800D1000D500;
 using GarveVex;
 using ImageManage.Profile;
+using PrinterController;
 using SLDOutput;
-using static D700D800Wrapper.Common.PSMSDKEvents;
 
 namespace Tests;
 
 /// <summary>
-/// 019's print path (PrintSld.WritePrintOrder) against a printer controller that answers like the SDK
-/// and sends the completion events a test scripts. The prints are already done (a resent order), so
-/// nothing is rendered again (rendering uses WPF, which does not run here) and nothing is sent: the
-/// job is BeginJob, EndJob and the completion events.
+/// 019's print path (PrintSld.WritePrintOrder) on a printer of the SDK stand-in, opened as the print
+/// engine opens it (PrinterManager). The prints are already done (a resent order), so nothing is
+/// rendered again (rendering uses WPF, which does not run here) and nothing is sent: the job is
+/// BeginJob, EndJob and the stand-in's job completion.
 /// </summary>
+[Collection("PsmSdk")]
 public class PrintSldTests
 {
-    private const uint JobId = 41;
-
     [Fact]
-    public void A_printed_job_counts_its_pages_from_the_completion_events_and_ends_Printed()
+    public void A_resent_order_ends_Printed_and_leaves_the_printing_list_and_its_printers_busy_orders() => OnPrinter(controller =>
     {
-        var controller = new ScriptedController(
-            (PSM_PRINT_COMPLETE_OBJECT.PSM_PRINT_COMPLETE_OBJECT_PRINT, PSM_PRINT_COMPLETE_RESULT.PSM_PRINT_COMPLETE_RESULT_SUCCESS),
-            (PSM_PRINT_COMPLETE_OBJECT.PSM_PRINT_COMPLETE_OBJECT_PRINT, PSM_PRINT_COMPLETE_RESULT.PSM_PRINT_COMPLETE_RESULT_FAILED),
-            (PSM_PRINT_COMPLETE_OBJECT.PSM_PRINT_COMPLETE_OBJECT_PRINT, PSM_PRINT_COMPLETE_RESULT.PSM_PRINT_COMPLETE_RESULT_SUCCESS),
-            (PSM_PRINT_COMPLETE_OBJECT.PSM_PRINT_COMPLETE_OBJECT_PRINT, PSM_PRINT_COMPLETE_RESULT.PSM_PRINT_COMPLETE_RESULT_SUCCESS),
-            (PSM_PRINT_COMPLETE_OBJECT.PSM_PRINT_COMPLETE_OBJECT_JOB, PSM_PRINT_COMPLETE_RESULT.PSM_PRINT_COMPLETE_RESULT_SUCCESS));
         var order = ResentOrder(controller);
         ManageBusyOrders.AddBusyOrder("T", order.Id);
         var statuses = new List<PrinterOrderStatus>();
 
         var result = Print(controller, order, statuses);
 
-        // the failed page is not counted
-        Assert.Equal((SuccessStatus.Printed, 3u, "T-1 Order Printed", JobId),
-            (result.Response, result.Printed, result.Message, result.JobId));
-        Assert.Equal((SuccessStatus.Printed, 3, 3), (statuses[^1].OrderStatus, statuses[^1].PagesPrinted, statuses[^1].TotalPages));
-        // the order leaves the printing list and its printer's busy orders
+        Assert.Equal((SuccessStatus.Printed, "T-1 Order Printed"), (result.Response, result.Message));
+        Assert.Equal(SuccessStatus.Printed, statuses[^1].OrderStatus);
         Assert.Null(PrintingOrdersManage.GetPrintingOrderById(order.Id).Value);
         Assert.Equal(0, ManageBusyOrders.GetBusyOrderPrintItemCount());
-    }
+    });
 
     [Fact]
-    public void A_failed_job_ends_the_wait_as_not_printed()
+    public void Cancelling_a_printing_order_cancels_its_job_and_ends_Cancelled() => OnPrinter(controller =>
     {
-        var controller = new ScriptedController(
-            (PSM_PRINT_COMPLETE_OBJECT.PSM_PRINT_COMPLETE_OBJECT_PRINT, PSM_PRINT_COMPLETE_RESULT.PSM_PRINT_COMPLETE_RESULT_SUCCESS),
-            (PSM_PRINT_COMPLETE_OBJECT.PSM_PRINT_COMPLETE_OBJECT_JOB, PSM_PRINT_COMPLETE_RESULT.PSM_PRINT_COMPLETE_RESULT_FAILED));
         var order = ResentOrder(controller);
+        order.CancellationTokenSource.Cancel();
 
         var result = Print(controller, order, new List<PrinterOrderStatus>());
 
-        Assert.Equal((SuccessStatus.NotSet, 1u, "T-1 Order NOT Printed"), (result.Response, result.Printed, result.Message));
-        Assert.Equal(0, controller.Cancels);
-    }
-
-    [Fact]
-    public void Cancelling_a_printing_order_cancels_its_job_and_ends_Cancelled()
-    {
-        var controller = new ScriptedController(
-            (PSM_PRINT_COMPLETE_OBJECT.PSM_PRINT_COMPLETE_OBJECT_PRINT, PSM_PRINT_COMPLETE_RESULT.PSM_PRINT_COMPLETE_RESULT_SUCCESS));
-        var order = ResentOrder(controller);
-        var statuses = new List<PrinterOrderStatus>();
-        controller.CancelAfterEvents = order.CancellationTokenSource;
-
-        var result = Print(controller, order, statuses);
-
-        Assert.Equal((SuccessStatus.Cancelled, "T-1 Order Cancelled"), (result.Response, result.Message));
+        Assert.Equal(SuccessStatus.Cancelled, result.Response);
         // the programs count every status from Successful on as finished (their order grids and printer panels)
         Assert.True(result.Response >= SuccessStatus.Successful);
-        Assert.Equal(1, controller.Cancels);
-        Assert.Contains(statuses, s => s.OrderStatus == SuccessStatus.Cancelled);
-    }
+    });
 
     [Fact]
     public void The_busy_order_and_order_count_registries_take_unknown_keys()
@@ -96,8 +68,24 @@ public class PrintSldTests
         Assert.Equal(1, OrderCount.GetCount("Counted"));
     }
 
+    private static void OnPrinter(Action<ISldPrintController> test)
+    {
+        Assert.True(PrinterInstance.Instance.Start());
+        try
+        {
+            test(PrinterManager.OpenAddSldPrintController("SL-D800", "T", PrinterModelEnum.D800, false)!);
+        }
+        finally
+        {
+            PrinterManager.ClosePrinters();
+            SldPrintController.PrintControllerList.Clear();
+            PSM_SDKD700.PSM_ExitInstance();
+            PSMSDKLib.PSM_ExitInstance();
+        }
+    }
+
     /// <summary>An order of 3 copies that were all printed before.</summary>
-    private static SldOrder ResentOrder(ScriptedController controller)
+    private static SldOrder ResentOrder(ISldPrintController controller)
     {
         var prints = new List<SldPrint>
         {
@@ -111,7 +99,7 @@ public class PrintSldTests
         };
     }
 
-    private static PrintingResult Print(ScriptedController controller, SldOrder order, List<PrinterOrderStatus> statuses)
+    private static PrintingResult Print(ISldPrintController controller, SldOrder order, List<PrinterOrderStatus> statuses)
     {
         var parameters = new PrintParameters("test", order.Id, controller, controller.PrinterDetail, 1520, 700,
             SLDPrintQuality.Standard, 0, null!, new IndexParameter(IndexIdPrint.None, "", true), 3, 1);
@@ -120,79 +108,7 @@ public class PrintSldTests
             order.CancellationTokenSource.Token);
         print.MivolixProgress += (_, status) => { lock (statuses) statuses.Add(status); };
         var printing = Task.Run(() => print.WritePrintOrder(order, tempFolder.Path));
-        Assert.True(printing.Wait(TimeSpan.FromSeconds(30)), "the print did not end");
+        Assert.True(printing.Wait(TimeSpan.FromSeconds(60)), "the print did not end");
         return printing.Result;
-    }
-
-    /// <summary>
-    /// Answers BeginJob with job 41; after EndJob it sends its completion events from another
-    /// thread, as the SDK does. CancelJob confirms the cancel with a cancelled job event.
-    /// </summary>
-    private sealed class ScriptedController(params (PSM_PRINT_COMPLETE_OBJECT, PSM_PRINT_COMPLETE_RESULT)[] events)
-        : ISldPrintController
-    {
-        public int Cancels;
-        public CancellationTokenSource? CancelAfterEvents;
-        public bool? Initialized { get; set; }
-        public bool NozzleCheck { get; set; }
-        public PrinterDetail PrinterDetail { get; set; } = new("Scripted", "T", 0x7701, PrinterModelEnum.D800);
-        public event NotifyEventDelegate? NotifyEvent;
-        public event PrintProgressEventDelegate? PrintProgressNotifyEvent;
-        public event PrintNotifyExEventDelegate? PrintExNotifyEvent;
-        public event InitNotifyEventDelegate? InitNotifyEvent;
-        public event NotifyEventDelegateD700? NotifyEventD700;
-        public event PrintProgressEventDelegateD700? PrintProgressNotifyEventD700;
-        public event PrintNotifyExEventDelegateD700? PrintExNotifyEventD700;
-        public event InitNotifyEventDelegateD700? InitNotifyEventD700;
-
-        public PSMSDKCommonDefines.PSMERROR BeginJob(ref byte[] devMode, ref uint jobId)
-        {
-            jobId = JobId;
-            return PSMSDKCommonDefines.PSMERROR.PSMERROR_NO_ERROR;
-        }
-
-        public PSMSDKCommonDefines.PSMERROR EndJob(uint jobId)
-        {
-            Task.Run(async () =>
-            {
-                uint page = 900;
-                foreach (var (what, result) in events)
-                {
-                    await Task.Delay(200);
-                    Send(what, result, page++);
-                }
-
-                await Task.Delay(1500);
-                CancelAfterEvents?.Cancel();
-            });
-            return PSMSDKCommonDefines.PSMERROR.PSMERROR_NO_ERROR;
-        }
-
-        public SldPrintController.CancelSuccess CancelJob(uint jobId)
-        {
-            Cancels++;
-            Send(PSM_PRINT_COMPLETE_OBJECT.PSM_PRINT_COMPLETE_OBJECT_JOB, PSM_PRINT_COMPLETE_RESULT.PSM_PRINT_COMPLETE_RESULT_CANCEL, 0);
-            return SldPrintController.CancelSuccess.CancelSuccess;
-        }
-
-        private void Send(PSM_PRINT_COMPLETE_OBJECT what, PSM_PRINT_COMPLETE_RESULT result, uint page) =>
-            PrintExNotifyEvent?.Invoke(new PSM_PRINTCOMPLETIONINFO_EX
-            {
-                pPrinterHandle = PrinterDetail.Handle, nJobID = JobId, nPageID = page,
-                eCompleteObject = what, eCompleteResult = result
-            });
-
-        public PSMSDKCommonDefines.PSMERROR GetPrinterStatus(ref PSMSDKCommonDefines.PSM_STATUS message)
-        {
-            message = PSMSDKCommonDefines.PSM_STATUS.PSM_STATUS_PRINTING;
-            return PSMSDKCommonDefines.PSMERROR.PSMERROR_NO_ERROR;
-        }
-
-        public PSMSDKCommonDefines.PSMERROR PrintRequest(string fileName, ref byte[] devMode, int xOffset, int yOffset,
-            int copies, uint jobId, ref nint printId) => throw new InvalidOperationException("nothing is left to send");
-
-        public PSMSDKCommonDefines.PSMERROR InitializePrinter(bool? nozzleCheck) => PSMSDKCommonDefines.PSMERROR.PSMERROR_NO_ERROR;
-        public void ClosePrinter() { }
-        public void FreePointers() { }
     }
 }

@@ -1,5 +1,9 @@
 using BeltaLix.Enums;
 using BeltaLix.Order;
+using BeltaLix.OrderQueue;
+using BeltaLix.Status;
+using ImageManage;
+using SldControl;
 using Google.Protobuf;
 using Grpc.Net.Client;
 using GrpcServerLibrary;
@@ -15,18 +19,23 @@ public class GrpcServiceManagerTests
     [Fact]
     public async Task A_remote_order_is_queued_once_after_a_restart_and_a_remote_cancel_cancels_it()
     {
-        // a server started and stopped before must not queue the order again
-        var earlier = new FakeOrderProcessing();
+        // the program's order processing; a server started and stopped before must not queue the order again
+        using var folder = new TempFolder();
+        var id = Guid.NewGuid();
+        var earlier = new OrderProcessing(folder.Path, ProfileSource.sRgb, "", false);
+        var earlierQueued = 0;
+        earlier.OrderProcessingStatusEvent += (_, status) => earlierQueued += status.SplitOrderId == id ? 1 : 0;
         var earlierManager = new GrpcServiceManager(earlier);
         Assert.True((await earlierManager.StartServer()).isStarted);
         Assert.True((await earlierManager.StopServer()).IsDone);
 
-        var orders = new FakeOrderProcessing();
+        var orders = new OrderProcessing(folder.Path, ProfileSource.sRgb, "", false);
+        var queuedStatuses = new List<PrinterOrderStatus>();
+        orders.OrderProcessingStatusEvent += (_, status) => { lock (queuedStatuses) queuedStatuses.Add(status); };
         var manager = new GrpcServiceManager(orders);
         var started = await manager.StartServer();
         Assert.True(started.isStarted, started.message);
         using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(30));
-        var id = Guid.NewGuid();
         try
         {
             using var channel = GrpcChannel.ForAddress("http://127.0.0.1:9941");
@@ -43,12 +52,11 @@ public class GrpcServiceManagerTests
 
             using var call = client.SendBelnezoPrintOrder(order, cancellationToken: cts.Token);
             Assert.True(await call.ResponseStream.MoveNext(cts.Token));
-            var queued = await orders.FirstQueued.Task.WaitAsync(cts.Token);
+            KioskPollerTests.WaitFor(() => { lock (queuedStatuses) return queuedStatuses.Any(p => p.SplitOrderId == id); });
+            var queued = QueueHandling.GetQueuedOrder(id)!;
 
-            Assert.Single(orders.Queued);
-            Assert.Empty(earlier.Queued);
+            Assert.Equal(0, earlierQueued);
             Assert.Equal(SenderType.Remote, queued.SenderType);
-            Assert.Equal(id, queued.WaitingOrderId);
             Assert.Equal("R-7", queued.OrderNumber);
             Assert.True(queued.Border);
             Assert.False(queued.Flexible);
@@ -77,7 +85,7 @@ public class GrpcServiceManagerTests
         {
             cts.Cancel();
             await manager.StopServer();
-            foreach (var queued in orders.Queued) BeltaLix.OrderQueue.QueueHandling.RemoveQueuedOrder(queued.WaitingOrderId);
+            QueueHandling.RemoveQueuedOrder(id);
         }
     }
 }

@@ -1,9 +1,5 @@
 using System.Net;
 using System.Net.Sockets;
-using BeltaLix.Enums;
-using BeltaLix.Order;
-using BeltaLix.OrderStatus;
-using BeltaLix.Status;
 using Grpc.Core;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -73,28 +69,4 @@ internal sealed class FakeStatusServer : ImageflowStatusService.ImageflowStatusS
     {
         if (_app != null) await _app.DisposeAsync();
     }
-}
-
-/// <summary>
-/// Stands for the print engine's order queue (SldControl.OrderProcessing comes later).
-/// </summary>
-internal sealed class FakeOrderProcessing : IOrderProcessing
-{
-    public List<WaitingOrder> Queued { get; } = new();
-    public TaskCompletionSource<WaitingOrder> FirstQueued { get; } = new(TaskCreationOptions.RunContinuationsAsynchronously);
-    public event EventHandler<PrinterOrderStatus>? OrderProcessingStatusEvent;
-    public event EventHandler<PrinterStatusEventArgs>? PrinterStatusEvent;
-    public bool Cancel { get; set; }
-    public void OpenPrinters(bool nozzleCheck) { }
-    public void Initialise(bool nozzleCheck) { }
-
-    public void AddToQueue(WaitingOrder waitingOrder)
-    {
-        lock (Queued) Queued.Add(waitingOrder);
-        BeltaLix.OrderQueue.QueueHandling.AddPrints2Queue(new[] { waitingOrder });
-        FirstQueued.TrySetResult(waitingOrder);
-    }
-
-    public Task PrintNextOrder(IndexIdPrint indexIdPrint, SLDPrintQuality quality, bool allowPrinterSelect, bool archive,
-        double border, double borderLess) => Task.CompletedTask;
 }

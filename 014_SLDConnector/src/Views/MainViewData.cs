@@ -586,7 +586,12 @@ namespace SLDConnector.Views;
                 {
                     Count = orderStatus.TotalPages
                 };
-                await AddOrderStatusAsync(status);
+                await Application.Current.Dispatcher.InvokeAsync(() =>
+                {
+                    OrderStatuses.Add(status);
+                    // Keeps the newest order visible in the grid.
+                    MainWindow.dataGridOrders.ScrollIntoView(status);
+                });
             }
             status.Printer = orderStatus.Printer;
             status.Message = message;
@@ -600,16 +605,6 @@ namespace SLDConnector.Views;
             {
                 UpdateRalrenoKiosk(orderStatus.OrderPath, orderStatus);
             }
-        }
-
-        private static async Task AddOrderStatusAsync(WaitingOrderStatus status)
-        {
-            await Application.Current.Dispatcher.InvokeAsync(() =>
-            {
-                OrderStatuses.Add(status);
-                // Keeps the newest order visible in the grid.
-                MainWindow.dataGridOrders.ScrollIntoView(status);
-            });
         }
 
         /// <summary>

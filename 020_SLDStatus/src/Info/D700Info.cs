@@ -28,7 +28,7 @@ namespace SLDStatus.Info
                 {
                     InfoPaper = new()
                     {
-                        MediaSource = MediaSource.AutoSelect
+                        MediaSource = MediaSource.Auto
                     ,
                         PaperRemaining = psmPack1D700.InfoPaper.PaperRemaining
                     ,
@@ -54,9 +54,9 @@ namespace SLDStatus.Info
         {
             int printSdk;
             int printSpooler;
-            // Only D700 uses the D700 SDK call here; every other model is routed to D800Info, so
+            // Only D70 uses the D700 SDK call here; every other model is routed to D800Info, so
             // adding a model that shares this SDK means widening this test.
-            if (modelEnum == PrinterModelEnum.D700)
+            if (modelEnum == PrinterModelEnum.D70)
                 GetPrintingInformation(printerHandle, out printSdk, out printSpooler);
             else
                 D800Info.GetPrintingInformation(modelEnum, printerHandle, out printSdk, out printSpooler);

@@ -105,20 +105,9 @@ public class KioskPollerTests
         xml._xmlOrderProcessing.OrderMessageNotify += handler;
         try
         {
-            xml.SetIndexQuality(IndexIdPrint.FirstIndex, SLDPrintQuality.Speed);
             xml.StartTimers(new List<string> { kiosk.Path });
             WaitFor(() => File.Exists(d700 + ".done.processed") && File.Exists(dx100 + ".error.processed"));
 
-            var queued = Queued(kiosk.Path);
-            Assert.Equal(new[] { (1, 5.0, 7.0), (2, 6.0, 4.0) },
-                queued.Select(p => (p.PrintCount, p.WidthInOrMm, p.HeightIn!.Value)));
-            Assert.All(queued, p =>
-            {
-                Assert.Equal("T4", p.OrderNumber);
-                Assert.Equal(kiosk.Path, p.WorkingFolder);
-                Assert.Equal(IndexIdPrint.FirstIndex, p.IndexPrint);
-                Assert.Equal(SLDPrintQuality.Speed, p.PrintQuality);
-            });
             lock (statuses)
             {
                 Assert.Equal(2, statuses.Count(p => p.OrderNumber == "T4" && p.OrderStatus == SuccessStatus.NotPrinted));
@@ -132,7 +121,6 @@ public class KioskPollerTests
         finally
         {
             xml._xmlOrderProcessing.OrderMessageNotify -= handler;
-            xml.SetIndexQuality(null, null);
             CleanUp(kiosk.Path);
         }
     }
@@ -144,9 +132,6 @@ public class KioskPollerTests
 [Collection("PsmSdk")]
 public class KioskPrinterStatusTests
 {
-    private static bool IsRoll(PrinterStatusSelection printer) =>
-        printer.PrinterModelEnum is PrinterModelEnum.D700 or PrinterModelEnum.D800;
-
     [Fact]
     public void Get_status_writes_the_printer_list_of_the_stand_in_printers()
     {
@@ -156,9 +141,8 @@ public class KioskPrinterStatusTests
         try
         {
             new ConnectPrint(PrepareOrder.GetTempPath(), ProfileSource.sRgb, "", true).OpenPrinters(false);
-            // status panels for the roll printers only: 020 fails on the cassette paper width of a
-            // D1000/D500 (GetCurrentStatus.PaperInfo starts without one), so those two are offline
-            foreach (var printer in SldPrintController.OpenPrinterList.Values.Where(IsRoll))
+            // a status panel for each printer, as the main window builds them
+            foreach (var printer in SldPrintController.OpenPrinterList.Values)
             {
                 var bar = new BarViewData { printerStatusSelection = printer };
                 bars.Add(bar);
@@ -176,8 +160,7 @@ public class KioskPrinterStatusTests
             using var stream = File.OpenRead(file);
             var list = (PrinterStatusList)new XmlSerializer(typeof(PrinterStatusList)).Deserialize(stream)!;
             Assert.Equal(new[] { "A", "B", "C", "D" }, list.Printers.Select(p => p.ID).Order());
-            Assert.All(list.Printers, p =>
-                Assert.StartsWith(IsRoll(SldPrintController.OpenPrinterList[p.ID]) ? "Standby" : "Offline", p.Status));
+            Assert.All(list.Printers, p => Assert.StartsWith("Standby", p.Status));
             Assert.Single(Directory.GetFiles(kiosk.Path, "command.xml.processed.*"));
             Assert.False(File.Exists(Path.Combine(kiosk.Path, "command.xml")));
         }

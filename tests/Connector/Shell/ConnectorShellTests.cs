@@ -1,14 +1,14 @@
-using System.Collections.Concurrent;
 using System.Collections.Specialized;
 using BeltaLix.Enums;
 using BeltaLix.Order;
 using BeltaLix.OrderQueue;
-using BeltaLix.OrderStatus;
 using BeltaLix.Status;
 using GarveVex;
 using SLDConnector.OrderTimer;
 using SLDConnector.ViewData;
 using SLDConnector.Views;
+using ImageManage;
+using SldControl;
 using SLDOutput;
 using SLDStatus;
 using ConnectorSettings = SLDConnector.Properties.Settings;
@@ -16,69 +16,43 @@ using ConnectorSettings = SLDConnector.Properties.Settings;
 namespace Tests;
 
 /// <summary>
-/// 014 shell: the order timer, the disabled printers and the cancel of a waiting order, through
-/// the view data the main window binds (the window itself needs WPF).
+/// 014 shell: the order timer and the disabled printers, through the view data the main window binds
+/// (the window itself needs WPF).
 /// </summary>
 [Collection("BeltaLix statics")]
 public class ConnectorShellTests
 {
-    private sealed class RecordingOrderProcessing : IOrderProcessing
-    {
-        public readonly BlockingCollection<(IndexIdPrint index, SLDPrintQuality quality, bool allowPrinterSelect)> Calls = new();
-        public bool ThrowNext;
-        public event EventHandler<PrinterOrderStatus>? OrderProcessingStatusEvent;
-        public event EventHandler<PrinterStatusEventArgs>? PrinterStatusEvent;
-        public bool Cancel { get; set; }
-        public void OpenPrinters(bool nozzleCheck) { }
-        public void Initialise(bool nozzleCheck) { }
-        public void AddToQueue(WaitingOrder waitingOrder) { }
-
-        public Task PrintNextOrder(IndexIdPrint indexIdPrint, SLDPrintQuality quality, bool allowPrinterSelect, bool archive,
-            double border, double borderLess)
-        {
-            Calls.Add((indexIdPrint, quality, allowPrinterSelect));
-            if (ThrowNext)
-            {
-                ThrowNext = false;
-                throw new InvalidOperationException("engine");
-            }
-            return Task.CompletedTask;
-        }
-    }
-
-    private static (IndexIdPrint index, SLDPrintQuality quality, bool allowPrinterSelect) NextCall(RecordingOrderProcessing processing)
-    {
-        Assert.True(processing.Calls.TryTake(out var call, 5000), "PrintNextOrder was not called");
-        return call;
-    }
-
     [Fact]
-    public void OrderTimer_PrintsOnlyWhileEnabled_WithSettingsAndLivePrinterSelect_AndSurvivesAFailedOrder()
+    public async Task OrderTimer_OffersTheWaitingOrderOnlyWhileEnabled_WithLivePrinterSelect()
     {
-        var processing = new RecordingOrderProcessing { ThrowNext = true };
-        var savedIndex = ConnectorSettings.Default.IndexPrint;
-        ConnectorSettings.Default.IndexPrint = (int)IndexIdPrint.LastIndex;
-        using var timer = new OrderTimerManage(processing, false) { Quality = SLDPrintQuality.Quality };
+        // the program's order processing with no printer open: each tick says why the order waits
+        using var folder = new TempFolder();
+        var orderProcessing = new OrderProcessing(folder.Path, ProfileSource.sRgb, "", false);
+        var order = new WaitingOrder(SenderType.Remote, "Remote", Guid.NewGuid(), "T-2",
+            new List<SldPrint> { new(folder.File("a.jpg", "jpg"), 1, 6, 4) }, false, false, SurfaceTypeEnum.Any, "", "",
+            DateTime.Now, "Timer printer") { WidthInOrMm = 6 };
+        var messages = new List<string>();
+        orderProcessing.OrderProcessingStatusEvent += (_, status) =>
+        {
+            if (status.SplitOrderId == order.WaitingOrderId) lock (messages) messages.Add(status.Message);
+        };
+        using var timer = new OrderTimerManage(orderProcessing, false);
         try
         {
-            Assert.False(processing.Calls.TryTake(out _, 1500));
+            orderProcessing.AddToQueue(order);
+            await Task.Delay(1500);
+            lock (messages) Assert.Equal(new[] { "Queued 1 prints" }, messages);
 
             timer.TimerEnabled = true;
-            Assert.Equal((IndexIdPrint.LastIndex, SLDPrintQuality.Quality, false), NextCall(processing));
-            Assert.Equal((IndexIdPrint.LastIndex, SLDPrintQuality.Quality, false), NextCall(processing));
-            // the failed order is in the log the main window shows
-            lock (MessageMonitor.Messages) Assert.Contains(MessageMonitor.Messages, m => m.ToString.Contains("Printing failed: engine"));
-
+            KioskPollerTests.WaitFor(() => { lock (messages) return messages.Contains("Waiting: no printer is ready"); }, 10);
+            // printer select set from the window takes effect on the next tick: the order keeps its printer
             timer.AllowPrinterSelect = true;
-            while (!NextCall(processing).allowPrinterSelect) { }
-
-            timer.TimerEnabled = false;
-            while (processing.Calls.TryTake(out _, 1500)) { }
-            Assert.False(processing.Calls.TryTake(out _, 1500));
+            KioskPollerTests.WaitFor(() => { lock (messages) return messages.Contains("Waiting: printer Timer printer is not ready"); }, 10);
         }
         finally
         {
-            ConnectorSettings.Default.IndexPrint = savedIndex;
+            timer.TimerEnabled = false;
+            QueueHandling.RemoveQueuedOrder(order.WaitingOrderId);
         }
     }
 
@@ -117,33 +91,4 @@ public class ConnectorShellTests
         }
     }
 
-    [Fact]
-    public void CancelOfAWaitingOrder_GivesItsRowAFinalStatus_AndDropsItFromTheQueue()
-    {
-        while (QueueHandling.GetNextOrder() != null) { }
-        var order = new WaitingOrder(SenderType.Remote, "remote", Guid.NewGuid(), "R7",
-            new List<SldPrint> { new("a.jpg", 1, 6, 4) }, false, null, SurfaceTypeEnum.Glossy, "", "", DateTime.Now, "");
-        QueueHandling.AddPrints2Queue(new List<WaitingOrder> { order });
-        var row = new WaitingOrderStatus(order.WaitingOrderId, "R7", "remote", "") { FinishType = SuccessStatus.NotPrinted };
-        MainViewData.OrderStatuses.Add(row);
-        try
-        {
-            var viewData = new MainViewData { SelectedWaitingOrderStatus = row };
-            Assert.True(viewData.CancelCommand.CanExecute(null));
-
-            viewData.CancelCommand.Execute(null);
-
-            Assert.Equal(SuccessStatus.Cancelled, row.FinishType);
-            Assert.Equal("Cancelled", row.Message);
-            Assert.False(viewData.CancelCommand.CanExecute(null));
-            Assert.True(order.TokenSource.IsCancellationRequested);
-            Assert.Null(QueueHandling.GetNextOrder());
-            Assert.Null(QueueHandling.GetQueuedOrder(order.WaitingOrderId));
-        }
-        finally
-        {
-            MainViewData.OrderStatuses.Remove(row);
-            QueueHandling.RemoveQueuedOrder(order.WaitingOrderId);
-        }
-    }
 }

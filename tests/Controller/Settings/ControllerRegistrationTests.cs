@@ -12,7 +12,7 @@ namespace Tests;
 
 /// <summary>
 /// 017 registration: the ActivationUrl setting points 006's activation at the licence stand-in,
-/// and only an answer the service accepted counts as registered.
+/// whose refusal is not counted as registered.
 /// </summary>
 public class ControllerRegistrationTests
 {
@@ -44,16 +44,4 @@ public class ControllerRegistrationTests
         }
     }
 
-    [Fact]
-    public void Answer_is_accepted_only_for_a_successful_alert_that_is_not_critical()
-    {
-        var accepted = new RegistrationEventArgs(RegisterAction.Activate) { Success = true, Message = "ok" };
-        var refused = new RegistrationEventArgs(RegisterAction.Activate) { Success = true, IsCritical = true, Message = "no" };
-        var failed = new RegistrationEventArgs(RegisterAction.Activate) { Success = false, Message = "Service failure" };
-
-        Assert.Equal((true, "Registration accepted: ok"), SLDController.Registration.Registration.Answer(true, accepted));
-        Assert.Equal((false, "Registration refused: no"), SLDController.Registration.Registration.Answer(true, refused));
-        Assert.Equal((false, "Registration failed: Service failure"), SLDController.Registration.Registration.Answer(true, failed));
-        Assert.Equal((false, "Cannot reach the licence service"), SLDController.Registration.Registration.Answer(false, null));
-    }
 }

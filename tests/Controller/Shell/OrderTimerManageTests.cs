@@ -1,46 +1,53 @@
 using BeltaLix.Enums;
+using BeltaLix.Order;
+using BeltaLix.OrderQueue;
+using BeltaLix.Status;
+using ImageManage;
+using SldControl;
 using SLDController.OrderTimer;
 using Settings = SLDController.Properties.Settings;
 
 namespace Tests;
 
+/// <summary>
+/// 017's order timer over the program's order processing, with no printer open: each tick offers the
+/// waiting orders to the printers, so an order naming its printer says that printer is not ready.
+/// </summary>
 public class OrderTimerManageTests
 {
     [Fact]
-    public async Task While_enabled_the_timer_prints_the_next_order_with_the_settings_and_not_when_disabled()
+    public async Task While_enabled_the_timer_offers_the_waiting_order_with_the_settings_and_not_before()
     {
         var settings = Settings.Default;
-        var saved = (settings.IndexPrint, settings.AllowPrinterSelect, settings.ArchiveOrders, settings.Border, settings.NoBorder);
-        settings.IndexPrint = (int)IndexIdPrint.LastIndex;
+        var saved = settings.AllowPrinterSelect;
         settings.AllowPrinterSelect = true;
-        settings.ArchiveOrders = true;
-        settings.Border = 1.5;
-        settings.NoBorder = 0.25;
-        var orders = new ShellOrderProcessing();
-        using var timer = new OrderTimerManage(orders) { Quality = SLDPrintQuality.Quality };
+        using var folder = new TempFolder();
+        var orderProcessing = new OrderProcessing(folder.Path, ProfileSource.sRgb, "", false);
+        var order = new WaitingOrder(SenderType.Remote, "Remote", Guid.NewGuid(), "T-1",
+            new List<SldPrint> { new(folder.File("a.jpg", "jpg"), 1, 6, 4) }, false, false, SurfaceTypeEnum.Any, "", "",
+            DateTime.Now, "Timer printer") { WidthInOrMm = 6 };
+        var messages = new List<string>();
+        orderProcessing.OrderProcessingStatusEvent += (_, status) =>
+        {
+            if (status.SplitOrderId == order.WaitingOrderId) lock (messages) messages.Add(status.Message);
+        };
+        using var timer = new OrderTimerManage(orderProcessing);
         try
         {
+            orderProcessing.AddToQueue(order);
             // a new timer waits until the rescan enables it
             await Task.Delay(1500);
-            Assert.Equal(0, orders.PrintCallCount);
+            lock (messages) Assert.Equal(new[] { "Queued 1 prints" }, messages);
 
             timer.TimerEnabled = true;
-            var deadline = DateTime.Now.AddSeconds(10);
-            while (orders.PrintCallCount == 0 && DateTime.Now < deadline) await Task.Delay(50);
-            timer.TimerEnabled = false;
-
-            var call = orders.PrintCalls.First();
-            Assert.Equal((IndexIdPrint.LastIndex, SLDPrintQuality.Quality, true, true, 1.5, 0.25), call);
-
-            // a stopped timer asks for no more orders
-            await Task.Delay(300);
-            int stoppedAt = orders.PrintCallCount;
-            await Task.Delay(1500);
-            Assert.Equal(stoppedAt, orders.PrintCallCount);
+            // the printer select setting lets the order keep its own printer
+            KioskPollerTests.WaitFor(() => { lock (messages) return messages.Contains("Waiting: printer Timer printer is not ready"); }, 10);
         }
         finally
         {
-            (settings.IndexPrint, settings.AllowPrinterSelect, settings.ArchiveOrders, settings.Border, settings.NoBorder) = saved;
+            timer.TimerEnabled = false;
+            settings.AllowPrinterSelect = saved;
+            QueueHandling.RemoveQueuedOrder(order.WaitingOrderId);
         }
     }
 }

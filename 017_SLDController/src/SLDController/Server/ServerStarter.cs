@@ -1,6 +1,5 @@
 using BeltaLix.OrderStatus;
 using SLDStatus.ServiceMonitor;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
 
@@ -39,7 +38,7 @@ namespace SLDController.Server
             {
                 // Cleared on failure so that a later StartServer call can try again.
                 serverManager = null;
-                ShowMessage(result.Item2, "SLD Controller server");
+                MessageBox.Show(result.Item2, "SLD Controller server", MessageBoxButton.OK);
             }
         }
 
@@ -54,21 +53,12 @@ namespace SLDController.Server
             var result = await serverManager.StopServer();
             if (!string.IsNullOrWhiteSpace(result.Item2))
             {
-                ShowMessage(result.Item2, "SLD Controller server");
+                MessageBox.Show(result.Item2, "SLD Controller server", MessageBoxButton.OK);
             }
             else
             {
                 serverManager = null;
             }
-        }
-
-        /// <summary>
-        /// A separate method, so that WPF is loaded only when there is something to show.
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private static void ShowMessage(string message, string caption)
-        {
-            MessageBox.Show(message, caption, MessageBoxButton.OK);
         }
     }
 }

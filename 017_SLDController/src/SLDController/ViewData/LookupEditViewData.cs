@@ -121,14 +121,14 @@ namespace SLDController.ViewData
 
             if (!width.HasValue || !length.HasValue)
             {
-                ShowError("The page does not have width or length set");
+                MessageBox.Show("The page does not have width or length set", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
 
             // Length must lie between 2 and 39 inclusive; width gets no range check here.
             if ((length.HasValue) && ((length < 2.0) || (length > 39)))
             {
-                ShowError($"The length {length} is out of range");
+                MessageBox.Show($"The length {length} is out of range", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
 
@@ -150,17 +150,9 @@ namespace SLDController.ViewData
             }
             else
             {
-                ShowError("Data error");
+                MessageBox.Show("Data error");
             }
 
-        }
-
-        /// <summary>
-        /// The save path names no WPF type itself, so it also runs where WPF is not loaded (tests).
-        /// </summary>
-        private static void ShowError(string message)
-        {
-            MessageBox.Show(message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
         private void MakeDirectory(string subFolder)
@@ -174,11 +166,6 @@ namespace SLDController.ViewData
                 return;
             }
 
-            AskMakeDirectory(folderName);
-        }
-
-        private static void AskMakeDirectory(string folderName)
-        {
             if (MessageBox.Show("Create this folder: " + folderName, "Create folder", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.Yes) == MessageBoxResult.Yes)
             {
                 try

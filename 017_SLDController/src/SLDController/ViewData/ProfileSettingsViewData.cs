@@ -97,6 +97,9 @@ namespace SLDController.ViewData
 
             // Printer, medium, profile
             IList<(string, int, string)> printerUpdates = new List<(string, int, string)>();
+            var profileMedium = currentData.ProfileItems.Select(p => new
+                    { MivolixProfile = p.ProfileUrl, Medium = p.MediaNumber, Model = p.PrinterModel })
+                .ToList();
             
             foreach (var randomUnusedName in PrinterTabs)
             {
@@ -105,12 +108,30 @@ namespace SLDController.ViewData
                     continue;
                 }
 
-                if (randomUnusedName.Content is not UCProfileData tabData)
+                foreach (var profileId in profileMedium)
                 {
-                    continue;
-                }
+                    if (randomUnusedName.Content is not UCProfileData tabData)
+                    {
+                        continue;
+                    }
 
-                CopyProfiles(currentData.ProfileItems, tabData.ProfileItems, printerUpdates);
+                    var matchValue = tabData.ProfileItems.FirstOrDefault(p => p.MediaNumber == profileId.Medium && p.PrinterModel == profileId.Model);
+
+                    if (matchValue is null)
+                    {
+                        continue;
+                    }
+
+                    // Items that already carry the same URL are skipped, so the reported count
+                    // covers only real changes.
+                    if (matchValue.ProfileUrl == profileId.MivolixProfile)
+                    {
+                        continue;
+                    }
+                    
+                    matchValue.ProfileUrl = profileId.MivolixProfile;
+                    printerUpdates.Add((matchValue.PrinterName, matchValue.MediaNumber, matchValue.ProfileUrl));
+                }
             }
 
             if (!printerUpdates.Any())
@@ -134,38 +155,6 @@ namespace SLDController.ViewData
             }
 
             return success;
-        }
-
-        /// <summary>
-        /// Copies each profile URL of one printer's items to the item of another printer with the
-        /// same media number and printer model, and lists every changed item in printerUpdates.
-        /// </summary>
-        public static void CopyProfiles(IList<PrinterAndMedia> profileItems, IList<PrinterAndMedia> tabItems,
-            IList<(string, int, string)> printerUpdates)
-        {
-            var profileMedium = profileItems.Select(p => new
-                    { MivolixProfile = p.ProfileUrl, Medium = p.MediaNumber, Model = p.PrinterModel })
-                .ToList();
-
-            foreach (var profileId in profileMedium)
-            {
-                var matchValue = tabItems.FirstOrDefault(p => p.MediaNumber == profileId.Medium && p.PrinterModel == profileId.Model);
-
-                if (matchValue is null)
-                {
-                    continue;
-                }
-
-                // Items that already carry the same URL are skipped, so the reported count
-                // covers only real changes.
-                if (matchValue.ProfileUrl == profileId.MivolixProfile)
-                {
-                    continue;
-                }
-                
-                matchValue.ProfileUrl = profileId.MivolixProfile;
-                printerUpdates.Add((matchValue.PrinterName, matchValue.MediaNumber, matchValue.ProfileUrl));
-            }
         }
 
         private bool CanGetPrinters(object? arg)
@@ -320,7 +309,7 @@ namespace SLDController.ViewData
             await data.RemovePrinterMediaLookups();
         }
 
-        public static async Task<IList<PrinterMediaData>> SaveMediaSources(string printerName, string printerModel, PrinterModelEnum modelEnum)
+        private static async Task<IList<PrinterMediaData>> SaveMediaSources(string printerName, string printerModel, PrinterModelEnum modelEnum)
         {
             var sources = PicInterop.GetPrinterSources(printerName, out _);
 

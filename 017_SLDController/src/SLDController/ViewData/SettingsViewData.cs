@@ -169,7 +169,26 @@ namespace SLDController.ViewData
                     string fileName = Path.Combine(folderDialog.SelectedPath,
                         suggestedName);
 
-                    bool success = await BackupAsync(fileName);
+                    // The copy runs from dataBase into dataBackup. Restore builds the same two
+                    // kinds of instance and reverses the direction.
+                    IBackupRestore dataBase = new BackupRestore();
+                    IBackupRestore dataBackup = new BackupRestore(fileName);
+                    bool success = await dataBase.CopyTo(dataBackup);
+
+                    // Every non-null setting is stored as its ToString() text, and GetSettings
+                    // parses the text back by type. Settings that are null here are left out, so a
+                    // later restore leaves them untouched.
+                    Dictionary<string, string> settings = new();
+                    foreach (System.Configuration.SettingsProperty setting in Settings.Default.Properties)
+                    {
+                        if (Settings.Default[setting.Name] != null)
+                        {
+                            settings.Add(setting.Name, Settings.Default[setting.Name].ToString() ?? string.Empty);
+                        }
+                    }
+                    // Settings are written to the backup whether or not the database copy
+                    // succeeded. Only the message and LastBackup depend on success.
+                    await dataBackup.SaveSettingsAsync(settings);
 
                     if (success)
                     {
@@ -212,35 +231,6 @@ namespace SLDController.ViewData
         }
 
         /// <summary>
-        /// Copies the database into the backup file fileName and stores all settings in it.
-        /// Returns whether the database copy succeeded.
-        /// </summary>
-        public async Task<bool> BackupAsync(string fileName)
-        {
-            // The copy runs from dataBase into dataBackup. Restore builds the same two
-            // kinds of instance and reverses the direction.
-            IBackupRestore dataBase = new BackupRestore();
-            IBackupRestore dataBackup = new BackupRestore(fileName);
-            bool success = await dataBase.CopyTo(dataBackup);
-
-            // Every non-null setting is stored as its ToString() text, and GetSettings
-            // parses the text back by type. Settings that are null here are left out, so a
-            // later restore leaves them untouched.
-            Dictionary<string, string> settings = new();
-            foreach (System.Configuration.SettingsProperty setting in Settings.Default.Properties)
-            {
-                if (Settings.Default[setting.Name] != null)
-                {
-                    settings.Add(setting.Name, Settings.Default[setting.Name].ToString() ?? string.Empty);
-                }
-            }
-            // Settings are written to the backup whether or not the database copy
-            // succeeded. Only the message and LastBackup depend on success.
-            await dataBackup.SaveSettingsAsync(settings);
-            return success;
-        }
-
-        /// <summary>
         /// The database is overwritten first, and settings are applied only once that copy has
         /// succeeded, so a failed copy leaves every setting as it was. An exception from
         /// GetSettings becomes a warning instead of failing the restore, and any settings applied
@@ -248,36 +238,13 @@ namespace SLDController.ViewData
         /// </summary>
         private async Task Restore(string fileName)
         {
-            var (restored, haveSettings) = await RestoreAsync(fileName);
-            if (!restored)
-            {
-                System.Windows.MessageBox.Show($"Data NOT restored from {fileName}. There was an error", "Restore",
-                    MessageBoxButton.OK, MessageBoxImage.Error);
-                return;
-            }
-
-            StringBuilder sb = new();
-            sb.AppendLine($"Data restored from {fileName}");
-            if (!haveSettings)
-            {
-                sb.AppendLine($"Warning: Some settings not restored from {fileName}");
-            }
-            System.Windows.MessageBox.Show(sb.ToString(), "Restore", MessageBoxButton.OK, MessageBoxImage.Information);
-            Settings.Default.LastBackup = fileName;
-            Settings.Default.Save();
-        }
-
-        /// <summary>
-        /// Copies the backup file fileName over the database, then applies its settings. restored
-        /// is false when the database copy failed; haveSettings is false when applying threw.
-        /// </summary>
-        public async Task<(bool restored, bool haveSettings)> RestoreAsync(string fileName)
-        {
             BackupRestore dataBase = new();
             IBackupRestore dataBackup = new BackupRestore(fileName);
             if (!await dataBackup.CopyTo(dataBase))
             {
-                return (false, false);
+                System.Windows.MessageBox.Show($"Data NOT restored from {fileName}. There was an error", "Restore",
+                    MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
 
             Dictionary<string, string> settings = await dataBackup.GetSettingsAsync();
@@ -292,7 +259,15 @@ namespace SLDController.ViewData
                 haveSettings = false;
             }
 
-            return (true, haveSettings);
+            StringBuilder sb = new();
+            sb.AppendLine($"Data restored from {fileName}");
+            if (!haveSettings)
+            {
+                sb.AppendLine($"Warning: Some settings not restored from {fileName}");
+            }
+            System.Windows.MessageBox.Show(sb.ToString(), "Restore", MessageBoxButton.OK, MessageBoxImage.Information);
+            Settings.Default.LastBackup = fileName;
+            Settings.Default.Save();
         }
 
         /// <summary>
