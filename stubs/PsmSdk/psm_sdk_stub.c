@@ -159,6 +159,8 @@ static void close_printer(int i) /* under lock: drops its jobs and the pages wai
         if (jobs[k].printer == i) jobs[k].used = 0;
 }
 
+static int of_job(const EV *e) { return e->kind == 1 || e->kind == 2; } /* pages and job ends belong to a job */
+
 static void *run(void *arg)
 {
     (void)arg;
@@ -170,7 +172,7 @@ static void *run(void *arg)
         EV *e = head;
         head = e->next;
         if (!head) tail = NULL;
-        int valid = e->printer < count && printers[e->printer].open && (e->kind % 3 == 0 || (jobs[e->slot].used && jobs[e->slot].id == e->id));
+        int valid = e->printer < count && printers[e->printer].open && (!of_job(e) || (jobs[e->slot].used && jobs[e->slot].id == e->id));
         int live = valid && (e->kind != 1 || !jobs[e->slot].cancelled);
         pthread_mutex_unlock(&lock);
         long wait = e->kind == 3 ? ms * e->copies : ms;
@@ -178,7 +180,7 @@ static void *run(void *arg)
         if (live) nanosleep(&delay, NULL);
 
         pthread_mutex_lock(&lock);
-        valid = valid && printers[e->printer].open && (e->kind % 3 == 0 || (jobs[e->slot].used && jobs[e->slot].id == e->id));
+        valid = valid && printers[e->printer].open && (!of_job(e) || (jobs[e->slot].used && jobs[e->slot].id == e->id));
         if (!valid) { pthread_mutex_unlock(&lock); free(e); continue; } /* printer closed meanwhile */
         PRINTER *p = &printers[e->printer];
         void *h = (void *)(intptr_t)(HANDLE_BASE + (e->printer + 1) * 0x10);

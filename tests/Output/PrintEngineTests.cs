@@ -139,8 +139,8 @@ public class PrintEngineTests
         EventClass.D700Message += onMessage;
         using var folder = new TempFolder();
         var orderProcessing = new OrderProcessing(folder.Path, ProfileSource.sRgb, "", false);
-        var small = Order(folder.File("a.jpg", "jpg"), 6, 4);
-        var large = Order(folder.File("b.jpg", "jpg"), 8, 10);
+        var small = OrderProcessingTests.Order(folder.File("a.jpg", "jpg"), 6, 4);
+        var large = OrderProcessingTests.Order(folder.File("b.jpg", "jpg"), 8, 10);
         var bars = new List<BarViewData>();
         Assert.True(PrinterInstance.Instance.Start());
         try
@@ -191,11 +191,6 @@ public class PrintEngineTests
             PsmSdkTests.UnsetNativeEnvironment("PSM_STUB_PRINTERS");
         }
     }
-
-    private static WaitingOrder Order(string image, double width, double height) =>
-        new(SenderType.Remote, "Remote", Guid.NewGuid(), $"R{width}x{height}",
-            new List<SldPrint> { new(image, 1, width, height) }, false, false, BeltaLix.Enums.SurfaceTypeEnum.Any, "", "", DateTime.Now, "")
-        { WidthInOrMm = width };
 
     private static EventInfo Event(nint handle, EventFlag occurred) =>
         new(handle, PrinterModelEnum.D700, 1304, 0, 0, occurred, EventFlag.Yes, new[] { 2, 3, 0, 0, 0, 0, 0, 0 });

@@ -23,7 +23,8 @@ namespace Tests;
 [Collection("SldControl")]
 public class OrderProcessingTests
 {
-    private static WaitingOrder Order(string image, double width, double height) =>
+    /// <summary>A remote order of one print, the width being the roll width it needs.</summary>
+    internal static WaitingOrder Order(string image, double width, double height) =>
         new(SenderType.Remote, "Remote", Guid.NewGuid(), $"R{width}x{height}",
             new List<SldPrint> { new(image, 1, width, height) }, false, false, SurfaceTypeEnum.Any, "", "", DateTime.Now, "")
         { WidthInOrMm = width };

@@ -28,9 +28,7 @@ public class ConnectorShellTests
         // the program's order processing with no printer open: each tick says why the order waits
         using var folder = new TempFolder();
         var orderProcessing = new OrderProcessing(folder.Path, ProfileSource.sRgb, "", false);
-        var order = new WaitingOrder(SenderType.Remote, "Remote", Guid.NewGuid(), "T-2",
-            new List<SldPrint> { new(folder.File("a.jpg", "jpg"), 1, 6, 4) }, false, false, SurfaceTypeEnum.Any, "", "",
-            DateTime.Now, "Timer printer") { WidthInOrMm = 6 };
+        var order = OrderProcessingTests.Order(folder.File("a.jpg", "jpg"), 6, 4) with { PrinterName = "Timer printer" };
         var messages = new List<string>();
         orderProcessing.OrderProcessingStatusEvent += (_, status) =>
         {

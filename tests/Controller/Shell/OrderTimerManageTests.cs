@@ -1,7 +1,4 @@
-using BeltaLix.Enums;
-using BeltaLix.Order;
 using BeltaLix.OrderQueue;
-using BeltaLix.Status;
 using ImageManage;
 using SldControl;
 using SLDController.OrderTimer;
@@ -23,9 +20,7 @@ public class OrderTimerManageTests
         settings.AllowPrinterSelect = true;
         using var folder = new TempFolder();
         var orderProcessing = new OrderProcessing(folder.Path, ProfileSource.sRgb, "", false);
-        var order = new WaitingOrder(SenderType.Remote, "Remote", Guid.NewGuid(), "T-1",
-            new List<SldPrint> { new(folder.File("a.jpg", "jpg"), 1, 6, 4) }, false, false, SurfaceTypeEnum.Any, "", "",
-            DateTime.Now, "Timer printer") { WidthInOrMm = 6 };
+        var order = OrderProcessingTests.Order(folder.File("a.jpg", "jpg"), 6, 4) with { PrinterName = "Timer printer" };
         var messages = new List<string>();
         orderProcessing.OrderProcessingStatusEvent += (_, status) =>
         {
