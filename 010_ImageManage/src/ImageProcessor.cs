@@ -12,7 +12,7 @@ namespace ImageManage
 {
     /// <summary>
     /// Turns encoded image bytes into a page bitmap. Order of steps: decode, scale and rotate,
-    /// colour adjust, convert profile, crop, place on a white page.
+    /// colour adjust, convert profile, crop (and scale up to the product), place on a white page.
     /// </summary>
     public sealed class ImageProcessor : IImageProcessor
     {
@@ -34,10 +34,12 @@ namespace ImageManage
         }
 
         /// <summary>
-        /// Decode and render failures throw. Write failures return false. Output is always JPEG.
+        /// Images over the maximum size, decode and render failures throw. Write failures return
+        /// false. Output is always JPEG.
         /// </summary>
         public bool SaveImageRender(byte[] inFileBytes, string outFilename, Int32Rect prodSizeRectPx, Int32Size pageSizePx, bool fit, bool nest, AdjustValuesEventArgs? adjustValuesEventArgs)
         {
+            if (inFileBytes.Length > _maxSize) throw new Exception("Image file too large");
             using (Stream stream = new MemoryStream(inFileBytes))
             {
                 BitmapFrame? bmb = null;
@@ -213,8 +215,9 @@ namespace ImageManage
                     }
                 }
                 // Height comes before width. The crop keeps the product's aspect ratio, centred on
-                // the image.
+                // the image; a crop smaller than the product (fit) is then scaled up to it.
                 bms = CropBitmap(bms, prodSizeRectPx.Height, prodSizeRectPx.Width);
+                bms = ScaleBitmap(bms, prodSizeRectPx.Height, prodSizeRectPx.Width);
                 BorderSetting borderSetting = new BorderSetting(prodSizeRectPx.X);
                 bms = PlaceBitmap(bms, prodSizeRectPx, pageSizePx, nest);
             }
@@ -359,7 +362,8 @@ namespace ImageManage
         }
 
         /// <summary>
-        /// A missing profile file leaves the bitmap unchanged and sets destContext to null.
+        /// A missing profile file or a failed conversion leaves the bitmap unchanged and sets
+        /// destContext to null.
         /// </summary>
         private static BitmapSource ConvertedBitmap(BitmapSource bitmap, ColorContext sourceContext, string profileUri, out ColorContext? destContext)
         {
@@ -369,7 +373,9 @@ namespace ImageManage
                 return bitmap;
             }
             destContext = new ColorContext(new Uri(profileUri));
-            return ConvertedBitmap(bitmap, sourceContext, destContext);
+            var converted = ConvertedBitmap(bitmap, sourceContext, destContext);
+            if (converted == bitmap) destContext = null;
+            return converted;
         }
 
         /// <summary>

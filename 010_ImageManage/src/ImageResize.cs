@@ -237,10 +237,13 @@ namespace ImageManage
             // is larger than the area on that axis.
             var leftOffset = printPage.ImageRect.X + (printPage.ImageRect.Width - srcWidth) / 2;
             var topOffset = printPage.ImageRect.Y + (printPage.ImageRect.Height - srcHeight) / 2;
+            // Source pixels left of and above the page are skipped, so the picture stays centred.
+            int skipPixels = 0, skipRows = 0;
 
             if (leftOffset < 0)
             {
-                srcWidth -= leftOffset;
+                skipPixels = -leftOffset;
+                srcWidth = Math.Min(srcWidth + leftOffset, printPage.PageRect.Width);
                 leftOffset = 0;
             }
             // override position
@@ -251,7 +254,8 @@ namespace ImageManage
 
             if (topOffset < 0)
             {
-                srcHeight -= topOffset;
+                skipRows = -topOffset;
+                srcHeight = Math.Min(srcHeight + topOffset, printPage.PageRect.Height);
                 topOffset = 0;
             }
             if(offset && topOffset > 0)
@@ -265,7 +269,7 @@ namespace ImageManage
             var srcStride = 0;
             var imagePixels = GetPixels(bms, out srcStride);
 
-            writeImage.WritePixels(destRect, imagePixels, srcStride, 0);
+            writeImage.WritePixels(destRect, imagePixels, srcStride, skipRows * srcStride + skipPixels * (srcStride / bms.PixelWidth));
             return writeImage;
         }
 
@@ -280,9 +284,8 @@ namespace ImageManage
             var bytesPerPixel = image.Format.BitsPerPixel / 8;
             for (var i = 0; i < pixels.Length; i += bytesPerPixel)
             {
-                pixels[i] = 255; // Blue value
-                pixels[i + 1] = 255; // Green value
-                pixels[i + 2] = 255; // Red value
+                // Blue, green and red values, or the only value of a grey pixel
+                for (var j = 0; j < Math.Min(bytesPerPixel, 3); j++) pixels[i + j] = 255;
                 // skip Alpha value
             }
 

@@ -304,8 +304,10 @@ namespace ImageManage.Adjust
             // Adjust sRGB bitmap
             var adjustedSource = Adjust(convertedSource, adjustValues, false, out msg);
 
-            // Convert sRGB bitmap back to the source color space
-            adjustedSource = GetConvertedSource(adjustedSource, new ColorContext(PixelFormats.Bgr24), sourceContext);
+            // Convert sRGB bitmap back to the source color space, unless it was not converted or
+            // the adjustment failed (null, with msg set)
+            if (adjustedSource != null && convertedSource != bitmapImage)
+                adjustedSource = GetConvertedSource(adjustedSource, new ColorContext(PixelFormats.Bgr24), sourceContext);
 
             return adjustedSource;
         }
