@@ -144,26 +144,31 @@ public class SldOrderService : ImageflowStatusService.ImageflowStatusServiceBase
         // Polls the shared status once a second and streams every snapshot it finds, including
         // unchanged ones. Only Completed, FinishedPartly or Error end the stream. Cancelled and
         // Cancelling do not.
-        while (true)
+        try
         {
-            // Client cancellation is passed on through the cancelled event. The loop keeps polling
-            // until the status reaches an end state.
-            if (context.CancellationToken.IsCancellationRequested) OnBelnezoOrderCancelled(remoteOrder.Id);
-
-            var order = OrderStatusManage.GetOrderStatus(remoteOrder.Id);
-            if (order != null)
+            while (true)
             {
-                await responseStream.WriteAsync(order);
-                if (IsEnded(order.PrintingStatus))
-                    break;
+                // Client cancellation is passed on through the cancelled event. The loop keeps
+                // polling until the status reaches an end state.
+                if (context.CancellationToken.IsCancellationRequested) OnBelnezoOrderCancelled(remoteOrder.Id);
+
+                var order = OrderStatusManage.GetOrderStatus(remoteOrder.Id);
+                if (order != null)
+                {
+                    await responseStream.WriteAsync(order);
+                    if (IsEnded(order.PrintingStatus))
+                        break;
+                }
+
+                await Task.Delay(1000);
             }
-
-            await Task.Delay(1000);
         }
-
-        // The entry is removed only after an end state has been streamed, so the id can be
-        // submitted again afterwards.
-        OrderStatusManage.RemoveOrderStatus(remoteOrder.Id);
+        finally
+        {
+            // The entry is removed after an end state has been streamed, or when the stream fails
+            // (the client has gone), so the id can be submitted again afterwards.
+            OrderStatusManage.RemoveOrderStatus(remoteOrder.Id);
+        }
     }
 
     public override async Task SendBelnezoPrintOrder(GPrintOrder remoteOrder,
@@ -215,22 +220,27 @@ public class SldOrderService : ImageflowStatusService.ImageflowStatusServiceBase
 
         // Same polling rules as the page order stream: one-second interval, and the stream ends
         // only on an end state from IsEnded.
-        while (true)
+        try
         {
-            if (context.CancellationToken.IsCancellationRequested) OnBelnezoOrderCancelled(remoteOrder.Id);
-
-            var order = OrderStatusManage.GetOrderStatus(remoteOrder.Id);
-            if (order != null)
+            while (true)
             {
-                await responseStream.WriteAsync(order);
-                if (IsEnded(order.PrintingStatus))
-                    break;
+                if (context.CancellationToken.IsCancellationRequested) OnBelnezoOrderCancelled(remoteOrder.Id);
+
+                var order = OrderStatusManage.GetOrderStatus(remoteOrder.Id);
+                if (order != null)
+                {
+                    await responseStream.WriteAsync(order);
+                    if (IsEnded(order.PrintingStatus))
+                        break;
+                }
+
+                await Task.Delay(1000);
             }
-
-            await Task.Delay(1000);
         }
-
-        OrderStatusManage.RemoveOrderStatus(remoteOrder.Id);
+        finally
+        {
+            OrderStatusManage.RemoveOrderStatus(remoteOrder.Id);
+        }
     }
 
     /// <summary>

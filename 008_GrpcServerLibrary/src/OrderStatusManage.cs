@@ -82,12 +82,12 @@ public static class OrderStatusManage
     /// </summary>
     internal static GOrderStatus? GetGOrderStatus(string key)
     {
-        if (!OrderStatusDict.ContainsKey(key))
+        if (!OrderStatusDict.TryGetValue(key, out var status))
         {
             return null;
         }
 
-        return OrderStatusDict[key].GOrderStatus;
+        return status.GOrderStatus;
     }
     
     //修改打印状态
@@ -195,18 +195,18 @@ public static class OrderStatusManage
     /// </summary>
     internal static bool GetIsReady(string key)
     {
-        if (!OrderStatusDict.ContainsKey(key))
+        if (!OrderStatusDict.TryGetValue(key, out var status))
         {
             return true;
         }
-        return OrderStatusDict[key].GOrderStatus.PrintingStatus >= GPrintingStatus.PrintFinish;
+        return status.GOrderStatus.PrintingStatus >= GPrintingStatus.PrintFinish;
     }
 
     internal static void SetIsPrinted(string key, bool printed)
     {
-        if (OrderStatusDict.ContainsKey(key))
+        if (OrderStatusDict.TryGetValue(key, out var status))
         {
-            OrderStatusDict[key].IsPrinted = printed;
+            status.IsPrinted = printed;
         }
     }
 
@@ -215,9 +215,9 @@ public static class OrderStatusManage
     /// </summary>
     internal static bool SetIsUpdated(string key, bool update)
     {
-        if (OrderStatusDict.ContainsKey(key))
+        if (OrderStatusDict.TryGetValue(key, out var status))
         {
-            OrderStatusDict[key].GOrderStatus.IsUpdated = update;
+            status.GOrderStatus.IsUpdated = update;
             return true;
         }
         else
@@ -228,9 +228,9 @@ public static class OrderStatusManage
 
     internal static bool GetIsUpdated(string key)
     {
-        if (OrderStatusDict.ContainsKey(key))
+        if (OrderStatusDict.TryGetValue(key, out var status))
         {
-           return OrderStatusDict[key].GOrderStatus.IsUpdated;
+           return status.GOrderStatus.IsUpdated;
         }
         return false;
     }

@@ -127,6 +127,20 @@ public class OrderServerTests : IClassFixture<OrderServerFixture>
     }
 
     [Fact]
+    public async Task PrintOrder_WhoseClientLeftTheStream_CanBeSentAgain()
+    {
+        var order = Order(6, 4);
+        using (var call = client.SendBelnezoPrintOrder(order))
+            Assert.Equal("Order received", (await Next(call))!.Progress);
+        OrderStatusManage.UpdateOrderStatus(order.Id, 1, 2, "Printing", SuccessStatus.Printing);
+        await Task.Delay(3000);
+
+        using var again = client.SendBelnezoPrintOrder(order);
+        Assert.Equal("Order received", (await Next(again))!.Progress);
+        OrderStatusManage.UpdateOrderStatus(order.Id, 2, 2, "Printed", SuccessStatus.Completed);
+    }
+
+    [Fact]
     public async Task PaperStatuses_AndPrinterStatus_AnswerWhatWasStored()
     {
         SldOrderService.UpdatePaperStatus("PaperTestPrinter", "Ready", "Glossy", 1520, 80);

@@ -50,6 +50,7 @@ public class PicInteropTests
             out _, out var x, out var y, out _, out var message);
         Assert.Equal(("", 0, 0), (message, x, y));
         Assert.Equal(((int?)701, (short?)7, (int)PaperColorManagement.PIC_PWS_COLOR_SYSTEM), PicInterop.GetMedia(borderless, "Pic D700"));
+        Assert.Equal((short?)7, PicInterop.GetMedia(borderless, "Pic D700").source);
 
         // a bordered page has margins; without colour management the driver's is off
         var bordered = picInterop.GetDevMode("Pic D700", 1520, 1020, 7, 701, true, SLDPrintQuality.Quality, false,

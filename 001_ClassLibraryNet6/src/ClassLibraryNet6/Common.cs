@@ -144,10 +144,8 @@ public static class CommonPrinterStatus
 			    },
 			    PrinterName = printerName
         } };
-      // If another thread added the same name first, this call returns without setting the state,
-      // so that report is lost.
-      if (!PrinterStatuses.TryAdd(printerName, printerStatusCurrent))
-        return;
+      // If another thread added the same name first, its entry is kept and this report is set on it.
+      PrinterStatuses.TryAdd(printerName, printerStatusCurrent);
     }
     // Indexer lookups run after the add; a concurrent AddOrUpdate under the same key can swap the
     // object between these two lines.

@@ -120,7 +120,7 @@ namespace D700D800Wrapper.D1000
         public static extern PSMERROR PSM_GetPaperSources(IntPtr inPrinterHandle, PSM_INFO_ID inPrinterInfoID, [In, Out] PSM_INFO_PAPERSOURCE[] outPrinterInfo, UInt32 in_cbBuf, ref UInt32 out_pcbNeeded);
 
         [DllImport(sMivolixPsmSdkDLLName, EntryPoint = "PSM_GetPrinterInformationEx", CallingConvention = CallingConvention.Cdecl)]
-        public static extern PSMERROR PSM_GetErrorHistory(IntPtr inPrinterHandle, PSM_INFO_ID inPrinterInfoID, [In, Out] PSM_INFO_PAPERSOURCE[] outPrinterInfo, byte in_cbBuf, ref IntPtr out_pcbNeeded);
+        public static extern PSMERROR PSM_GetErrorHistory(IntPtr inPrinterHandle, PSM_INFO_ID inPrinterInfoID, [In, Out] PSM_ERROR_NORMAL[] outPrinterInfo, UInt32 in_cbBuf, ref IntPtr out_pcbNeeded);
 
         [DllImport(sMivolixPsmSdkDLLName, EntryPoint = "PSM_PreparePrint", CallingConvention = CallingConvention.Cdecl)]
         public static extern PSMERROR PSM_PreparePrint(IntPtr inPrinterHandle);

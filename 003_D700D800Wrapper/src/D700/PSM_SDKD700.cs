@@ -269,7 +269,7 @@ public static class PSM_SDKD700
     /// </summary>
     [DllImport( sPsmSdkLibDLLName, CallingConvention = CallingConvention.Cdecl )]
     public static extern Common.PSMSDKCommonDefines.PSMERROR PSM_PerformMaintenance( IntPtr in_pPrinterHandle, Define.D700.PSM_MAINTENANCEID in_nMaintenanceID, IntPtr in_pParameter,
-        ref IntPtr out_pReturn );
+        IntPtr out_pReturn );
 
     #endregion
 }

@@ -341,7 +341,7 @@ namespace D700D800Wrapper.D800
             System.IntPtr in_pPrinterHandle,
             PSM_MAINTENANCEID in_nMaintenanceID,
             System.IntPtr in_pParameter,
-            ref System.IntPtr out_pReturn);
+            System.IntPtr out_pReturn);
 
         /// <summary>
         /// Prints using the printer specified

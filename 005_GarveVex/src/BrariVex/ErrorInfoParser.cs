@@ -324,14 +324,14 @@ namespace BrariVex
 
             try
             {
-                Microsoft.Win32.RegistryKey RegistryKeyObj = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(sKeyNameOS);
+                using Microsoft.Win32.RegistryKey RegistryKeyObj = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(sKeyNameOS);
                 // OpenSubKey returns null when the key is absent; the dereference here then raises
                 // the NullReferenceException caught below.
                 strErrorTablePath = RegistryKeyObj.GetValue(sKeyNameLanguages) as String;
 
                 if (strErrorTablePath == null)
                 {
-                    // This is thrown before Close, so the key is left open on this path.
+                    // This is thrown before Close; the using declaration closes the key on this path.
                     throw new Exception("Mo registry key for Mivolix's error table " + sKeyNameLanguages);
                 }
 

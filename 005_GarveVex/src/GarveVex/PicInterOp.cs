@@ -204,35 +204,40 @@ namespace GarveVex
 
             var instance = new PicWrapperClass();
             instance.StartCpic();
-            foreach (var printerName in printerNames)
+            try
             {
-                var name = printerName.name;
-                instance
-                    .GetMediaData(ref name,
-                        out var pMediaTypeArray,
-                        out _,
-                        out _,
-                        out _);
-
-                foreach (var mededData in pMediaTypeArray)
+                foreach (var printerName in printerNames)
                 {
-                    if (!mediaTypes.ContainsKey(printerName.name))
-                    {
-                        mediaTypes.Add(printerName.name, new List<MediaDescription>());
-                    }
+                    var name = printerName.name;
+                    instance
+                        .GetMediaData(ref name,
+                            out var pMediaTypeArray,
+                            out _,
+                            out _,
+                            out _);
 
-                    // Each entry gets exactly one source, taken from GetMediaSource.
-                    mediaTypes[printerName.name].Add(new MediaDescription
+                    foreach (var mededData in pMediaTypeArray)
                     {
-                        MediaName = mededData.name,
-                        MediaNumber = mededData.number,
-                        PrinterModelEnum = printerName.model,
-                        MediaSources = new List<MediaSource> { GetMediaSource(mededData.number) }
-                    });
+                        if (!mediaTypes.ContainsKey(printerName.name))
+                        {
+                            mediaTypes.Add(printerName.name, new List<MediaDescription>());
+                        }
+
+                        // Each entry gets exactly one source, taken from GetMediaSource.
+                        mediaTypes[printerName.name].Add(new MediaDescription
+                        {
+                            MediaName = mededData.name,
+                            MediaNumber = mededData.number,
+                            PrinterModelEnum = printerName.model,
+                            MediaSources = new List<MediaSource> { GetMediaSource(mededData.number) }
+                        });
+                    }
                 }
             }
-
-            instance.StopCpic();
+            finally
+            {
+                instance.StopCpic();
+            }
             return mediaTypes;
         }
 
@@ -405,7 +410,7 @@ namespace GarveVex
         /// <summary>
         /// Получить информации о принтере
         /// </summary>
-        public static (int? source, short? sheetSize, int colorMode) GetMedia(byte[] devMode, string printerName)
+        public static (int? mediaNumber, short? source, int colorMode) GetMedia(byte[] devMode, string printerName)
         {
             // Uses its own wrapper. When GetDevModeInfo returns false the result is two nulls with
             // colour mode 0. Exceptions are written to the console and rethrown. StopCpic runs in
