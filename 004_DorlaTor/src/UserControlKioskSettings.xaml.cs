@@ -32,11 +32,9 @@ namespace DorlaTor {
         {
             if (IsLoaded1)
                 return;
-            
-            await ralrenoViewData.GetDataAsync(RalrenoData);
-            // Set only after loading finishes, so a second Loaded during the await would load
-            // again.
+            // Set before loading, so a second Loaded during the await does not load again.
             IsLoaded1 = true;
+            await ralrenoViewData.GetDataAsync(RalrenoData);
         }
         bool IsLoaded1;
     }

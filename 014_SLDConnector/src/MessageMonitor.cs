@@ -25,7 +25,7 @@ public class MessageDef
     /// </value>
     public string Message { get; set; }
 
-    public string ToString => $"{DateTimeMessage}: {Title}: {Message}";
+    public override string ToString() => $"{DateTimeMessage}: {Title}: {Message}";
 }
 
 public class MessageMonitor

@@ -110,14 +110,13 @@ public static class FindPrinterId
 
                         break;
                     }
-                // A model not named above ends the whole search at once, even if later groups
-                // could have matched.
+                // A model not named above is skipped, so later groups can still match.
                 default:
                     allBusy = false;
                     fit = FitSetting.Fit;
                     rotate = false;
                     isCassette = false;
-                    return null;
+                    continue;
             }
         }
 

@@ -6,7 +6,7 @@ namespace Upgrade
 {
     /// <summary>
     /// Copies every table from a version 2 database into a current one. Most rows are upserted by
-    /// Id. Sources are upserted by name, and lookups are rebuilt per printer.
+    /// Id. Sources are upserted by printer and name, and lookups are rebuilt per printer.
     /// </summary>
     internal class UpgradeVersion2
     {
@@ -127,18 +127,17 @@ namespace Upgrade
         /// </summary>
         internal async Task<bool> UpgradeSources()
         {
-            // Old sources belong to a printer model. Each is attached to every target printer of
-            // that model. Each source name is stored once, so with two printers of one model the
-            // source ends up pointing at whichever printer was processed last.
+            // Old sources belong to a printer model. Each is copied to every target printer of
+            // that model, so each printer has its own row for each source name.
             foreach (var printer in _sldDataEntities.Printers)
             {
                 var printerModelId = printer.PrinterModelId;
                 var sourcesOld = _sldDataEntitiesV2.Sources.Where(p => p.PrinterModelId == printerModelId);
                 foreach (var source in sourcesOld)
                 { 
-                    // Sources are matched by name and created with a new Guid. Their old Ids are
-                    // therefore not kept.
-                    var newSource = await _sldDataEntities.Sources.FirstOrDefaultAsync(p=>p.SourceName==source.SourceName);
+                    // Sources are matched by printer and name and created with a new Guid. Their old
+                    // Ids are therefore not kept.
+                    var newSource = await _sldDataEntities.Sources.FirstOrDefaultAsync(p=>p.PrinterId==printer.Id && p.SourceName==source.SourceName);
                     if (newSource == null)
                     {
                         newSource = new SldData2.Source();
@@ -148,8 +147,6 @@ namespace Upgrade
                     }
                     newSource.MediaSource = source.MediaSource;
                     newSource.SourceNumber = source.SourceNumber;
-                    // Calls run in sequence on a single context, so a source added for an earlier
-                    // printer in this loop is found here again rather than added twice.
                     newSource.PrinterId = printer.Id;
                 }
             }

@@ -40,12 +40,13 @@ public class UpgradeTests
         using var t = new TempFolder();
         await using (var v2 = new SldDataEntities2(t.File(SldDataEntities2.DataFile)))
         {
-            // Two models with the same media number and source names, one printer of the first and two of the second.
-            foreach (var (model, printers) in new[] { (PrinterModelEnum.D700, new[] { "A" }), (PrinterModelEnum.D800, new[] { "B1", "B2" }) })
+            // Three models with the same media number: one printer of the first, two of the second (same source
+            // name) and none of the third (its own source name).
+            foreach (var (model, printers) in new[] { (PrinterModelEnum.D700, new[] { "A" }), (PrinterModelEnum.D800, new[] { "B1", "B2" }), (PrinterModelEnum.D1000, new string[0]) })
             {
                 var pm = new V2.PrinterModel { Id = Guid.NewGuid(), Model = model, ModelName = model.ToString() };
                 var media = new V2.Media { Id = Guid.NewGuid(), PrinterModel = pm, MediaNumber = 700, MediaName = "Glossy" + model };
-                var source = new V2.Source { Id = Guid.NewGuid(), PrinterModel = pm, SourceNumber = 1, SourceName = "Roll", MediaSource = MediaSource.Cassette };
+                var source = new V2.Source { Id = Guid.NewGuid(), PrinterModel = pm, SourceNumber = 1, SourceName = printers.Any() ? "Roll" : "Ribbon", MediaSource = MediaSource.Cassette };
                 v2.MediaSourceLookups.Add(new MediaSourceLookup { Id = Guid.NewGuid(), Media = media, Source = source });
                 foreach (var name in printers)
                 {
@@ -58,6 +59,8 @@ public class UpgradeTests
         }
 
         var result = await new UpgradeSldData().CheckData(t.Path);
+        // run again, the sources stay with their printers
+        Assert.All(await new UpgradeSldData().UpgradeV2(t.File("SldControllerData3.db"), t.File(SldDataEntities2.DataFile)), p => Assert.True(p.Value, p.Key));
 
         Assert.Equal(8, result.Count);
         Assert.All(result, p => Assert.True(p.Value, p.Key));

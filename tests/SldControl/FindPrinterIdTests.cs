@@ -34,6 +34,8 @@ public class FindPrinterIdTests
         Assert.Equal(("B", false, false, false), Find(printers, 8, 10));
         Assert.Equal(("A", true, false, false), Find(printers, 4, 6));
         Assert.Equal(("A", false, false, false), Find(printers, 6, null));
+        // a first group of a model the search does not know is passed over
+        Assert.Equal(("A", false, false, false), Find(new[] { Printer("K", PrinterModelEnum.Kodak305, 1524), printers[0] }, 6, null));
     }
 
     [Fact]

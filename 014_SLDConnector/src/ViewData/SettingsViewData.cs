@@ -316,7 +316,7 @@ namespace SLDConnector.ViewData
         /// </summary>
         private string GetUserRegistryAppVersion(string regLocation)
         {
-            RegistryKey regkey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(regLocation);
+            using RegistryKey regkey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(regLocation);
             if (regkey != null)
             {
                 var regvalue = regkey.GetValue("Version");

@@ -259,6 +259,9 @@ namespace SLDConnector.Views;
             try
             {
                 await ResetPrintersAsync();
+                // ResetPrintersAsync replaces _orderProcessing, so the server is started again on the new one.
+                await StopServer();
+                await StartServer();
             }
             catch (Exception)
             {
@@ -588,6 +591,12 @@ namespace SLDConnector.Views;
                 };
                 await Application.Current.Dispatcher.InvokeAsync(() =>
                 {
+                    // An earlier event for the same split may have added its row since the lookup above.
+                    if (OrderStatuses.FirstOrDefault(p => p.SplitOrderId == orderStatus.SplitOrderId) is { } added)
+                    {
+                        status = added;
+                        return;
+                    }
                     OrderStatuses.Add(status);
                     // Keeps the newest order visible in the grid.
                     MainWindow.dataGridOrders.ScrollIntoView(status);

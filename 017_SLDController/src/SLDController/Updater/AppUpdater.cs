@@ -104,7 +104,7 @@ namespace SLDController.Updater
                    // child.
                    Directory.SetCurrentDirectory(workingFolder);
                     // Start the child process.
-                    Process p = Process.Start(new ProcessStartInfo(updaterFile, arguments));
+                    using Process p = Process.Start(new ProcessStartInfo(updaterFile, arguments));
                     if (p != null)
                     {
                         // Wait for the process to end.

@@ -54,9 +54,11 @@ namespace SLDController.ViewData
                     case MessageBoxResult.No:
                         break;
                     case MessageBoxResult.Yes:
-                        // If the save fails or is rejected by validation, the dialog still closes
-                        // after the message, so those edits are lost.
+                        // If the save fails or is rejected by validation, the dialog stays open
+                        // after the message with the edits.
                         await SaveAsync();
+                        if (CanSave())
+                            return;
                         break;
                     case MessageBoxResult.Cancel:
                         return;

@@ -253,6 +253,9 @@ public class MainViewData : ObservableObject, IDisposable
         try
         {
             await ResetPrintersAsync();
+            // ResetPrintersAsync replaces _orderProcessing, so the server is started again on the new one.
+            await StopServer();
+            await StartServer();
         }
         catch (Exception)
         {
@@ -630,6 +633,12 @@ public class MainViewData : ObservableObject, IDisposable
 
             await Application.Current.Dispatcher.InvokeAsync(() =>
             {
+                // An earlier event for the same split may have added its row since the lookup above.
+                if (OrderStatuses.FirstOrDefault(p => p.SplitOrderId == orderStatus.SplitOrderId) is { } added)
+                {
+                    status = added;
+                    return;
+                }
                 OrderStatuses.Add(status);
                 MainWindow.dataGridOrders.ScrollIntoView(status);
             });

@@ -147,7 +147,8 @@ namespace SLDController.ViewData
             try
             {
                 success = await data.SaveIccProfiles(printerUpdates);
-                MessageBox.Show($"{printerUpdates.Count} updates made", "Update profiles", MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBox.Show(success ? $"{printerUpdates.Count} updates made" : "There was an error updating data", "Update profiles", MessageBoxButton.OK,
+                    success ? MessageBoxImage.Information : MessageBoxImage.Error);
             }
             catch (Exception)
             {

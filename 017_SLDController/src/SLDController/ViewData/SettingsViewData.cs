@@ -175,15 +175,17 @@ namespace SLDController.ViewData
                     IBackupRestore dataBackup = new BackupRestore(fileName);
                     bool success = await dataBase.CopyTo(dataBackup);
 
-                    // Every non-null setting is stored as its ToString() text, and GetSettings
-                    // parses the text back by type. Settings that are null here are left out, so a
-                    // later restore leaves them untouched.
+                    // Every non-null setting is stored as its ToString() text (a StringCollection as
+                    // its items joined with '|'), and GetSettings parses the text back by type.
+                    // Settings that are null here are left out, so a later restore leaves them
+                    // untouched.
                     Dictionary<string, string> settings = new();
                     foreach (System.Configuration.SettingsProperty setting in Settings.Default.Properties)
                     {
                         if (Settings.Default[setting.Name] != null)
                         {
-                            settings.Add(setting.Name, Settings.Default[setting.Name].ToString() ?? string.Empty);
+                            settings.Add(setting.Name, Settings.Default[setting.Name] is System.Collections.Specialized.StringCollection collection
+                                ? string.Join("|", collection.Cast<string>()) : Settings.Default[setting.Name].ToString() ?? string.Empty);
                         }
                     }
                     // Settings are written to the backup whether or not the database copy
@@ -382,7 +384,7 @@ namespace SLDController.ViewData
         /// </summary>
         private static string GetRegistryAppVersion(string regLocation)
         {
-            var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(regLocation);
+            using var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(regLocation);
             if (key != null)
             {
                 var value = key.GetValue("Version");
@@ -835,7 +837,7 @@ namespace SLDController.ViewData
             try
             {
                 ILookup lookup = new Lookup();
-                items = await lookup.GetPageSettingsAsync().ConfigureAwait(false);
+                items = await lookup.GetPageSettingsAsync();
             }
             catch (Exception ex)
             {
