@@ -39,7 +39,7 @@ public static class ManageBusyOrders
 
     public static int GetBusyCount(string ralrenoCode)
     {
-        var count = BusyOrders.Count(p => p.Key == ralrenoCode);
+        var count = BusyOrders.TryGetValue(ralrenoCode, out var printerItems) ? printerItems.Count : 0;
         return count;
     }
 

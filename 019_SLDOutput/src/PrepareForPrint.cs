@@ -110,7 +110,8 @@ public class PrepareForPrint
 
     private (bool, string) GetError(PSMERROR psmerror)
     {
-        var isOk = true;
+        // Only a successful prepare is OK; every other result is retried until the deadline.
+        var isOk = psmerror == PSMERROR.PSM_OPT_SUCCESS;
 
         switch (psmerror)
         {

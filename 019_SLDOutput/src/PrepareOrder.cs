@@ -441,13 +441,18 @@ public class PrepareOrder
                 printSizeIn.Height * dpi, 0);
         }
 
+        // A negative border marks a borderless print: as in the other overloads, the page grows by
+        // the bleed on each side and the print starts at the origin.
+        if (borderSetting.LeftPx < 0)
+            return (new Int32Size(realPageSizePx.Width - (borderSetting.LeftPx + borderSetting.RightPx),
+                realPageSizePx.Height - (borderSetting.TopPx + borderSetting.BottomPx)), new Int32Rect(0, 0, printWidthPx, printHeightPx));
+
         var pageSizePx = new Int32Size(realPageSizePx.Width, realPageSizePx.Height);
         var printRectPx = new Int32Rect(borderSetting.LeftPx, borderSetting.TopPx,
             printWidthPx,
             printHeightPx);
 
-        // Borders come from the stored field and may be negative, so the sum can still exceed the
-        // page and throw for a bordered print.
+        // A bordered print that does not fit on the page throws.
         if (printRectPx.Width + printRectPx.X > pageSizePx.Width)
         {
             //image is wider than paper

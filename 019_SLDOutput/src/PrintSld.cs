@@ -79,15 +79,22 @@ public sealed partial class PrintSld : IPrintSld, IDisposable
     public (bool, string) PrepareJob(SldOrder printOrder, int pageWidthMm, string printerName)
     {
         // Only one prepare per printer name may run at a time. A caller waits in 10-second steps
-        // until the name leaves the static set. The check and the add are two separate steps on a
-        // shared HashSet, so nothing here stops two threads from passing the check together.
-        while (PreparingPrinters.Contains(printerName))
-            Thread.Sleep(10000);
-        PreparingPrinters.Add(printerName);
-        (bool succcess, string message) = PreparePrint(printOrder.Id, printOrder.PrinterDetail.PrinterLetter); //Sets _currentPageCount to 0
-        // The printer name is removed only after PreparePrint returns. If PreparePrint throws, the
-        // name stays in the set, and later calls for that printer will wait forever.
-        PreparingPrinters.Remove(printerName);
+        // until it can add the name to the static set; the check and the add are one step under
+        // the set's lock, which the wait releases.
+        lock (PreparingPrinters)
+            while (!PreparingPrinters.Add(printerName))
+                Monitor.Wait(PreparingPrinters, 10000);
+        (bool succcess, string message) = (false, "");
+        try
+        {
+            (succcess, message) = PreparePrint(printOrder.Id, printOrder.PrinterDetail.PrinterLetter); //Sets _currentPageCount to 0
+        }
+        finally
+        {
+            // The printer name is removed also when PreparePrint throws, so later calls for that
+            // printer do not wait forever.
+            lock (PreparingPrinters) PreparingPrinters.Remove(printerName);
+        }
         return (succcess, message);
     }
 
@@ -721,12 +728,12 @@ public sealed partial class PrintSld : IPrintSld, IDisposable
 
     private (SuccessStatus status, string message) WaitForPrint(int retry = 3) //Used to make sure the print gets going.
     {
-        // Each recursion uses up one retry. With the default of 3, there are four waits at most
-        // before "No response".
+        // Each recursion uses up one retry. With the default of 3, there are four waits of up to
+        // 300 seconds at most before "No response".
         if (retry < 0) return (SuccessStatus.Failed, "No response");
         try
         {
-            SuccessStatus success = RetryUntilSuccessOrFail(CheckIsPrintingTimeOut, Token);
+            SuccessStatus success = RetryUntilSuccessOrFail(CheckIsPrintingTimeOut, Token, 300);
             if (success == SuccessStatus.Cancelled) return (SuccessStatus.Cancelled, "Cancelled");
             if (success == SuccessStatus.NotSet)
             {
@@ -856,19 +863,20 @@ public sealed partial class PrintSld : IPrintSld, IDisposable
     }
 
     /// <summary>
-    /// Loops the task every second until it reports printing or better, or cancelled
+    /// Loops the task every second until it reports printing or better, or cancelled, or until the
+    /// given seconds have passed, when it returns the task's last (lower) status
     /// </summary>
-    private SuccessStatus RetryUntilSuccessOrFail(Func<CancellationToken, SuccessStatus> task, CancellationToken token)
+    private SuccessStatus RetryUntilSuccessOrFail(Func<CancellationToken, SuccessStatus> task, CancellationToken token, int seconds = int.MaxValue)
     {
         SuccessStatus success;
         do
         {
-            // The first check happens only after a one-second sleep. The loop has no time limit
-            // and ends only on Printing or a higher status, or on Cancelled.
+            // The first check happens only after a one-second sleep. The loop ends on Printing or a
+            // higher status, on Cancelled, or after the given number of checks.
             Thread.Sleep(1000);
             success = task(token);
             if (success == SuccessStatus.Cancelled) return success;
-        } while (success < SuccessStatus.Printing);
+        } while (success < SuccessStatus.Printing && --seconds > 0);
 
         return success;
     }

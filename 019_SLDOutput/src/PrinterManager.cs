@@ -21,39 +21,42 @@ public static class PrinterManager
                                                                   PrinterModelEnum printerModelEnum,
                                                                   bool nozzleCheck)
     {
-        // One controller per printer name; a printer already open is reused instead of reopened.
-        if (SldPrintController.PrintControllerList.TryGetValue(printerName, out var controller))
+        lock (Lock)
         {
-            return controller;
-        }
+            // One controller per printer name; a printer already open is reused instead of reopened.
+            if (SldPrintController.PrintControllerList.TryGetValue(printerName, out var controller))
+            {
+                return controller;
+            }
       
-        (IntPtr printerHandle, string message) res;
-        // Opening runs on a separate task so a driver that never answers cannot block the caller
-        // past 10 seconds; the open may still finish later in the background.
-        var task = Task.Run(() => PrinterInstance.OpenPrinter(printerName, printerModelEnum));
-        if (task.Wait(TimeSpan.FromSeconds(10)))
-        {
-            res = task.Result;
-        }else{
-            throw new Exception("Open Timed out");
-        }
-        // A non-empty message from the open means failure: it is reported and null is returned.
-        if (string.IsNullOrEmpty(res.message) == false)
-        {
-            MessageMonitor.AddMessage(MessageMonitor.MessageTitle.Error, "Cannot open " + printerName + ": " + res.message);
-            return null;
-        }
+            (IntPtr printerHandle, string message) res;
+            // Opening runs on a separate task so a driver that never answers cannot block the caller
+            // past 10 seconds; the open may still finish later in the background.
+            var task = Task.Run(() => PrinterInstance.OpenPrinter(printerName, printerModelEnum));
+            if (task.Wait(TimeSpan.FromSeconds(10)))
+            {
+                res = task.Result;
+            }else{
+                throw new Exception("Open Timed out");
+            }
+            // A non-empty message from the open means failure: it is reported and null is returned.
+            if (string.IsNullOrEmpty(res.message) == false)
+            {
+                MessageMonitor.AddMessage(MessageMonitor.MessageTitle.Error, "Cannot open " + printerName + ": " + res.message);
+                return null;
+            }
 
-        ISldPrintController printController = new SldPrintController(new (printerName, printerLetter, res.printerHandle,
-                                                                         printerModelEnum));
-        // Both event kinds go to one handler, which passes the model on to find the kiosk path.
-        printController.NotifyEvent += SldPrintController_NotifyEvent;
-        printController.NotifyEventD700 += SldPrintController_NotifyEvent;
-        printController.NozzleCheck = nozzleCheck;
+            ISldPrintController printController = new SldPrintController(new (printerName, printerLetter, res.printerHandle,
+                                                                             printerModelEnum));
+            // Both event kinds go to one handler, which passes the model on to find the kiosk path.
+            printController.NotifyEvent += SldPrintController_NotifyEvent;
+            printController.NotifyEventD700 += SldPrintController_NotifyEvent;
+            printController.NozzleCheck = nozzleCheck;
 
-        // Add throws if the name is already present, since this runs outside the lock.
-        SldPrintController.PrintControllerList.Add(printerName, (SldPrintController)printController);
-        return printController;
+            // The check above and this add run under the lock, so a printer is opened and added once.
+            SldPrintController.PrintControllerList.Add(printerName, (SldPrintController)printController);
+            return printController;
+        }
     }
 
     public static ISldPrintController? GetPrintController(string printerName)

@@ -97,8 +97,8 @@ namespace SLDOutput
     /// </summary>
     public static void WakeUp()
     {
-      // The first printer that fails or is cancelled ends the whole loop, so the printers after it
-      // are not woken.
+      // A printer that fails or is cancelled is passed over, so the printers after it are still
+      // woken.
       foreach (var printer in SldPrintController.OpenPrinterList)
       {
         var printername = printer.Value.Name;
@@ -117,11 +117,11 @@ namespace SLDOutput
         }
         catch (OperationCanceledException)
         {
-          return;
+          continue;
         }
         catch (Exception)
         {
-         return;
+         continue;
         }
       }
     }

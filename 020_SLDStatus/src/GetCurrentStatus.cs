@@ -186,8 +186,7 @@ public class GetCurrentStatus
     {
         var handle = barViewData.PrinterData.Handle;
         var printerModelEnum = barViewData.PrinterData.PrinterModelEnum;
-        // GetPrinterStatus returns a non-nullable PSM_STATUS, so this null branch never runs; a
-        // failed SDK call still yields whatever status the result struct holds.
+        // A failed SDK call gives no status, and its error is shown.
         var psmPrinterStatus = GetPrinterStatus(handle, printerModelEnum, out var status);
         if (psmPrinterStatus == null)
         {
@@ -616,10 +615,10 @@ public class GetCurrentStatus
         return remainCount + nCutCounter;
     }
 
-    private static PSM_STATUS GetPsmStatus(PrinterModelEnum printerModelEnum, nint handle, out bool isReady,
+    private static PSM_STATUS? GetPsmStatus(PrinterModelEnum printerModelEnum, nint handle, out bool isReady,
         out string status)
     {
-        PSM_STATUS printerStatus;
+        PSM_STATUS? printerStatus;
         (PSM_PRINTERSTATUS psmPrinterStatus, PSMERROR statusError) result;
         if (printerModelEnum == PrinterModelEnum.D700)
         {
@@ -630,11 +629,10 @@ public class GetCurrentStatus
             result = D800Info.GetPrinterStatus_D800(printerModelEnum, handle);
         }
 
-        // On an SDK error the status field from the result struct is still returned; the error
-        // text goes out through status.
+        // On an SDK error no status is returned; the error text goes out through status.
         if (result.statusError != PSMERROR.PSMERR_NoErr)
         {
-            printerStatus = result.psmPrinterStatus.Status;
+            printerStatus = null;
             status = result.statusError.ToString();
             isReady = false;
         }

@@ -266,7 +266,7 @@ public class ServiceManager
 
         try
         {
-            StoreData(allData);
+            if (!StoreData(allData)) { return (false, null); }
         }
         catch (Exception)
         {
@@ -317,14 +317,14 @@ public class ServiceManager
             bool? s = await SendPaperData();
             if (!s.HasValue) { return (false, null); }
 
-            // After a completed paper pass every paper record is marked unchanged, including any
-            // whose send returned false or null. Those records are not sent again until their
-            // values change or Reset is called.
+            // After a completed paper pass the records that cannot be sent (no surface) are marked
+            // unchanged. A record the server rejected stays flagged and is sent again on the next
+            // pass.
             foreach (var item in LocalPaperStatusDict.Values)
             {
                 foreach (var localPaperStatus in item)
                 {
-                    localPaperStatus.IsChanged = false;
+                    if (localPaperStatus.PaperSurface == null) localPaperStatus.IsChanged = false;
                 }
             }
             bool? iData = await SendInkData();
@@ -406,8 +406,7 @@ public class ServiceManager
             localPrinterSettingsDict[printerName].HasUpper = false;
 
             // This cast throws unless printerStatusSelection really is a PrinterStatusDetail. The
-            // outer catch then logs the error and the method still returns true, so ManageData
-            // does not see the failure.
+            // outer catch then logs the error and returns false, so ManageData sends nothing.
             localPrinterSettingsDict[printerName].IsEnabled = ((BeltaLix.Status.PrinterStatusDetail)allStatus.printerStatusSelection).IsEnabled;
             localPrinterSettingsDict[printerName].PrinterMessage = "";
 
@@ -450,6 +449,7 @@ public class ServiceManager
         catch (Exception ex)
         {
             MessageMonitor.AddMessage(MessageMonitor.MessageTitle.Data, "Failed to get data" + ex.ToString());
+            return false;
         }
 
         return true;

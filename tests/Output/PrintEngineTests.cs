@@ -71,6 +71,27 @@ public class PrintEngineTests
     }
 
     [Fact]
+    public void A_printer_opened_from_several_threads_at_once_is_opened_once()
+    {
+        Assert.True(PrinterInstance.Instance.Start());
+        try
+        {
+            var opens = Enumerable.Range(0, 4).Select(_ => Task.Factory.StartNew(() =>
+                PrinterManager.OpenAddSldPrintController("SL-D800", "B", PrinterModelEnum.D800, false),
+                TaskCreationOptions.LongRunning)).ToArray();
+            Task.WaitAll(opens);
+            Assert.All(opens, open => Assert.Same(opens[0].Result, open.Result));
+        }
+        finally
+        {
+            PrinterManager.ClosePrinters();
+            SldPrintController.PrintControllerList.Clear();
+            PSM_SDKD700.PSM_ExitInstance();
+            PSMSDKLib.PSM_ExitInstance();
+        }
+    }
+
+    [Fact]
     public void FillDevMode_keeps_a_driver_block_for_each_length_of_an_order()
     {
         // 152 mm twice, 203 mm, and 50 mm, which the D700 prints at its shortest length, 89 mm
@@ -120,9 +141,12 @@ public class PrintEngineTests
         Assert.Equal(("W-1304", "Top cover open.", "Replace the Cyan and Black ink.", "Close it within 2 minutes."),
             (error.ErrorID, error.Message1, error.Message2, error.Message3));
         Assert.Equal((2, "OK", "Cancel", 1), (error.NumberOfButton, error.ButtonString1, error.ButtonString2, error.AutoRecovery));
-        // an ink number the table does not list is passed over
-        Assert.Equal("Check the Magenta ink.",
-            ErrorCode.GetErrorMessageIni(PrinterModelEnum.D800, 2201, new[] { 9, 1, 0, 0, 0, 0, 0, 0 }).Message2);
+        // an ink number the table does not list is passed over; a key the section lacks reads empty
+        var inkEnd = ErrorCode.GetErrorMessageIni(PrinterModelEnum.D800, 2201, new[] { 9, 1, 0, 0, 0, 0, 0, 0 });
+        Assert.Equal(("Check the Magenta ink.", ""), (inkEnd.Message2, inkEnd.Comment));
+        // a code the table does not list
+        var unknown = ErrorCode.GetErrorMessageIni(PrinterModelEnum.D800, 9999, new int[8]);
+        Assert.Equal(("unknown", "unknown"), (unknown.Message1, unknown.Message2));
     }
 
     [Fact]
@@ -243,7 +267,6 @@ public class PrintEngineTests
         ButtonString1=OK
         AutoRecovery=0
         AutoRecoveryForDriver=0
-        Comment=
         """);
         return table;
     }

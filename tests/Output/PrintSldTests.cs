@@ -51,11 +51,31 @@ public class PrintSldTests
     });
 
     [Fact]
+    public void A_prepare_that_throws_does_not_hold_back_the_next_prepare_of_its_printer() => OnPrinter(controller =>
+    {
+        var order = ResentOrder(controller);
+        order.CancellationTokenSource.Cancel();
+        using (var cancelled = NewPrint(controller, order))
+            Assert.Throws<OperationCanceledException>(() => cancelled.PrepareJob(order, 152, "SL-D800"));
+
+        var next = ResentOrder(controller);
+        using var print = NewPrint(controller, next);
+        var prepare = Task.Run(() => print.PrepareJob(next, 152, "SL-D800"));
+        Assert.True(prepare.Wait(TimeSpan.FromSeconds(30)), "the prepare waits for the one that threw");
+        Assert.True(prepare.Result.Item1);
+    });
+
+    [Fact]
     public void The_busy_order_and_order_count_registries_take_unknown_keys()
     {
         var id = Guid.NewGuid();
         ManageBusyOrders.AddBusyOrder("T", id);
         Assert.Equal(1, ManageBusyOrders.GetBusyOrderPrintItemCount());
+        // a printer holding two orders counts both
+        var other = Guid.NewGuid();
+        ManageBusyOrders.AddBusyOrder("T", other);
+        Assert.Equal(2, ManageBusyOrders.GetBusyCount("T"));
+        ManageBusyOrders.RemoveBusyOrder("T", other);
         // released under another code than it was added with
         ManageBusyOrders.RemoveBusyOrder("Z", id);
         Assert.Equal(0, ManageBusyOrders.GetBusyOrderPrintItemCount());
@@ -99,13 +119,15 @@ public class PrintSldTests
         };
     }
 
+    private static IPrintSld NewPrint(ISldPrintController controller, SldOrder order) =>
+        new PrintSld(new PrintParameters("test", order.Id, controller, controller.PrinterDetail, 1520, 700,
+                SLDPrintQuality.Standard, 0, null!, new IndexParameter(IndexIdPrint.None, "", true), 3, 1),
+            false, false, new ProfileSettings(), order.CancellationTokenSource.Token);
+
     private static PrintingResult Print(ISldPrintController controller, SldOrder order, List<PrinterOrderStatus> statuses)
     {
-        var parameters = new PrintParameters("test", order.Id, controller, controller.PrinterDetail, 1520, 700,
-            SLDPrintQuality.Standard, 0, null!, new IndexParameter(IndexIdPrint.None, "", true), 3, 1);
         using var tempFolder = new TempFolder();
-        using IPrintSld print = new PrintSld(parameters, false, false, new ProfileSettings(),
-            order.CancellationTokenSource.Token);
+        using IPrintSld print = NewPrint(controller, order);
         print.MivolixProgress += (_, status) => { lock (statuses) statuses.Add(status); };
         var printing = Task.Run(() => print.WritePrintOrder(order, tempFolder.Path));
         Assert.True(printing.Wait(TimeSpan.FromSeconds(60)), "the print did not end");

@@ -66,6 +66,35 @@ public class GetCurrentStatusTests
     }
 
     [Fact]
+    public async Task A_printer_whose_status_cannot_be_read_shows_the_error_and_no_status()
+    {
+        // a handle the SDK stand-in does not know: its status call fails
+        Assert.Equal(PSMERROR.PSMERROR_NO_ERROR, PSM_SDKD700.PSM_InitInstance());
+        var bar = ServiceManagerTests.NewBar("No such printer", 0x7777, PrinterModelEnum.D700);
+        var poller = GetCurrentStatus.GetCurrentStatusInstance;
+        poller.StartViewData(bar);
+        poller.StartTimer();
+        try
+        {
+            var deadline = DateTime.Now.AddSeconds(15);
+            while (bar.PrinterData.Online == "" && DateTime.Now < deadline)
+            {
+                await Task.Delay(100);
+            }
+
+            Assert.StartsWith("Error", bar.PrinterData.Online);
+            Assert.False(GetCurrentStatus.PrinterStatusDict.ContainsKey(new PrinterStatusId(0x7777, PrinterModelEnum.D700)));
+        }
+        finally
+        {
+            GetCurrentStatus.StopTimer();
+            poller.RemoveViewData(bar);
+            GetCurrentStatus.PrinterStatusDict.Clear();
+            PSM_SDKD700.PSM_ExitInstance();
+        }
+    }
+
+    [Fact]
     public async Task A_D1000_shows_its_roll_and_its_cassette()
     {
         // the stand-in's D1000 reports a roll source and a cassette (ASF) source

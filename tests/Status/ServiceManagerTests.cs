@@ -79,6 +79,14 @@ public class ServiceManagerTests
             Assert.Equal(2, server.Statuses.Count);
             Assert.Equal(2, server.Papers.Count);
             Assert.Equal(2, server.Maints.Count);
+
+            // a paper status the server refuses is sent again on the next pass
+            server.PapersToReject = 1;
+            roll.SurfaceName = "Matte";
+            await manager.ManageData(bar);
+            Assert.Equal(2, server.Papers.Count);
+            await manager.ManageData(bar);
+            Assert.Equal(3, server.Papers.Count);
         }
         finally
         {

@@ -33,6 +33,8 @@ internal sealed class FakeStatusServer : ImageflowStatusService.ImageflowStatusS
     public List<GPaperStatus> Papers { get; } = new();
     public List<GInkStatus> Inks { get; } = new();
     public List<GMaintStatus> Maints { get; } = new();
+    /// <summary>The number of paper statuses still to refuse.</summary>
+    public int PapersToReject { get; set; }
 
     public static async Task<FakeStatusServer> StartAsync()
     {
@@ -61,7 +63,8 @@ internal sealed class FakeStatusServer : ImageflowStatusService.ImageflowStatusS
 
     public override Task<GResponse> SetPrinterSetting(GPrinterSetting request, ServerCallContext context) => Ok(Settings, request);
     public override Task<GResponse> SetPrinterStatus(GPrinterStatus request, ServerCallContext context) => Ok(Statuses, request);
-    public override Task<GResponse> SetPaperStatus(GPaperStatus request, ServerCallContext context) => Ok(Papers, request);
+    public override Task<GResponse> SetPaperStatus(GPaperStatus request, ServerCallContext context) =>
+        PapersToReject-- > 0 ? Task.FromResult(new GResponse { Success = false }) : Ok(Papers, request);
     public override Task<GResponse> SetInkStatus(GInkStatus request, ServerCallContext context) => Ok(Inks, request);
     public override Task<GResponse> SetMaintStatus(GMaintStatus request, ServerCallContext context) => Ok(Maints, request);
 

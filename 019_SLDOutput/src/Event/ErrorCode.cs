@@ -17,6 +17,8 @@ namespace SLDOutput.Event
   {
     private static string _helpFile;
 
+    private static PrinterModelEnum _helpFileModel;
+
     private const string MacroInk = @"$MACRO_INK$";
 
     private const string MacroNumber = @"$MACRO_NUMBER$";
@@ -138,10 +140,11 @@ namespace SLDOutput.Event
 
     public static ErrorData GetErrorMessageIni(PrinterModelEnum modelEnum, int code, int[] eventInfo)
     {
-      // The resolved file path is cached for the first model and culture seen and reused for all
-      // later calls.
-      if (_helpFile == null)
+      // The resolved file path is cached with the culture of the call that resolved it, and is
+      // resolved again when another model asks.
+      if (_helpFile == null || _helpFileModel != modelEnum)
       {
+        _helpFileModel = modelEnum;
         var culture = Thread.CurrentThread.CurrentCulture;
         if (Environment.Is64BitOperatingSystem)
         {
@@ -167,8 +170,14 @@ namespace SLDOutput.Event
         errorData.Message2 = "unknown";
         return errorData;
       }
-      // Sections are keyed by the decimal event code; an unknown code makes the following string
-      // operations throw.
+      // Sections are keyed by the decimal event code; an unknown code gives the same answer as an
+      // unreadable table, and a missing key an empty text.
+      if (!data.Sections.ContainsSection($"{code}"))
+      {
+        errorData.Message1 = "unknown";
+        errorData.Message2 = "unknown";
+        return errorData;
+      }
       KeyDataCollection section = data[$"{code}"];
       errorData.ErrorID        = section[nameof(errorData.ErrorID)];
       errorData.Message1       = ReplaceLineFeeds(section[nameof(errorData.Message1)]);
@@ -203,7 +212,7 @@ namespace SLDOutput.Event
     /// <returns></returns>
     private static string ReplaceLineFeeds(string s)
     {
-      return s.Replace(@"\n", " ");
+      return s?.Replace(@"\n", " ") ?? string.Empty;
     }
 
     /// <summary>

@@ -271,7 +271,8 @@ public static class SldEventManager
     private static void ErrorWindow_Loaded(object sender, RoutedEventArgs e)
     {
         var errorWindow = sender as ErrorWindow;
-        ErrorWindows!.Add(errorWindow!);
+        // The list is read under EventLock while events are processed on another thread.
+        lock (EventLock) ErrorWindows!.Add(errorWindow!);
     }
 
     private static void ErrorWindow_Closed(object? sender, EventArgs e)
@@ -283,7 +284,7 @@ public static class SldEventManager
         }
 
         ProcessResetEvent(errorWindow.Id, errorWindow.ModelEnum, errorWindow.ButtonClicked);
-        ErrorWindows.Remove(errorWindow);
+        lock (EventLock) ErrorWindows.Remove(errorWindow);
         // Ends this window's Dispatcher.Run loop, which lets its thread finish.
         Dispatcher.CurrentDispatcher.BeginInvokeShutdown(DispatcherPriority.Background);
     }
